@@ -1,0 +1,12 @@
+namespace Dratavo.CloudServices.Models
+{
+	public enum AuthenticationStatus
+	{
+		Unsuccessful,
+		Success,
+		InvalidSession,
+		InsufficientAccessLevel,
+		InvalidApiKey,
+		ExpiredSession
+	}
+}

@@ -1,0 +1,9 @@
+namespace Dratavo.AddOns
+{
+    public enum AvatarStatus
+    {
+        Normal = 1,
+        Deleted = 2,
+        Generated = 3
+    }
+}

@@ -1,0 +1,8 @@
+namespace Dratavo.AddOns
+{
+    public enum EHintType
+    {
+        Registry = 1,
+        FilePath = 2
+    }
+}

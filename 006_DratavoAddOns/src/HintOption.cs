@@ -1,0 +1,12 @@
+using System;
+
+namespace Dratavo.AddOns
+{
+    [Flags]
+    public enum HintOption
+    {
+        None = 0,
+        IncludeSubFolders = 1,
+        FolderOnly = 2
+    }
+}

@@ -1,0 +1,8 @@
+namespace Dratavo.AddOns
+{
+    public enum HintType
+    {
+        Registry = 1,
+        FilePath = 2
+    }
+}

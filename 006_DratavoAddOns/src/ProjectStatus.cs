@@ -1,0 +1,9 @@
+namespace Dratavo.AddOns
+{
+    public enum ProjectStatus
+    {
+        Normal = 1,
+        Hidden = 2,
+        Deleted = 3
+    }
+}

@@ -1,0 +1,8 @@
+namespace Dratavo.AddOns
+{
+    public enum SavedGameScanType
+    {
+        Event = 1,
+        Poll = 2
+    }
+}

@@ -1,0 +1,9 @@
+namespace Dratavo.Radium.Addons.Migration.ModelsV5
+{
+    internal enum ESyncTransactionType
+    {
+        Install,
+        Delete,
+        Update,
+    }
+}

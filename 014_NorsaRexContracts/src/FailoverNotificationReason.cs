@@ -1,0 +1,9 @@
+namespace NorsaRex.Contracts
+{
+    public enum FailoverNotificationReason
+    {
+        HostUpdating = 0,
+
+        ChangingMode = 1
+    }
+}

@@ -1,0 +1,17 @@
+using ProtoBuf;
+using Dratavo.SocketMessages;
+
+namespace NorsaRex.Contracts
+{
+    [ProtoContract]
+	public class GetUsersRequest : Contract<GetUsersRequest>            
+	{
+		public GetUsersRequest()
+		{
+		    this.Signal = true;
+		}
+		
+		[ProtoMember(1)]
+		public bool Signal { get; set; }
+	}
+}

@@ -1,0 +1,22 @@
+using System;
+using ProtoBuf;
+using Dratavo.SocketMessages;
+
+namespace NorsaRex.Contracts
+{
+    [ProtoContract]
+    public class GetUsersResponse : Contract<GetUsersResponse>
+    {
+        [ProtoMember(1)]
+        public VoiceSessionMember[] Users { get; set; }
+
+        [ProtoMember(2)]
+        public VoiceInstanceType SessionType { get; set; }
+
+        [ProtoMember(3)]
+        public PendingUser[] PendingUsers { get; set; }
+
+        [ProtoMember(4)]
+        public DateTime Timestamp { get; set; }
+    }
+}

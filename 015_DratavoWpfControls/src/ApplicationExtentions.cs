@@ -1,0 +1,13 @@
+using System.Windows;
+
+namespace Dratavo.Wpf.Controls {
+    public static class ApplicationExtentions {
+        public static bool IsFocused(this Application app) {
+            foreach (Window w in app.Windows) {
+                if (w.IsFocused)
+                    return true;
+            }
+            return false;
+        }
+    }
+}

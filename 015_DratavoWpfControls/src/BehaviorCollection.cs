@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace Dratavo.Wpf.Controls
+{
+    public class BehaviorCollection : List<TilePanelSizingBehavior>
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Dratavo.Wpf.Controls
+{
+    public enum ClampMode
+    {
+        None,
+
+        WidthToHeight,
+
+        HeightToWidth
+    }
+}

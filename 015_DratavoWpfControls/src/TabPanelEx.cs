@@ -1,0 +1,96 @@
+/*
+ * Lays out children in one row, giving each an equal share of the arranged width and the height of
+ * the tallest child, ignoring margins. Measure records that height in a field that arrange then
+ * reuses.
+ */
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace Dratavo.Wpf.Controls
+{
+	public class TabPanelEx : Panel
+	{
+		/// <summary>
+		/// Pressing Tab enters the panel once and then moves on, while the arrow keys cycle through
+		/// its children.
+		/// </summary>
+		static TabPanelEx ()
+		{
+			KeyboardNavigation.TabNavigationProperty.OverrideMetadata(typeof(TabPanelEx), new FrameworkPropertyMetadata(KeyboardNavigationMode.Once));
+			KeyboardNavigation.DirectionalNavigationProperty.OverrideMetadata(typeof(TabPanelEx), new FrameworkPropertyMetadata(KeyboardNavigationMode.Cycle));
+		}
+
+		/// <summary>
+		/// Written by MeasureOverride and read by ArrangeOverride, so arrange depends on measure
+		/// having run first.
+		/// </summary>
+		double _rowHeight;
+
+		protected override Size MeasureOverride (Size availableSize)
+		{
+			var width = 0d;
+
+			_rowHeight = 0;
+
+			foreach (UIElement child in Children) {
+
+				child.Measure (availableSize);
+
+				var desiredSize = GetDesiredSizeLessMargin (child);
+
+				_rowHeight = Math.Max (_rowHeight, desiredSize.Height);
+				width += desiredSize.Width;
+
+			}
+
+			return new Size (width, _rowHeight);
+		}
+
+
+		protected override Size ArrangeOverride (Size arrangeSize)
+		{
+
+			// For example, 300 wide with 3 children whose left and right margins are 2 each gives
+			// a share of 100 and child widths of 96, placed at 0, 96 and 192. Only negative
+			// horizontal margins make spacing nonzero: margins of -2 and -2 widen a child to 104
+			// and advance the next one by 108.
+			var width = arrangeSize.Width / Children.Count;
+			var offset = new Point ();
+
+			foreach (UIElement child in Children) {
+				
+
+				var desiredSize = child.DesiredSize;
+
+				var desiredSizeLessMargin = GetDesiredSizeLessMargin (child);
+
+				var margin = (Thickness)child.GetValue (MarginProperty);
+
+				double actualWidth = width - margin.Left - margin.Right;
+                
+                child.Arrange (new Rect (offset, new Size (actualWidth, _rowHeight)));
+
+                var spacing = Math.Max(0, - (margin.Left + margin.Right));
+				
+				offset.X += actualWidth + spacing * 1;
+                
+			}
+
+			return arrangeSize;
+
+		}
+
+		Size GetDesiredSizeLessMargin (UIElement element)
+		{
+			var margin = (Thickness)element.GetValue (MarginProperty);
+			return new Size {
+				Height = Math.Max (0, element.DesiredSize.Height - (margin.Top + margin.Bottom)),
+				Width = Math.Max (0, element.DesiredSize.Width - (margin.Left + margin.Right))
+			};
+		}
+
+
+	}
+}

@@ -1,0 +1,22 @@
+/*
+ * Event data reporting a computed clock skew as a whole number of milliseconds, fixed at
+ * construction.
+ */
+using System;
+
+namespace EvtaZa.Common
+{
+    public class SkewCalcuatedEventArgs
+        : EventArgs
+    {
+        // =======================================================================
+        public int SkewMilliseconds { get; private set; }
+
+        // =======================================================================
+        public SkewCalcuatedEventArgs( int skewMilliseconds )
+            : base()
+        {
+            this.SkewMilliseconds = skewMilliseconds;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace EvtaZa.CoreAudio
+{
+	public enum PartType
+	{
+		Connector,
+		Subunit
+	}
+}

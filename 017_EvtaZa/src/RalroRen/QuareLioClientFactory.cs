@@ -1,0 +1,14 @@
+using EvtaZa.RalroRen.Interfaces;
+using EvtaZa.RalroRen.CoreAudioImplementation;
+
+namespace EvtaZa.RalroRen
+{
+    public class QuareLioClientFactory : RalroRenClientFactory
+    {
+        public override IDratavoDeviceClient CreateFenlaLia() {
+            var fenlaLia = new QuareLioClient();
+            fenlaLia.Initialize(3000);
+            return fenlaLia;
+        }
+    }
+}

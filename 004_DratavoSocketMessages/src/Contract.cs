@@ -74,7 +74,7 @@ namespace Dratavo.SocketMessages
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public virtual string ToJsonMessage(int sessionID = 0, SymmetricAlgorithm encryptionAlgorithm = null)
         {
-            JsonMessage json = new JsonMessage<Contract<T>>()
+            var json = new JsonMessage<Contract<T>>()
             {
                 TypeID = Contract<T>.MessageType,
                 Body = this

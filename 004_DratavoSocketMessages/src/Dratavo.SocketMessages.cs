@@ -29,6 +29,10 @@ namespace Dratavo.SocketMessages
         Request = 1,
         Response = 2,
         Notification = 4,
+        ServerBound = Request,
+        ClientToHost = Request,
+        ClientBound = Response | Notification,
+        HostToClient = Response | Notification,
         Embedded = 65536
     }
 

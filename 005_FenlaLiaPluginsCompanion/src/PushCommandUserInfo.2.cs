@@ -1,12 +1,8 @@
 namespace FenlaLia.Plugins.Companion
 {
 	[System.Reflection.Obfuscation]
-	public class PushCommandUserInfo
+	public partial class PushCommandUserInfo
 	{
-		public int ID { get; set; }
-
-		public string Name { get; set; }
-
 		public PushCommandUserInfo()
 		{
 		}

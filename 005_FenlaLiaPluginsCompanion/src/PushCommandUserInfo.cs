@@ -6,7 +6,7 @@ using System.Reflection;
 namespace FenlaLia.Plugins.Companion
 {
     [Obfuscation(Exclude = true)]
-    public class PushCommandUserInfo
+    public partial class PushCommandUserInfo
     {
         public int ID { get; set; }
         public string Name { get; set; }

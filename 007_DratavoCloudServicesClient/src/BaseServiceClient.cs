@@ -173,7 +173,7 @@ namespace Dratavo.CloudServices.Client
 
 			var authStatus = (AuthenticationStatus)status;
 
-			if (authStatus == AuthenticationStatus.InvalidToken || authStatus == AuthenticationStatus.TokenExpired)
+			if (authStatus == AuthenticationStatus.InvalidSession || authStatus == AuthenticationStatus.ExpiredSession)
 			{
 				Logger.Info("Renewing token...");
 

@@ -18,5 +18,6 @@ namespace Dratavo.SocketInterface
         /// Client with TcpSocket and UdpSocket
         /// </summary>
         TcpAndUdp = 2,
+        UDP = UdpOnly,
     }
 }

@@ -66,7 +66,7 @@ namespace Dratavo.SocketInterface
         /// <param name="isSerialized">Whether the body is serialized</param>
         /// <param name="parentChannel">The channel the message belongs to</param>
         /// <returns>Returns a new message object (for an outgoing message) populated with the given information</returns>
-        public static Message FromOutgoing(int sessionID, byte[] body, int messageType, bool isSerialized, BaseChannelProcessor parentChannel = null)
+        public static Message FromOutgoing(int sessionID, byte[] body, int messageType, bool isSerialized = false, BaseChannelProcessor parentChannel = null)
         {
             Message returnValue = new Message(new MessageHeader(sessionID, body.Length, messageType, isSerialized));
             returnValue.SetOutgoingData(body);

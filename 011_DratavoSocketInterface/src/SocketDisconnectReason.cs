@@ -14,6 +14,7 @@ namespace Dratavo.SocketInterface
         IdleTimeout = 0x00000007,
         HandshakeFailure = 0x00000008,
         JoinFailure = 0x00000009,
-        Dispose = 0x0000000A
+        Dispose = 0x0000000A,
+        FailedKeepAlive = 0x0000000B
     }
 }

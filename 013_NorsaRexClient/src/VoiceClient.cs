@@ -558,7 +558,7 @@ namespace NorsaRex.Client
                     AuthToken = AuthToken,
                     AccessToken = AccessToken,
                     CodecInfo = CodecInfo,
-                    WebRTCType = MultiStreamType.NotSet,
+                    WebRTCType = MultiStreamType.None,
                 };
 
             try

@@ -18,11 +18,11 @@ namespace EvtaZa
         public event EventHandler<ClientNotificationArgs> DeviceDefaultChanged;
         public event EventHandler<ClientNotificationPropertyArgs> DevicePropertyChanged;
 
-        private IEvveTec _coreclient;
+        private IDratavoDeviceClient _coreclient;
 
         public bool IsLegacyAudio
         {
-            get { return Environment.OSVersion.Version.Major < 6; }
+            get { return Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version.Major < 6; }
         }
 
         public AudioDeviceInfo PreferredRenderDevice { get; protected set; }

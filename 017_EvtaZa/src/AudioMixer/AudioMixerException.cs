@@ -9,6 +9,14 @@ namespace EvtaZa.AudioMixer
         private string mNativeAudioMixerCall;
         private MMResult mNativeAudioMixerResult;
         
+        [MethodImplAttribute(MethodImplOptions.NoInlining)]
+        public AudioMixerException(MMResult nativeResult, String nativeCallName)
+            : base(FormatExceptionDetails(nativeResult, nativeCallName))
+        {
+            NativeAudioMixerResult = nativeResult;
+            NativeAudioMixerCallName = nativeCallName;
+        }
+
         /// <summary>
         /// Gets the native audio mixer call which caused the exception.
         /// </summary>

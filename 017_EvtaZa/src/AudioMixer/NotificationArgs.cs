@@ -2,7 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using EvtaZa.AudioMixer.Structures;
 
-namespace EvtaZa.AudioMixer
+namespace EvtaZa.CoreAudio
 {
     public class NotificationArgs : EventArgs
     {

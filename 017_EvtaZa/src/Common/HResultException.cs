@@ -3,6 +3,7 @@
  * base Exception.HResult with the HResults type.
  */
 using System;
+using System.Runtime.InteropServices;
 
 namespace EvtaZa.Common
 {
@@ -14,5 +15,13 @@ namespace EvtaZa.Common
         public int ErrorCode { get; private set; }
         public new HResults HResult { get; private set; }
         public static readonly Type t_HResults = typeof( HResults );
+
+        // =======================================================================
+        public HResultException( COMException ex )
+            : base( ex.Message, ex )
+        {
+            this.ErrorCode = ex.ErrorCode;
+            this.HResult = (HResults)ex.ErrorCode;
+        }
     }
 }

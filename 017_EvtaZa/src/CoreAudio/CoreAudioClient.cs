@@ -312,7 +312,7 @@ namespace EvtaZa.CoreAudio
 		{
 			if (AudioClient != null)
 			{
-				Marshal.ReleaseComObject(AudioClient);
+				ComObject.Release(AudioClient);
 				AudioClient = null;
 			}
 		}

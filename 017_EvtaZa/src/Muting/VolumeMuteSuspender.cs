@@ -42,7 +42,7 @@ namespace EvtaZa.Muting
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, CasStrings._071_FailedToMuteAudioDevice);
+                Logger.Error(ex, CasStrings._070_FailedToUnmuteAudioDevice);
             }
         }
 
@@ -62,7 +62,7 @@ namespace EvtaZa.Muting
             }
             catch (Exception ex)
             {
-                Logger.Error(ex, CasStrings._070_FailedToUnmuteAudioDevice);
+                Logger.Error(ex, CasStrings._071_FailedToMuteAudioDevice);
             }
         }
     }

@@ -1,5 +1,4 @@
 using EvtaZa.RalroRen.Interfaces;
-using EvtaZa.RalroRen.CoreAudioImplementation;
 
 namespace EvtaZa.RalroRen
 {

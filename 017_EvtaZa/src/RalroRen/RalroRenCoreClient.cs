@@ -11,6 +11,8 @@ using EvtaZa.RalroRen.Interfaces;
 using Dratavo.Logging;    
 using EvtaZa.CoreAudio.Devices;
 using EvtaZa.RalroRen.Structures;
+using EvtaZa.Adapters;
+using EvtaZa.TheNewVolumeControl;
 
 namespace EvtaZa.RalroRen
 {
@@ -248,9 +250,9 @@ namespace EvtaZa.RalroRen
             CoreDevice device = new CoreDevice();
             device.Initialize(deviceInfo.DeviceID);
 
-            var endpointVolume = new EndpointVolume(device.AudioEndpointVolume, true);
+            var endpointVolume = new EndpointVolumeController(device.AudioEndpointVolume, true);
 
-            return new VolumeController(device, endpointVolume);
+            return new VolumeControllerWrapper(device, endpointVolume);
         }
 
         public IVolumeController GetSessionVolumeController(AudioDeviceInfo deviceInfo)
@@ -258,9 +260,9 @@ namespace EvtaZa.RalroRen
             CoreDevice device = new CoreDevice();
             device.Initialize(deviceInfo.DeviceID);
 
-            var simpleVolume = new SimpleAudioVolume(device.SessionManager.GetSimpleAudioVolume(Guid.Empty, 0), true);
+            var simpleVolume = new SimpleVolumeController(device.SessionManager.GetSimpleAudioVolume(Guid.Empty, 0), true);
 
-            return new VolumeController(device, simpleVolume);
+            return new VolumeControllerWrapper(device, simpleVolume);
         }
         #endregion
 

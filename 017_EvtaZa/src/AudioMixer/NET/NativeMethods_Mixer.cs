@@ -2,20 +2,20 @@ using System;
 using System.Runtime.InteropServices;
 using System.Security;
 
-namespace EvtaZa.AudioMixer.NET
+namespace EvtaZa.AudioMixer
 {
     /// <summary>
     /// Class that contains all the DLL Imports for WinMM.dll
     /// </summary>
     [SuppressUnmanagedCodeSecurity]
-    static class NativeMethods_Mixer
+    static class NativeMethods
     {
         /// <summary>
         /// Gets the number of mixer devices available in the system.
         /// </summary>
         /// <returns>The number of mixer devices.</returns>
         [DllImport("winmm.dll", EntryPoint = "mixerGetNumDevs", CharSet = CharSet.Ansi)]
-        internal static extern int MixerGetNumDevs();
+        internal static extern int GetNumDevs();
 
         /// <summary>
         /// Retrieves Mixer handle to opened Mixer Device.
@@ -52,7 +52,7 @@ namespace EvtaZa.AudioMixer.NET
         /// <param name="Message">Pointer to a MIXERCAPS structure.</param>
         /// <param name="Size">Size, in bytes, of the MIXERCAPS structure.</param>
         [DllImport("winmm.dll", EntryPoint = "mixerGetDevCaps", CharSet = CharSet.Ansi)]
-        internal static extern MMResult MixerGetDevCaps(IntPtr HMIXEROBJ, ref Structures.MIXERCAPS Message, int Size);
+        internal static extern MMResult GetDevCaps(IntPtr HMIXEROBJ, ref Structures.MIXERCAPS Message, int Size);
 
         /// <summary>
         /// Returns the mixer device identifier for the given mixer handle.
@@ -61,7 +61,7 @@ namespace EvtaZa.AudioMixer.NET
         /// <param name="MixerID">given mixer handles's id</param>
         /// <param name="Flag">Flags for retrieving ID.</param>
         [DllImport("winmm.dll", EntryPoint = "mixerGetID", CharSet = CharSet.Ansi)]
-        internal static extern MMResult MixerGetID(IntPtr HMIXEROBJ, out int MixerID, AudioMixerFlags Flag);
+        internal static extern MMResult GetID(IntPtr HMIXEROBJ, out int MixerID, AudioMixerFlags Flag);
 
         /// <summary>
         /// Obtains information about controls on a mixer line.
@@ -80,7 +80,7 @@ namespace EvtaZa.AudioMixer.NET
         /// <param name="Message">MIXERLINE structure used to retrieve Line Details</param>
         /// <param name="Flag">Flags for retrieving line information.</param>
         [DllImport("winmm.dll", EntryPoint = "mixerGetLineInfo", CharSet = CharSet.Ansi)]
-        internal static extern MMResult MixerGetLineInfo(IntPtr HMIXEROBJ, ref Structures.MIXERLINE Message, AudioMixerFlags Flag);
+        internal static extern MMResult GetLineInfo(IntPtr HMIXEROBJ, ref Structures.MIXERLINE Message, AudioMixerFlags Flag);
 
         /// <summary>
         /// Sends custom messages to drivers.

@@ -100,7 +100,7 @@ namespace EvtaZa.CoreAudio.Capture
         {
             if (disposing && captureClient != null)
             {
-                Marshal.ReleaseComObject(this.captureClient);
+                ComObject.Release(this.captureClient);
                 captureClient = null;
             }
         }

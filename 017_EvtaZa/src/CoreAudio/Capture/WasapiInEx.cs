@@ -13,6 +13,12 @@ namespace EvtaZa.CoreAudio.Capture
   {
     private readonly AudioDeviceInfo _deviceInfo;
 
+    public WasapiInEx(AudioDeviceInfo deviceInfo, int latencyMilliseconds, WaveFormat outputFormat = null)
+      : base(deviceInfo.DeviceID, latencyMilliseconds, outputFormat)
+    {
+      _deviceInfo = deviceInfo;
+    }
+
     public string DeviceID {
       get { return _deviceInfo.DeviceID; }
     }

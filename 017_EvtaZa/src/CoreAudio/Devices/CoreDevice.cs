@@ -13,9 +13,7 @@ namespace EvtaZa.CoreAudio.Devices {
 	using EvtaZa.CoreAudio.Sessions;
 	using EvtaZa.CoreAudio.Interfaces;
 	
-	using IAudioSession = EvtaZa.CoreAudio.Interfaces.IAudioSession;
 	using IAudioSessionControl = EvtaZa.CoreAudio.Interfaces.IAudioSessionControl;
-	using IAudioSessionControl2 = EvtaZa.CoreAudio.Interfaces.IAudioSessionControl2;
 	
 	/// <summary>
 	/// Implements IMMDevice by forwarding to the stored interface, so an instance can be passed
@@ -267,7 +265,7 @@ namespace EvtaZa.CoreAudio.Devices {
 			// The device interface is released last, after every object activated from it has been
 			// disposed.
 			if (deviceInterface != null) {
-				Marshal.ReleaseComObject(deviceInterface);
+				ComObject.Release(deviceInterface);
 				deviceInterface = null;
 			}
 		}

@@ -19,7 +19,6 @@ namespace EvtaZa.CoreAudio.Devices {
 	using EvtaZa.Common;
 	
 	using IAudioSessionControl = EvtaZa.CoreAudio.Interfaces.IAudioSessionControl;
-	using IAudioSessionControl2 = EvtaZa.CoreAudio.Interfaces.IAudioSessionControl2;
 	
 	public class CoreDeviceClient: AudioDeviceClient<IMMDevice>, IMMNotificationClient, IDisposable {
 		
@@ -71,15 +70,14 @@ namespace EvtaZa.CoreAudio.Devices {
 			// Get the collection.
 			IMMDeviceCollection collection = null;
 			// stateMasks decides which endpoints the system puts in the collection; the loop below
-			// then keeps only active devices whatever the mask was.
+			// keeps only devices whose state is in the mask.
 			Marshal.ThrowExceptionForHR(this.Enumerator.EnumAudioEndpoints(direction, stateMasks, out collection));
 			 
 			uint collectionCount = 0;
 			Marshal.ThrowExceptionForHR(collection.GetCount(out collectionCount));
 			
-			// count reports the full collection size before the active-state filter, so it can
-			// exceed the number returned: with three endpoints matching the mask and one of them
-			// disabled, count is 3 but only two devices come back.
+			// count reports the full collection size before the state filter, so it can exceed
+			// the number returned.
 			count = (Int32) collectionCount;
 			
 			IList<IMMDevice> devices = new List<IMMDevice>(count);
@@ -89,7 +87,7 @@ namespace EvtaZa.CoreAudio.Devices {
 				IMMDevice deviceInstance = null;
 					collection.Item(index, out deviceInstance);
 				// GetDeviceState throws on a failing HRESULT, which ends the whole enumeration.
-				if (CoreDeviceClient.GetDeviceState(deviceInstance) != DEVICE_STATE.ACTIVE)
+				if (((uint) CoreDeviceClient.GetDeviceState(deviceInstance) & stateMasks) == 0)
 					continue;
 				
 				devices.Add(deviceInstance);
@@ -308,7 +306,7 @@ namespace EvtaZa.CoreAudio.Devices {
 				// released; clearing the property makes a second Dispose a no-op.
 				this.Enumerator.UnregisterEndpointNotificationCallback(this);
 
-				Marshal.ReleaseComObject(this.Enumerator);
+				ComObject.Release(this.Enumerator);
 				this.Enumerator = null;
 			}
 		}

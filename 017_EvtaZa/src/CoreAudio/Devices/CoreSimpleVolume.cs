@@ -96,7 +96,7 @@ namespace EvtaZa.CoreAudio.Devices
         {
             if (disposing && this.audioVolume != null)
             {
-                Marshal.ReleaseComObject(this.audioVolume);
+                ComObject.Release(this.audioVolume);
                 this.audioVolume = null;
             }
         }

@@ -62,7 +62,7 @@ namespace EvtaZa.CoreAudio.Render
         {
             if (disposing && renderclient != null)
             {
-                Marshal.ReleaseComObject(renderclient);
+                ComObject.Release(renderclient);
                 renderclient = null;
             }
         }

@@ -92,7 +92,7 @@ namespace EvtaZa.CoreAudio.Sessions
         {
             if (disposing && _sessionmanager != null)
             {
-                Marshal.ReleaseComObject(_sessionmanager);
+                ComObject.Release(_sessionmanager);
                 _sessionmanager = null;
             }
         }

@@ -98,7 +98,7 @@ namespace EvtaZa.CoreAudio.Sessions {
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 protected virtual void Dispose(bool disposing) {
                         if (disposing && (this.audioSessionControl != null)) {
-                                Marshal.ReleaseComObject(this.audioSessionControl);
+                                ComObject.Release(this.audioSessionControl);
                                 this.audioSessionControl = null;
                         }
                 }

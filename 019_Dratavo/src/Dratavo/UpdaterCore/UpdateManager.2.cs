@@ -1332,7 +1332,7 @@ namespace Dratavo.UpdaterCore
 					var installedFiles = new DirectoryInfo(appDir).GetFiles("*", SearchOption.AllDirectories);
 					foreach (var installedFile in installedFiles)
 					{
-						string relativePath = installedFile.FullName.ToLowerInvariant().Replace((appDir.ToLowerInvariant() + "\\"), "");
+						string relativePath = installedFile.FullName.ToLowerInvariant().Replace((appDir.ToLowerInvariant() + Path.DirectorySeparatorChar), "");
 						if (!update.Files.Any(p => p.Name.ToLowerInvariant() == relativePath))
 						{
 							Log("Removing obsolete file: " + relativePath);

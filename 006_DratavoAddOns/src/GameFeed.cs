@@ -1,0 +1,6 @@
+namespace Dratavo.AddOns
+{
+    public class GameFeed : FeedFile<Game>
+    {
+    }
+}

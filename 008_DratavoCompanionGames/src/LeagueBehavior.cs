@@ -225,8 +225,8 @@ namespace Dratavo.Companion.Games
 		public override string GetAccountAvatarUrl(string preferredAvatarUrl)
 		{
 			if (InGameRegion == null || InGameName == null)
-				return base.GetAvatarUrl(preferredAvatarUrl);
-			return BuildProfileUrl(InGameRegion, InGameName) ?? base.GetAvatarUrl(preferredAvatarUrl);
+				return base.GetAccountAvatarUrl(preferredAvatarUrl);
+			return BuildProfileUrl(InGameRegion, InGameName) ?? base.GetAccountAvatarUrl(preferredAvatarUrl);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

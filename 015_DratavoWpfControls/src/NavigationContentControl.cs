@@ -246,6 +246,10 @@ namespace Dratavo.Wpf.Controls
             RaiseContentChanged(e);
         }
 
+        protected virtual void OnContentChanged(FrameworkElement oldContent, NavigationContentChangedEventArgs e)
+        {
+        }
+
         private static void Invoke(Action<int, FrameworkElement> successCallback, NavigationContentChangedEventArgs e)
         {
             try

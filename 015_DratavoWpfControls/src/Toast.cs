@@ -15,6 +15,10 @@ namespace Dratavo.Wpf.Controls
     [TemplatePart(Name = @"PART_IconPresenter", Type = typeof(ContentPresenter))]
     public class Toast : BaseUserControl
     {
+        public Toast()
+        {
+            PreviewMouseLeftButtonUp += Toast_PreviewMouseLeftButtonUp;
+        }
 
         /// <summary>
         /// A part that is missing or is not a ButtonEx is skipped silently, so a template without

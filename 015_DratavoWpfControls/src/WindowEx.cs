@@ -6,7 +6,7 @@ namespace Dratavo.Wpf.Controls
     using System.Windows.Controls;
     using System.Windows.Input;
     using System.Windows.Media;
-    using Microsoft.Windows.Shell;
+    using System.Windows.Shell;
     using Dratavo.Logging;
     using System.Windows.Interop;
     using System.ComponentModel;

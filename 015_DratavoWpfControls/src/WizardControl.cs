@@ -32,6 +32,7 @@ namespace Dratavo.Wpf.Controls
         public WizardControl()
         {
             ConfigureUI();
+            Loaded += UserControl_Loaded;
         }
 
         private void ConfigureUI()

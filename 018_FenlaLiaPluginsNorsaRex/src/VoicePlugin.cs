@@ -16,6 +16,7 @@ using Dratavo.Radium.Settings;
 using Dratavo.Radium.Utilities;
 using Dratavo.Radium.Voice;
 using Dratavo.Radium.Voice.Audio;
+using NorsaRex;
 using NorsaRex.Contracts;
 using System;
 using System.Collections.Generic;
@@ -735,7 +736,7 @@ namespace FenlaLia.Plugins.NorsaRex
                 AvatarUrl = user.AvatarUrl,
                 InGameRegion = user.InGameRegion,
                 IsTalking = user.IsTalking,
-                Volume = user.Volume
+                Volume = (float)user.Volume
             };
         }
         public void Dispose()

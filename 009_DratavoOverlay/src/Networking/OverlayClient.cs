@@ -7,6 +7,7 @@ using Dratavo.Logging;
 using Dratavo.Radium.Overlay;
 using Dratavo.Radium.Overlay.GameCommands;
 using Dratavo.Radium.Overlay.Networking;
+using NorsaRex;
 
 namespace Dratavo.Overlay.Networking
 {
@@ -207,7 +208,12 @@ namespace Dratavo.Overlay.Networking
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SendGameFriendsList(int gameID, GameFriendsList friendsList)
         {
-             _serviceClient.SendGameFriendsList(_processID, gameID, friendsList);
+            try {
+                if (!IsConnected) return;
+                _serviceClient.SendGameFriendsList(_processID, gameID, friendsList);
+            } catch (Exception ex) {
+                Logger.Error(ex, "OverlayClient:SendGameFriendsList");
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -7,7 +7,7 @@ namespace Dratavo.Common.Extensions
 	public static class TaskEx
 	{
 		/// <summary>Runs the action on the thread pool; an exception it throws is logged, not rethrown.</summary>
-		public static Task TryRun(Action action)
+		public static Task TryRun(Action action, string message = null, params object[] args)
 		{
 			return Task.Run(() =>
 			{
@@ -17,7 +17,7 @@ namespace Dratavo.Common.Extensions
 				}
 				catch (Exception ex)
 				{
-					Logger.Error(ex);
+					Logger.Error(ex, message, args);
 				}
 			});
 		}

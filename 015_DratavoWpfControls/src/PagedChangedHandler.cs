@@ -1,0 +1,5 @@
+namespace Dratavo.Wpf.Controls
+{
+    /// <summary>Handler of WizardControl.PageChanged.</summary>
+    public delegate void PagedChangedHandler(object sender, PagedChangedEventArgs e);
+}

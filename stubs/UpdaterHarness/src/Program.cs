@@ -1,0 +1,24 @@
+// Test driver (no part of the product): runs ValreZa's UpdateManager.CheckForUpdates once, as MainWindow does,
+// with its own folder as the install folder (the engine works on its entry assembly's folder), and prints the
+// events raised instead of starting Dratavo.exe.
+// Usage: UpdaterHarness.exe <update server url> <preferred release type> <installed release type>
+using System;
+
+using Dratavo.UpdaterCore;
+
+namespace Dratavo.Stubs.UpdaterHarness
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			UpdateManager.Instance.UpdateAvailable += (s, e) => Console.WriteLine("UpdateAvailable NeedsUpdate={0} Error={1}", e.NeedsUpdate, e.Error?.Message);
+			UpdateManager.Instance.UpdateComplete += (s, e) => Console.WriteLine("UpdateComplete IsComplete={0} Error={1}", e.IsComplete, e.Error?.Message);
+
+			UpdateCheckResult result = UpdateManager.Instance.CheckForUpdates(new Uri[] { new Uri(args[0]) },
+				(ReleaseTypes)Enum.Parse(typeof(ReleaseTypes), args[1]), (ReleaseTypes)Enum.Parse(typeof(ReleaseTypes), args[2]), false, true);
+			Console.WriteLine("Status={0}", result.Status);
+			return 0;
+		}
+	}
+}

@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using Dratavo.SocketInterface;
+using Dratavo.SocketMessages;
+using ProtoBuf;
+using VoiceServer;
+using Xunit;
+
+namespace Dratavo.Tests.Sockets
+{
+	[ProtoContract]
+	public class EchoContract : Contract<EchoContract> { [ProtoMember(1)] public byte[] Payload { get; set; } }
+
+	[ProtoContract]
+	public class KeyOffer : Contract<KeyOffer> { [ProtoMember(1)] public byte[] PublicKey { get; set; } }
+
+	[ProtoContract]
+	public class KeySecret : Contract<KeySecret> { [ProtoMember(1)] public byte[] Secret { get; set; } }
+
+	[ProtoContract, EncryptedContract]
+	public class SecretNote : Contract<SecretNote> { [ProtoMember(1)] public string Text { get; set; } }
+
+	public class TestClient : ClientSocketInterface
+	{
+		public readonly BlockingCollection<object> Received = new BlockingCollection<object>();
+
+		public TestClient(int port) : base(IPAddress.Loopback, port, ClientSocketOptions.TcpOnly)
+		{
+			MessageReceived += (s, e) => ContractDispatcher.TryDispatch(this, e.Message);
+			Assert.True(Connect());
+		}
+
+		public T Next<T>() where T : class
+		{
+			object value;
+			Assert.True(Received.TryTake(out value, 5000), "nothing received");
+			return Assert.IsType<T>(value);
+		}
+	}
+
+	/// <summary>Client and server stand-in exchanging contracts over 127.0.0.1; the server echoes, answers a key offer, and replies to notes.</summary>
+	public class SocketTests : IDisposable
+	{
+		private readonly SocketServer server = new SocketServer(0);
+		private readonly BlockingCollection<ServerSocketInterface> accepted = new BlockingCollection<ServerSocketInterface>();
+
+		static SocketTests()
+		{
+			ContractDispatcher.AddContractDispatcher<EchoContract>((s, m) => Handle(s, m, () => m));
+			ContractDispatcher.AddContractDispatcher<KeySecret>((s, m) => Handle(s, m, null));
+			ContractDispatcher.AddContractDispatcher<SecretNote>((s, m) => Handle(s, m, () => new SecretNote { Text = m.Text.ToUpperInvariant() }));
+			ContractDispatcher.AddContractDispatcher<KeyOffer>((s, m) =>
+			{
+				var aes = Aes.Create();
+				var secret = CryptoHelper.CreateSecret(aes, m.PublicKey);
+				var server = (ServerSocketInterface)s;
+				server.SendContract(new KeySecret { Secret = secret });
+				server.EncryptionAlgorithm = aes;
+			});
+		}
+
+		private static void Handle(ISocketInterface s, object contract, Func<IContract> reply)
+		{
+			if (s is TestClient)
+				((TestClient)s).Received.Add(contract);
+			else
+				((ServerSocketInterface)s).SendContract(reply());
+		}
+
+		public SocketTests()
+		{
+			server.ClientAccepted += c =>
+			{
+				c.MessageReceived += (s, e) => ContractDispatcher.TryDispatch(c, e.Message);
+				accepted.Add(c);
+			};
+			server.Start();
+		}
+
+		public void Dispose()
+		{
+			server.Dispose();
+		}
+
+		[Fact]
+		public void ContractsGoBothWaysIncludingOneOfSeveralChunks()
+		{
+			using (var client = new TestClient(server.Port))
+			{
+				client.SendContract(new EchoContract { Payload = new byte[] { 1, 2, 3 } });
+				Assert.Equal(new byte[] { 1, 2, 3 }, client.Next<EchoContract>().Payload);
+
+				var large = Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray();
+				client.SendContract(new EchoContract { Payload = large });
+				Assert.Equal(large, client.Next<EchoContract>().Payload);
+			}
+		}
+
+		[Fact]
+		public void UnauthenticatedClientIsDroppedWhenItsFirstMessageNeedsASecondReceive()
+		{
+			using (var client = new TestClient(server.Port))
+			{
+				var disconnected = new BlockingCollection<SocketDisconnectReason>();
+				var serverSide = accepted.Take();
+				serverSide.Disconnected += (s, e) => disconnected.Add(e.DisconnectReason);
+
+				client.SendContract(new EchoContract { Payload = new byte[5000] });
+
+				SocketDisconnectReason reason;
+				Assert.True(disconnected.TryTake(out reason, 5000));
+				Assert.Equal(SocketDisconnectReason.NotAuthenticated, reason);
+			}
+		}
+
+		[Fact]
+		public void EncryptedContractTravelsAfterTheKeyExchange()
+		{
+			using (var client = new TestClient(server.Port))
+			using (var rsa = CryptoHelper.NewRsaProvider())
+			{
+				client.SendContract(new KeyOffer { PublicKey = rsa.ExportPublicKey() });
+				var aes = Aes.Create();
+				CryptoHelper.SetSecret(aes, rsa, client.Next<KeySecret>().Secret);
+				client.EncryptionAlgorithm = aes;
+
+				var wire = new SecretNote { Text = "hello there" }.ToMessage(0, aes).GetBody();
+				Assert.DoesNotContain("hello there", Encoding.UTF8.GetString(wire));
+
+				client.SendContract(new SecretNote { Text = "hello there" });
+				Assert.Equal("HELLO THERE", client.Next<SecretNote>().Text);
+			}
+		}
+
+		[Fact]
+		public void MalformedHeaderIsLoggedWithoutDisconnectOrMessage()
+		{
+			using (var client = new TestClient(server.Port))
+			{
+				var serverSide = accepted.Take();
+				int events = 0;
+				serverSide.Disconnected += (s, e) => Interlocked.Increment(ref events);
+				serverSide.MessageReceived += (s, e) => Interlocked.Increment(ref events);
+
+				// A frame whose header gives a body size of 0.
+				client.SendMessage(Message.FromOutgoing(0, new byte[0], Contract<EchoContract>.MessageType, true));
+
+				Thread.Sleep(500);
+				Assert.Equal(0, events);
+				Assert.True(serverSide.IsConnected);
+			}
+		}
+	}
+}

@@ -22,7 +22,7 @@ namespace EvtaZa
 
         public bool IsLegacyAudio
         {
-            get { return Environment.OSVersion.Platform == PlatformID.Win32NT && Environment.OSVersion.Version.Major < 6; }
+            get { return Environment.OSVersion.Version.Major < 6; }
         }
 
         public AudioDeviceInfo PreferredRenderDevice { get; protected set; }

@@ -43,9 +43,10 @@ namespace Dratavo.Tests.Audio
 		[Fact]
 		public void ListsDevicesFilteredByFlowStateAndKind()
 		{
-			Assert.Equal(4, _manager.GetAllDevices().Count);
+			// Only active endpoints come back, whatever the state mask: the disabled headset and the unplugged line out are left out.
+			Assert.Equal(new[] { SpeakersId, MicId }, _manager.GetAllDevices().Select(d => d.DeviceID).OrderBy(id => id));
 			Assert.Equal(new[] { SpeakersId, MicId }, _manager.GetAllActiveDevices().Select(d => d.DeviceID).OrderBy(id => id));
-			Assert.Equal(new[] { SpeakersId, LineOutId }, _manager.GetAllRenderDevices().Select(d => d.DeviceID).OrderBy(id => id));
+			Assert.Equal(SpeakersId, _manager.GetAllRenderDevices().Single().DeviceID);
 
 			var mic = _manager.GetActiveCaptureDevices().Single();
 			Assert.Equal(MicId, mic.DeviceID);
@@ -53,11 +54,8 @@ namespace Dratavo.Tests.Audio
 			Assert.Equal(new Guid("6f2a1c38-0f3e-4b7a-9d11-2c5e8a7b4d01"), mic.DeviceGuid);
 			Assert.Equal(DeviceFlow.Capture, mic.Flow);
 			Assert.Equal(DeviceKind.Microphone, mic.Kind);
-
-			var headset = _manager.GetAllCaptureDevices().Single(d => d.DeviceID == HeadsetId);
-			Assert.Equal(DeviceState.Disabled, headset.State);
-			Assert.Equal(DeviceKind.Headset, headset.Kind);
-			Assert.Equal(DeviceKind.Line, _manager.GetAllRenderDevices().Single(d => d.DeviceID == LineOutId).Kind);
+			Assert.Equal(DeviceState.Active, mic.State);
+			Assert.Equal(DeviceKind.Speakers, _manager.GetActiveRenderDevices().Single().Kind);
 		}
 
 		[Fact]

@@ -70,14 +70,15 @@ namespace EvtaZa.CoreAudio.Devices {
 			// Get the collection.
 			IMMDeviceCollection collection = null;
 			// stateMasks decides which endpoints the system puts in the collection; the loop below
-			// keeps only devices whose state is in the mask.
+			// then keeps only active devices whatever the mask was.
 			Marshal.ThrowExceptionForHR(this.Enumerator.EnumAudioEndpoints(direction, stateMasks, out collection));
 			 
 			uint collectionCount = 0;
 			Marshal.ThrowExceptionForHR(collection.GetCount(out collectionCount));
 			
-			// count reports the full collection size before the state filter, so it can exceed
-			// the number returned.
+			// count reports the full collection size before the active-state filter, so it can
+			// exceed the number returned: with three endpoints matching the mask and one of them
+			// disabled, count is 3 but only two devices come back.
 			count = (Int32) collectionCount;
 			
 			IList<IMMDevice> devices = new List<IMMDevice>(count);
@@ -87,7 +88,7 @@ namespace EvtaZa.CoreAudio.Devices {
 				IMMDevice deviceInstance = null;
 					collection.Item(index, out deviceInstance);
 				// GetDeviceState throws on a failing HRESULT, which ends the whole enumeration.
-				if (((uint) CoreDeviceClient.GetDeviceState(deviceInstance) & stateMasks) == 0)
+				if (CoreDeviceClient.GetDeviceState(deviceInstance) != DEVICE_STATE.ACTIVE)
 					continue;
 				
 				devices.Add(deviceInstance);

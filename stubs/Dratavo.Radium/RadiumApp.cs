@@ -23,20 +23,11 @@ namespace Dratavo.Radium
 	/// <summary>Named actions (started from a URL or the command line) and their handlers.</summary>
 	public static class CommandProcessor
 	{
-		static readonly Dictionary<string, Action<string, bool>> handlers = new Dictionary<string, Action<string, bool>>();
+		public static readonly Dictionary<string, Action<string, bool>> Handlers = new Dictionary<string, Action<string, bool>>();
 
 		public static void Register(string actionName, Action<string, bool> handler)
 		{
-			handlers[actionName] = handler;
-		}
-
-		public static bool Execute(string actionName, string url, bool flag)
-		{
-			Action<string, bool> handler;
-			if (!handlers.TryGetValue(actionName, out handler))
-				return false;
-			handler(url, flag);
-			return true;
+			Handlers[actionName] = handler;
 		}
 	}
 

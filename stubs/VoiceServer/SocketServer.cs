@@ -23,6 +23,7 @@ namespace VoiceServer
         private readonly SocketEventArgsPool udpPool = new SocketEventArgsPool();
         private readonly ConcurrentDictionary<int, ServerSocketInterface> clients = new ConcurrentDictionary<int, ServerSocketInterface>();
         private int lastClientID;
+        private volatile bool disposed;
 
         /// <summary>Raised before the client starts receiving, so handlers see its first message.</summary>
         public event Action<ServerSocketInterface> ClientAccepted;
@@ -97,6 +98,10 @@ namespace VoiceServer
                 }
                 catch (SocketException)
                 {
+                    if (disposed)
+                    {
+                        return;
+                    }
                     continue;
                 }
                 catch (ObjectDisposedException)
@@ -148,6 +153,7 @@ namespace VoiceServer
 
         public void Dispose()
         {
+            disposed = true;
             listener.Close();
             udpSocket.Close();
             foreach (var client in clients.Values)

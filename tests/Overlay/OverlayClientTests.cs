@@ -48,6 +48,8 @@ namespace Dratavo.Tests.Overlay
 				Assert.Equal("77 GameStateChange IN_GAME", received);
 				Assert.True(CompanionManager.Instance.IsGameLoaded);
 				client.Disconnect();
+				// The overlay process would exit here; under Mono an open channel holds two pool threads.
+				((ICommunicationObject)typeof(OverlayClient).GetField("_serviceClient", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(client)).Abort();
 			}
 			finally
 			{

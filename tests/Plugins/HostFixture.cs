@@ -20,7 +20,6 @@ namespace Dratavo.Tests.Plugins
 
 		public HostFixture()
 		{
-			System.Diagnostics.Trace.Listeners.Add(new System.Diagnostics.TextWriterTraceListener("/tmp/plugtrace.log")); System.Diagnostics.Trace.AutoFlush = true;
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
 			Address = "net.tcp://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/OverlayService";

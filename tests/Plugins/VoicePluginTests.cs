@@ -24,6 +24,8 @@ namespace Dratavo.Tests.Plugins
 		readonly OverlayRecorder overlay = new OverlayRecorder();
 		readonly IOverlayService service;
 		readonly int pid = Interlocked.Increment(ref nextPid);
+		// Mono's WCF holds pool threads while the overlay is connected, so a first connect may time out: the port is tried twice.
+		int[] Ports { get { return new[] { server.Port, server.Port }; } }
 
 		public VoicePluginTests(HostFixture host)
 		{
@@ -49,7 +51,7 @@ namespace Dratavo.Tests.Plugins
 		VoiceClient JoinOther(string name)
 		{
 			JoinSessionResponse response;
-			var client = VoiceClient.Connect(new[] { server.Port }, Info(name), false, "1.0", out response);
+			var client = VoiceClient.Connect(Ports, Info(name), false, "1.0", out response);
 			Assert.Equal(JoinSessionStatus.Success, response.Status);
 			return client;
 		}
@@ -57,7 +59,7 @@ namespace Dratavo.Tests.Plugins
 		[Fact]
 		public void VoiceStateChangesReachTheOverlay()
 		{
-			Assert.True(VoiceManager.Instance.Join(new[] { server.Port }, Info("Ann"), VoiceSessionType.Call));
+			Assert.True(VoiceManager.Instance.Join(Ports, Info("Ann"), VoiceSessionType.Call));
 			Assert.False(overlay.Next<VoiceUserEventData>("VoiceConnect").IsMuted);
 			using (var bob = JoinOther("Bob"))
 			{
@@ -75,7 +77,7 @@ namespace Dratavo.Tests.Plugins
 		[Fact]
 		public void OverlayCommandsChangeTheVoiceState()
 		{
-			Assert.True(VoiceManager.Instance.Join(new[] { server.Port }, Info("Ann"), VoiceSessionType.Call));
+			Assert.True(VoiceManager.Instance.Join(Ports, Info("Ann"), VoiceSessionType.Call));
 			using (var bob = JoinOther("Bob"))
 			{
 				overlay.Next<VoiceUserEventData>("VoiceUserJoined", u => u.DisplayName == "Bob");
@@ -104,7 +106,7 @@ namespace Dratavo.Tests.Plugins
 		public void AutoMatchIsOfferedAndJoined()
 		{
 			VoiceManager.Instance.ServerAddress = IPAddress.Loopback;
-			VoiceManager.Instance.ServerPorts = new[] { server.Port };
+			VoiceManager.Instance.ServerPorts = Ports;
 			service.SendAutoMatchEvent(pid, new AutoMatchArgs { GameID = 7, Hash = 4242, PlayerCount = 3 });
 			Assert.Equal(3, overlay.Next<AutoMatchData>("AutoMatchFound", d => d.SessionID == "4242").PlayerCount);
 

@@ -43,9 +43,16 @@ namespace Dratavo.Tests.Sockets
 		}
 	}
 
+	/// <summary>The code waits 2 s for some answers (a join): these tests run alone, not beside other areas' tests.</summary>
+	[CollectionDefinition(SocketTests.Collection, DisableParallelization = true)]
+	public class LoopbackCollection { }
+
 	/// <summary>Client and server stand-in exchanging contracts over 127.0.0.1; the server echoes, answers a key offer, and replies to notes.</summary>
+	[Collection(Collection)]
 	public class SocketTests : IDisposable
 	{
+		public const string Collection = "Loopback sockets";
+
 		private readonly SocketServer server = new SocketServer(0);
 		private readonly BlockingCollection<ServerSocketInterface> accepted = new BlockingCollection<ServerSocketInterface>();
 

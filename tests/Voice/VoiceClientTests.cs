@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using NorsaRex.Client;
 using NorsaRex.Contracts;
 using VoiceServer;
@@ -12,20 +11,10 @@ using Xunit;
 namespace Dratavo.Tests.Voice
 {
 	/// <summary>VoiceClients in a session on the voice server stand-in (127.0.0.1).</summary>
+	[Collection(Sockets.SocketTests.Collection)]
 	public class VoiceClientTests : IDisposable
 	{
 		private readonly SocketServer server = new SocketServer(0);
-
-		static VoiceClientTests()
-		{
-			// The join waits 2 s for its answer: build the serializers and add pool threads before the first one
-			// (the tests of other areas run beside these).
-			int workers, ports;
-			ThreadPool.GetMinThreads(out workers, out ports);
-			ThreadPool.SetMinThreads(Math.Max(workers, 16), Math.Max(ports, 16));
-			JoinSessionRequest.FromMessage(new JoinSessionRequest { DisplayName = "x" }.ToMessage());
-			JoinSessionResponse.FromMessage(new JoinSessionResponse { Status = JoinSessionStatus.Success, Users = new[] { new VoiceSessionMember() } }.ToMessage());
-		}
 
 		public VoiceClientTests()
 		{

@@ -32,7 +32,7 @@ namespace Dratavo.Radium.Plugins
 		public List<IRadiumPlugin> Load(string folder)
 		{
 			var catalog = new AggregateCatalog();
-			foreach (var file in Directory.GetFiles(folder, "*.dll").Concat(Directory.GetFiles(folder, "*.exe")))
+			foreach (var file in Directory.GetFiles(folder, "*.dll"))
 			{
 				try
 				{
@@ -57,7 +57,7 @@ namespace Dratavo.Radium.Plugins
 
 		public void DoPeriodicTasks()
 		{
-			foreach (var plugin in Plugins)
+			foreach (var plugin in Plugins.ToArray())
 			{
 				try
 				{
@@ -73,12 +73,6 @@ namespace Dratavo.Radium.Plugins
 		public void ShowSettings(string section, object context)
 		{
 			SettingsRequested?.Invoke(this, new Dratavo.Common.CEventArgs<string>(section));
-		}
-
-		/// <summary>Told before the program closes for an update.</summary>
-		public void RaiseApplicationUpdate()
-		{
-			ApplicationUpdate?.Invoke(this, EventArgs.Empty);
 		}
 
 		public void Dispose()

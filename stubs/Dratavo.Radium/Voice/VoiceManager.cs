@@ -249,12 +249,6 @@ namespace Dratavo.Radium.Voice
 				OnMuteUser?.Invoke(this, new CEventArgs<VoiceUser, bool>(CurrentUser, true));
 		}
 
-		/// <summary>The deafen key: the sound of the session off or on.</summary>
-		public void ToggleMuteSpeaker()
-		{
-			OnMuteSpeaker?.Invoke(this, EventArgs.Empty);
-		}
-
 		/// <summary>Users whose voice stopped arriving half a second ago no longer talk.</summary>
 		public void DoPeriodicTasks()
 		{

@@ -29,10 +29,11 @@ namespace Dratavo.Radium.Overlay.Networking
 		public IOverlayServiceCallback Client { get; private set; }
 	}
 
-	[ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
+	[ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]
 	public class OverlayService : IOverlayService
 	{
 		readonly Dictionary<int, IOverlayServiceCallback> clients = new Dictionary<int, IOverlayServiceCallback>();
+		readonly Dictionary<string, int> sessions = new Dictionary<string, int>();
 
 		public event EventHandler<OverlayClientEventArgs> OnConnect;
 		public event OnCommandEventHandler OnCommand;
@@ -44,7 +45,10 @@ namespace Dratavo.Radium.Overlay.Networking
 		{
 			var client = OperationContext.Current.GetCallbackChannel<IOverlayServiceCallback>();
 			lock (clients)
+			{
 				clients[processID] = client;
+				sessions[OperationContext.Current.SessionId] = processID;
+			}
 			Logger.Info("Overlay registered", new { processID, name, is64Bit, gameName });
 			OnConnect?.Invoke(this, new OverlayClientEventArgs(processID, client));
 		}
@@ -71,10 +75,10 @@ namespace Dratavo.Radium.Overlay.Networking
 
 		public void Disconnect()
 		{
-			var client = OperationContext.Current.GetCallbackChannel<IOverlayServiceCallback>();
+			int processID;
 			lock (clients)
-				foreach (var key in clients.Where(c => c.Value == client).Select(c => c.Key).ToList())
-					clients.Remove(key);
+				if (sessions.TryGetValue(OperationContext.Current.SessionId, out processID))
+					clients.Remove(processID);
 		}
 
 		/// <summary>Calls the callback of the overlay registered as sessionID, or of every overlay for 0; an overlay gone is dropped.</summary>

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
+using System.Threading.Tasks;
 using Dratavo.Radium.Overlay;
 using Dratavo.Radium.Overlay.Networking;
 using Dratavo.Radium.Plugins;
@@ -31,9 +32,18 @@ namespace Dratavo.Tests.Plugins
 		/// <summary>An overlay of process pid, registered with the host's overlay service.</summary>
 		public IOverlayService Connect(OverlayRecorder recorder, int pid)
 		{
-			var service = new DuplexChannelFactory<IOverlayService>(recorder, new NetTcpBinding(SecurityMode.None), Address).CreateChannel();
-			service.Register(pid, "test", true, "game");
-			return service;
+			// Mono's net.tcp listener now and then leaves an accepted connection waiting: a register not answered in 5 s is tried once more on a new channel.
+			for (int attempt = 1; ; attempt++)
+			{
+				var service = new DuplexChannelFactory<IOverlayService>(recorder, new NetTcpBinding(SecurityMode.None), Address).CreateChannel();
+				var register = Task.Run(() => service.Register(pid, "test", true, "game"));
+				if (attempt == 2 || register.Wait(TimeSpan.FromSeconds(5)))
+				{
+					register.Wait();
+					return service;
+				}
+				((ICommunicationObject)service).Abort();
+			}
 		}
 
 		public void Dispose()

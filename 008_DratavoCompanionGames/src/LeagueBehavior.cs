@@ -225,8 +225,8 @@ namespace Dratavo.Companion.Games
 		public override string GetAccountAvatarUrl(string preferredAvatarUrl)
 		{
 			if (InGameRegion == null || InGameName == null)
-				return base.GetAccountAvatarUrl(preferredAvatarUrl);
-			return BuildProfileUrl(InGameRegion, InGameName) ?? base.GetAccountAvatarUrl(preferredAvatarUrl);
+				return base.GetAvatarUrl(preferredAvatarUrl);
+			return BuildProfileUrl(InGameRegion, InGameName) ?? base.GetAvatarUrl(preferredAvatarUrl);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -23,11 +23,5 @@ namespace NorsaRex.Contracts
 
 		[ProtoMember(5)]
 		public String InGameName { get; set; }
-
-		[ProtoMember(6)]
-		public Boolean IsModMuted { get; set; }
-
-		[ProtoMember(7)]
-		public Boolean IsModDeafened { get; set; }
 	}
 }

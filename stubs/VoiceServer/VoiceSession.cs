@@ -1,7 +1,7 @@
 /*
  * Stand-in for the voice server program's session handling (not in the repo): one voice session kept in
  * memory. Answers JoinSessionRequest (the connection's id is the client id), echoes the UDP Handshake,
- * relays RTP voice to the other members as TransmitNotification, answers GetUsersRequest, relays chat,
+ * relays RTP voice packets to the other members as they arrived, answers GetUsersRequest, relays chat,
  * applies UpdateUserRequest and tells the others, and tells the others when a member leaves or drops.
  */
 using System;
@@ -100,6 +100,11 @@ namespace VoiceServer
 
         private void OnChat(ServerSocketInterface client, ChatMessageRequest request)
         {
+            if (!members.ContainsKey(client.ClientID))
+            {
+                return;
+            }
+
             foreach (var other in Others(client))
             {
                 other.Connection.SendContract(new ChatMessageNotification { SenderID = client.ClientID, Body = request.Body, Timestamp = DateTime.UtcNow });
@@ -137,7 +142,8 @@ namespace VoiceServer
         }
 
         /// <summary>
-        /// RTP: 12-byte header (sequence and timestamp big-endian), payload after it.
+        /// RTP: 12-byte header (sequence and timestamp big-endian, the sender's id as SSRC), payload after it;
+        /// relayed as it arrived, the raw voice packet the clients read.
         /// </summary>
         private void OnVoice(ServerSocketInterface client, byte[] packet)
         {
@@ -146,22 +152,12 @@ namespace VoiceServer
                 return;
             }
 
-            var data = new byte[packet.Length - 12];
-            Buffer.BlockCopy(packet, 12, data, 0, data.Length);
-            var notification = new TransmitNotification
-            {
-                SenderID = client.ClientID,
-                SequenceNumber = packet.ToUInt16BE(2),
-                Timestamp = packet.ToUInt32BE(4),
-                VoiceData = data,
-            };
-
             foreach (var other in Others(client))
             {
                 var eventArgs = other.Connection.OutgoingDataChannelProcessor.EventArgs;
                 if (eventArgs != null && eventArgs.RemoteEndPoint != null)
                 {
-                    other.Connection.SendPacket(notification);
+                    other.Connection.SendPacket(Message.FromRawOutgoing(packet));
                 }
             }
         }

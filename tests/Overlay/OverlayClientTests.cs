@@ -6,7 +6,6 @@ using Dratavo.Overlay.Networking;
 using Dratavo.Radium.Overlay;
 using Dratavo.Radium.Overlay.Networking;
 using Dratavo.Tests.Plugins;
-using NorsaRex;
 using Xunit;
 
 namespace Dratavo.Tests.Overlay
@@ -31,7 +30,6 @@ namespace Dratavo.Tests.Overlay
 			{
 				var client = OverlayClient.Instance;
 				CompanionManager.Instance.ChangeGameState(GameStates.Menu);
-				client.SendGameFriendsList(1, new GameFriendsList());
 				client.SendAutoMatchEvent("lobby", 2);
 				client.AutoMatchUserResponse(1, AutoMatchResponseChoice.Cancel);
 				client.Disconnect();

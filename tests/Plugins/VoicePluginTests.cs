@@ -2,7 +2,10 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Threading;
+using Dratavo.Radium;
 using Dratavo.Radium.Overlay;
+using Dratavo.Radium.Overlay.GameCommands;
+using Dratavo.Radium.Overlay.Hooking;
 using Dratavo.Radium.Overlay.Networking;
 using Dratavo.Radium.Voice;
 using Dratavo.Radium.Voice.Audio;
@@ -99,6 +102,30 @@ namespace Dratavo.Tests.Plugins
 				Assert.Equal(0.5, AudioManager.Instance.PlaybackVolumeLevel);
 				service.SendCommand(pid, "ToggleDeafened", "");
 				Assert.False(VoiceManager.Instance.PlaybackMuted);
+			}
+		}
+
+		[Fact]
+		public void GameCommandWithAPlayerReachesTheOverlayForAGameWithoutBehaviour()
+		{
+			var process = new ProcessEventArgs(new ProcessConfig { GameID = 9 }, null, null);
+			ProcessManager.Instance.Watching.Add(process);
+			try
+			{
+				GameCommandEventArgs<GameCommand>.Raise(new GameCommandEventArgs<GameCommand>(9, "game", new GameCommand
+				{
+					Player = new PlayerData { DisplayName = "Ann" },
+					DisplayOrder = new[] { "Bob", "Ann" },
+					GameState = GameStates.IN_GAME,
+				}));
+				Assert.Equal(new[] { "Bob", "Ann" }, overlay.Next<string[]>("GameDisplayOrderChanged"));
+				Assert.Equal("IN_GAME", overlay.Next<string>("GameStateChanged"));
+				Assert.Equal(GameStates.IN_GAME, process.GameState);
+				Assert.Equal("Ann", GameBehaviorManager.Instance[9].InGameName);
+			}
+			finally
+			{
+				ProcessManager.Instance.Watching.Remove(process);
 			}
 		}
 

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using NorsaRex.Client;
 using NorsaRex.Contracts;
 using VoiceServer;
@@ -78,6 +79,9 @@ namespace Dratavo.Tests.Voice
 		[Fact]
 		public void VoiceFromOneArrivesAtTheOther()
 		{
+			// Ids 128 and 129: a frame's first byte (the receiver's id) then carries the voice-packet version bits,
+			// so only the raw voice packet, read by the client's own RTP reader, gives the sender and data back.
+			typeof(SocketServer).GetField("lastClientID", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(server, 127);
 			using (var first = Join("Ann"))
 			using (var second = Join("Bob"))
 			{

@@ -208,12 +208,7 @@ namespace Dratavo.Overlay.Networking
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SendGameFriendsList(int gameID, GameFriendsList friendsList)
         {
-            try {
-                if (!IsConnected) return;
-                _serviceClient.SendGameFriendsList(_processID, gameID, friendsList);
-            } catch (Exception ex) {
-                Logger.Error(ex, "OverlayClient:SendGameFriendsList");
-            }
+             _serviceClient.SendGameFriendsList(_processID, gameID, friendsList);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -17,31 +17,36 @@ namespace Dratavo.Radium.Overlay
 		readonly Dictionary<ProcessEventArgs, FileSystemWatcher> running = new Dictionary<ProcessEventArgs, FileSystemWatcher>();
 		CompositionContainer container;
 
-		/// <summary>The behaviour of the game, null when no behaviour knows it.</summary>
+		/// <summary>The behaviour of the game; a plain default one, which finds nothing, when no behaviour knows it.</summary>
 		public IGameBehavior this[int gameID]
 		{
 			get
 			{
 				IGameBehavior behavior;
 				lock (behaviors)
-					return behaviors.TryGetValue(gameID, out behavior) ? behavior : null;
+				{
+					if (!behaviors.TryGetValue(gameID, out behavior))
+						behaviors[gameID] = behavior = new DefaultBehavior(gameID);
+					return behavior;
+				}
 			}
 		}
 
-		public void Load(ComposablePartCatalog catalog)
+		/// <summary>Composes the behaviours the catalog exports and returns them.</summary>
+		public IList<IGameBehavior> Load(ComposablePartCatalog catalog)
 		{
 			container = new CompositionContainer(catalog);
+			var loaded = new List<IGameBehavior>(container.GetExportedValues<IGameBehavior>());
 			lock (behaviors)
-				foreach (IGameBehavior behavior in container.GetExportedValues<IGameBehavior>())
+				foreach (IGameBehavior behavior in loaded)
 					behaviors[behavior.GameID] = behavior;
+			return loaded;
 		}
 
 		/// <summary>A game process started: its behaviour updates and follows the files of the install folder.</summary>
 		public void ProcessStarted(ProcessEventArgs e)
 		{
 			IGameBehavior behavior = this[e.Config.GameID];
-			if (behavior == null)
-				return;
 			FileSystemWatcher watcher = null;
 			if (Directory.Exists(e.InstallPath))
 			{
@@ -92,6 +97,25 @@ namespace Dratavo.Radium.Overlay
 			catch (Exception ex)
 			{
 				Logger.Error(ex, "Game behaviour failed");
+			}
+		}
+
+		class DefaultBehavior : GameBehaviorBase
+		{
+			readonly int gameID;
+
+			public DefaultBehavior(int gameID)
+			{
+				this.gameID = gameID;
+			}
+
+			public override int GameID
+			{
+				get { return gameID; }
+			}
+
+			protected override void Update(string installPath, string binPath)
+			{
 			}
 		}
 	}

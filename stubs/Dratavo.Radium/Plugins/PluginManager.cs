@@ -31,6 +31,19 @@ namespace Dratavo.Radium.Plugins
 		/// <summary>Composes the plug-ins exported by the assemblies in the folder, then initialises and loads each.</summary>
 		public List<IRadiumPlugin> Load(string folder)
 		{
+			var loaded = new CompositionContainer(CreateCatalog(folder)).GetExportedValues<IRadiumPlugin>().ToList();
+			foreach (var plugin in loaded)
+			{
+				plugin.Initialize();
+				plugin.Load();
+			}
+			Plugins.AddRange(loaded);
+			return loaded;
+		}
+
+		/// <summary>The parts of the assemblies in the folder; an assembly whose parts can't be read (a missing dependency) is skipped.</summary>
+		public static AggregateCatalog CreateCatalog(string folder)
+		{
 			var catalog = new AggregateCatalog();
 			foreach (var file in Directory.GetFiles(folder, "*.dll"))
 			{
@@ -45,14 +58,7 @@ namespace Dratavo.Radium.Plugins
 					Logger.Debug(ex, "Skipped " + file);
 				}
 			}
-			var loaded = new CompositionContainer(catalog).GetExportedValues<IRadiumPlugin>().ToList();
-			foreach (var plugin in loaded)
-			{
-				plugin.Initialize();
-				plugin.Load();
-			}
-			Plugins.AddRange(loaded);
-			return loaded;
+			return catalog;
 		}
 
 		public void DoPeriodicTasks()

@@ -1,6 +1,6 @@
-// Test driver (no part of the product): runs ValreZa's UpdateManager.CheckForUpdates once, as MainWindow does,
-// with its own folder as the install folder (the engine works on its entry assembly's folder), and prints the
-// events raised instead of starting Dratavo.exe.
+// Test driver (no part of the product): runs ValreZa's UpdateManager.CheckForUpdates once against one server
+// (MainWindow calls CheckForUpdatesAsync with two, then starts the client), with its own folder as the install
+// folder (the engine works on its entry assembly's folder), prints the events raised and starts nothing.
 // Usage: UpdaterHarness.exe <update server url> <preferred release type> <installed release type>
 using System;
 

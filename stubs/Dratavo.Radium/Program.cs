@@ -39,10 +39,11 @@ namespace Dratavo.Radium
 			VoiceManager.Instance.ServerPorts = ConfigurationManager.AppSettings["VoiceServerPorts"].Split(',').Select(int.Parse).ToArray();
 
 			// The game behaviours beside the program first: the plug-ins' queued game commands use them.
-			foreach (var behavior in GameBehaviorManager.Instance.Load(PluginManager.CreateCatalog(AppDomain.CurrentDomain.BaseDirectory)))
+			var catalog = PluginManager.CreateCatalog(AppDomain.CurrentDomain.BaseDirectory);
+			foreach (var behavior in GameBehaviorManager.Instance.Load(catalog))
 				Console.WriteLine("Loaded game behaviour {0} (game {1})", behavior.GetType().FullName, behavior.GameID);
 
-			var plugins = PluginManager.Instance.Load(AppDomain.CurrentDomain.BaseDirectory);
+			var plugins = PluginManager.Instance.Load(catalog);
 			foreach (var plugin in plugins)
 				Console.WriteLine("Loaded {0} (initialized: {1}, loaded: {2})", plugin.GetType().FullName, plugin.IsInitialized, plugin.IsLoaded);
 			Console.WriteLine("{0} plug-in(s) loaded from {1}", plugins.Count, AppDomain.CurrentDomain.BaseDirectory);

@@ -26,7 +26,7 @@ namespace Dratavo.Tests.Plugins
 			Address = "net.tcp://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/OverlayService";
 			listener.Stop();
 			OverlayManager.Instance.Host(new NetTcpBinding(SecurityMode.None), Address);
-			Plugins = PluginManager.Instance.Load(AppDomain.CurrentDomain.BaseDirectory);
+			Plugins = PluginManager.Instance.Load(PluginManager.CreateCatalog(AppDomain.CurrentDomain.BaseDirectory));
 		}
 
 		/// <summary>An overlay of process pid, registered with the host's overlay service.</summary>

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
+using System.ComponentModel.Composition.Primitives;
 using System.IO;
 using System.Linq;
 using Dratavo.Logging;
@@ -28,10 +29,10 @@ namespace Dratavo.Radium.Plugins
 
 		public event EventHandler<Dratavo.Common.CEventArgs<string>> SettingsRequested;
 
-		/// <summary>Composes the plug-ins exported by the assemblies in the folder, then initialises and loads each.</summary>
-		public List<IRadiumPlugin> Load(string folder)
+		/// <summary>Composes the plug-ins the catalog (CreateCatalog of a folder) exports, then initialises and loads each.</summary>
+		public List<IRadiumPlugin> Load(ComposablePartCatalog catalog)
 		{
-			var loaded = new CompositionContainer(CreateCatalog(folder)).GetExportedValues<IRadiumPlugin>().ToList();
+			var loaded = new CompositionContainer(catalog).GetExportedValues<IRadiumPlugin>().ToList();
 			foreach (var plugin in loaded)
 			{
 				plugin.Initialize();

@@ -226,7 +226,7 @@ namespace Dratavo.Companion.Games
 		{
 			if (InGameRegion == null || InGameName == null)
 				return base.GetAvatarUrl(preferredAvatarUrl);
-			return BuildProfileUrl(InGameRegion, InGameName) ?? base.GetAvatarUrl(preferredAvatarUrl);
+			return base.GetAvatarUrl(preferredAvatarUrl);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

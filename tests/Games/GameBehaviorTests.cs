@@ -72,7 +72,7 @@ namespace Dratavo.Tests.Games
             Assert.Equal("EUW", league.InGameRegion);
             Assert.Equal(1, changes);
             Assert.Equal(new[] { "Some Player" }, league.Identities.Select(i => i.Name));
-            Assert.Equal("https://www.leagueoflegends.com/en/profile/euw/Some%20Player", league.GetAccountAvatarUrl("preferred"));
+            Assert.Equal("preferred", league.GetAccountAvatarUrl("preferred"));
 
             // A new login log in the install folder reaches the behaviour as a file event.
             Write(Path.Combine(game, "logs", "Next.log"), "");

@@ -47,7 +47,7 @@ namespace Dratavo.AddOns
         {
             get
             {
-                return Path.Combine(this.RelativeUrlPath, this.FileName);
+                return Path.Combine(this.RelativeFolderPath, this.FileName);
             }
         }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Dratavo.AddOns;
 using Xunit;
@@ -75,6 +76,21 @@ namespace Dratavo.Tests.AddOns
             // 12 belongs to the file but to its other folder: no fuzzy hit for "Beta"
             Assert.Equal(1, new FuzzyMatch("Beta", beta, file).FuzzyMatchCount(new List<long> { 11, 12, 7 }));
             Assert.Throws<KeyNotFoundException>(() => new FuzzyMatch("Delta", beta, file));
+        }
+
+        class FolderFeed : FeedFile<Game>
+        {
+            public override string RelativeFolderPath => "games";
+            public override string RelativeUrlPath => "feed/v10";
+            public override string FileName => "games.json";
+        }
+
+        [Fact]
+        public void FeedFile_FilePathIsInTheFolderPath_UrlPathInTheUrlPath()
+        {
+            var feed = new FolderFeed();
+            Assert.Equal(Path.Combine("games", "games.json"), feed.FullRelativeFilePath);
+            Assert.Equal(Path.Combine("feed/v10", "games.json"), feed.FullRelativeUrlPath);
         }
     }
 }

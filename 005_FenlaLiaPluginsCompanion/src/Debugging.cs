@@ -43,6 +43,7 @@ namespace FenlaLia.Plugins.Companion
             else
             {
                 Logger.Info("Debugger started");
+                p.BeginOutputReadLine();
             }
         }
     }

@@ -77,12 +77,14 @@ namespace Dratavo.Companion.Games
 		{
 			try
 			{
-				RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\Blizzard Entertainment\\Diablo III");
-				if (key != null)
+				using (RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\Blizzard Entertainment\\Diablo III"))
 				{
-					string region = (string)key.GetValue("LocaleSNO");
-					if (region != null)
-						return region;
+					if (key != null)
+					{
+						string region = (string)key.GetValue("LocaleSNO");
+						if (region != null)
+							return region;
+					}
 				}
 			}
 			catch (Exception e)

@@ -232,6 +232,8 @@ namespace Dratavo.Companion.Games
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string BuildProfileUrl(string region, string name)
 		{
+			if (region == null)
+				return null;
 			region = Uri.EscapeDataString(region.ToLowerInvariant());
 			name = Uri.EscapeDataString(name);
 			string result = String.Format("https://www.leagueoflegends.com/en/profile/{0}/{1}", region, name);

@@ -208,7 +208,12 @@ namespace Dratavo.Overlay.Networking
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SendGameFriendsList(int gameID, GameFriendsList friendsList)
         {
-             _serviceClient.SendGameFriendsList(_processID, gameID, friendsList);
+            try {
+                if (!IsConnected) return;
+                _serviceClient.SendGameFriendsList(_processID, gameID, friendsList);
+            } catch (Exception ex) {
+                Logger.Error(ex, "OverlayClient:SendGameFriendsList");
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

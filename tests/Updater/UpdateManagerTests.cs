@@ -69,6 +69,23 @@ namespace Dratavo.Tests.Updater
 			Assert.True(File.Exists(Path.Combine(_install, "obsolete.txt")));
 		}
 
+		[Fact]
+		public void UpdaterWithWrongHashIsNotPatched()
+		{
+			Client("1.0.1.0", Path.Combine(_release, "ValreZa.exe"));
+			var update = new AppUpdate() { CurrentVersion = "1.0.1.0", ReleaseType = ReleaseTypes.Beta, MainExectuable = "Dratavo.exe" };
+			foreach (var file in Directory.GetFiles(_release))
+			{
+				update.Files.Add(new AppUpdateFile() { Name = Path.GetFileName(file), Hash = Path.GetFileName(file) == "ValreZa.exe" ? new string('0', 40) : FileHelper.GetFileHash(file) });
+			}
+			update.Serialize(Path.Combine(_release, "Update.xml"));
+			byte[] updater = File.ReadAllBytes(Path.Combine(_install, "ValreZa.exe"));
+
+			string output = Check(StartServer(), " 1.0.1.0");
+			Assert.Contains("PatchUpdater=False", output);
+			Assert.Equal(updater, File.ReadAllBytes(Path.Combine(_install, "ValreZa.exe")));
+		}
+
 		public void Dispose()
 		{
 			if (_server != null && !_server.HasExited)
@@ -115,9 +132,9 @@ namespace Dratavo.Tests.Updater
 			return line.Substring(line.IndexOf("http://"));
 		}
 
-		private string Check(string url)
+		private string Check(string url, string patchVersion = "")
 		{
-			using (Process harness = Start(Path.Combine(_install, "UpdaterHarness.exe"), url + " Beta Beta", _install, Path.Combine(_dir, "tmp")))
+			using (Process harness = Start(Path.Combine(_install, "UpdaterHarness.exe"), url + " Beta Beta" + patchVersion, _install, Path.Combine(_dir, "tmp")))
 			{
 				string output = harness.StandardOutput.ReadToEnd();
 				Assert.True(harness.WaitForExit(120000), output);

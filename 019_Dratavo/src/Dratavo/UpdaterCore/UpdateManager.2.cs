@@ -795,12 +795,13 @@ namespace Dratavo.UpdaterCore
 				}
 
 				// Perform the download and patch process.
+				bool wasSuccessful = !doPatchUpdater;
 				if (doPatchUpdater)
 				{
 					Log("[PatchUpdater] The updater will be patched!");
 					foreach (var host in hosts)
 					{
-						bool wasSuccessful = DownloadUpdateFile(host, update, updaterFile);
+						wasSuccessful = DownloadUpdateFile(host, update, updaterFile);
 						if (wasSuccessful)
 						{
 							break;
@@ -812,7 +813,7 @@ namespace Dratavo.UpdaterCore
 					}
 				}
 				
-				return true;
+				return wasSuccessful;
 			}
 			catch (Exception patchError)
 			{
@@ -865,6 +866,13 @@ namespace Dratavo.UpdaterCore
 
 					FileHelper.ExtractFile(filePath);
 					File.Delete(filePath);
+
+					string extractedFileHash = FileHelper.GetFileHash(Path.Combine(tempFile, file.Name));
+					if (file.Hash != extractedFileHash)
+					{
+						Log("[PatchUpdater] Extracted file different from update: {0} - Expected: {1} | Local: {2}", file.Name, file.Hash, extractedFileHash);
+						return false;
+					}
 
 					if (File.Exists(Path.Combine(appDirPath, file.Name)))
 					{

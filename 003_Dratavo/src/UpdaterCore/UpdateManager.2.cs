@@ -629,9 +629,10 @@ namespace Dratavo.UpdaterCore
         }
 
         Log("[PatchUpdater] The updater will be patched!");
+        bool result = false;
         foreach (Uri host in hosts)
         {
-          bool result = DownloadUpdateFile(host, update, updaterFile);
+          result = DownloadUpdateFile(host, update, updaterFile);
           if (result)
           {
             break;
@@ -640,7 +641,7 @@ namespace Dratavo.UpdaterCore
           Log("[PatchUpdater] Failed to download updater from:" + host);
         }
 
-        return true;
+        return result;
       }
       catch (Exception x)
       {
@@ -689,6 +690,13 @@ namespace Dratavo.UpdaterCore
           FileHelper.ExtractFile(destinationPath);
 
           File.Delete(destinationPath);
+
+          string fileHash = FileHelper.GetFileHash(Path.Combine(tempFolder, file.Name));
+          if (file.Hash != fileHash)
+          {
+            Log("[PatchUpdater] Extracted file different from update: {0} - Expected: {1} | Local: {2}", file.Name, file.Hash, fileHash);
+            return false;
+          }
 
           if (File.Exists(Path.Combine(workingDirectory, file.Name)))
           {

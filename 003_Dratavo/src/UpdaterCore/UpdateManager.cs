@@ -625,9 +625,10 @@ namespace Dratavo.UpdaterCore
 
                 this.Log("[PatchUpdater] The updater will be patched!");
 
+                bool success = false;
                 foreach (Uri host in hosts)
                 {
-                    bool success = this.DownloadUpdateFile(host, update, updaterAppUpdate);
+                    success = this.DownloadUpdateFile(host, update, updaterAppUpdate);
                     if (success)
                     {
                         break;
@@ -636,7 +637,7 @@ namespace Dratavo.UpdaterCore
                     this.Log("[PatchUpdater] Failed to download updater from:" + host);
                 }
 
-                return true;
+                return success;
             }
             catch (Exception ex)
             {
@@ -675,6 +676,13 @@ namespace Dratavo.UpdaterCore
 
                     FileHelper.ExtractFile(downloadPath);
                     File.Delete(downloadPath);
+
+                    string extractedFileHash = FileHelper.GetFileHash(Path.Combine(unpackingPath, pUpdateFile.Name));
+                    if (pUpdateFile.Hash != extractedFileHash)
+                    {
+                        this.Log("[PatchUpdater] Extracted file different from update: {0} - Expected: {1} | Local: {2}", pUpdateFile.Name, pUpdateFile.Hash, extractedFileHash);
+                        return false;
+                    }
 
                     if (File.Exists(Path.Combine(workingDirectory, pUpdateFile.Name)))
                     {

@@ -77,7 +77,8 @@ namespace ValreZa
             {
                 SingleInstanceManager<T> manager = new SingleInstanceManager<T>();
                 manager.Run(args);
-                return manager._wasRun;
+                // Run also returns once it has passed the arguments on to the instance already running.
+                return true;
             }
             catch (CantStartSingleInstanceException)
             {

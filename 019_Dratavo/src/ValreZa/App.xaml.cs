@@ -83,12 +83,20 @@ namespace ValreZa
                 if (arg.ToLowerInvariant().StartsWith("/releasetype="))
                 {
                     string releaseTypeString = arg.Remove(0, "/releasetype=".Length);
-                    ReleaseType = (ReleaseTypes)Enum.Parse(typeof(ReleaseTypes), releaseTypeString);
+                    ReleaseTypes releaseType;
+                    if (Enum.TryParse(releaseTypeString, true, out releaseType))
+                    {
+                        ReleaseType = releaseType;
+                    }
                 }
                 else if (arg.ToLowerInvariant().StartsWith("/actual="))
                 {
                     string actualReleaseTypeString = arg.Remove(0, "/actual=".Length);
-                    ActuaReleaseType = (ReleaseTypes)Enum.Parse(typeof(ReleaseTypes), actualReleaseTypeString);
+                    ReleaseTypes actualReleaseType;
+                    if (Enum.TryParse(actualReleaseTypeString, true, out actualReleaseType))
+                    {
+                        ActuaReleaseType = actualReleaseType;
+                    }
                 }
                 else if (arg.ToLowerInvariant().StartsWith("/url="))
                 {
@@ -135,6 +143,7 @@ namespace ValreZa
             catch (Exception ex)
             {
                 UpdateManager.Instance.LogError(ex);
+                Shutdown();
             }
 
             #endregion

@@ -93,9 +93,10 @@ namespace Dratavo.UpdaterCore
         {
             // Create an XmlSerializer object.
             System.Xml.Serialization.XmlSerializer ser = new System.Xml.Serialization.XmlSerializer(typeof(AppUpdate));
-            StreamWriter sw = new StreamWriter(output);
-            ser.Serialize(sw, this);
-            sw.Close();
+            using (StreamWriter sw = new StreamWriter(output))
+            {
+                ser.Serialize(sw, this);
+            }
         }
 
         public static AppUpdate Deserialize(byte[] data)

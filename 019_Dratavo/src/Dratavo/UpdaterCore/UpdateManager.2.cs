@@ -992,6 +992,10 @@ namespace Dratavo.UpdaterCore
 						{
 							LogError(x, "Failed to stop process: " + process.ProcessName);
 						}
+						finally
+						{
+							process.Dispose();
+						}
 					}
 					
 					Thread.Sleep(1000);

@@ -4,7 +4,7 @@ namespace Dratavo.Wpf.Controls {
     public static class ApplicationExtentions {
         public static bool IsFocused(this Application app) {
             foreach (Window w in app.Windows) {
-                if (w.IsFocused)
+                if (w.IsActive)
                     return true;
             }
             return false;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Data;
 
@@ -15,7 +16,7 @@ namespace Dratavo.Wpf.Controls {
             }
         }
 
-        public Dictionary<INotifyPropertyChanged, FrameworkElement> Elements { get; set; }
+        public ConditionalWeakTable<INotifyPropertyChanged, List<WeakReference>> Elements { get; set; }
 
         #region DynamicBindingsProperty attachment
 
@@ -35,21 +36,18 @@ namespace Dratavo.Wpf.Controls {
                 var element = d as FrameworkElement;
                 var value = e.NewValue as DynamicBindingInfoCollection;
                 if (element != null && value != null) {
+                    if (e.OldValue == null)
+                        DataContextChangedEventManager.AddListener(element, Instance);
                     foreach (var bindingInfo in value) {
-                        if (bindingInfo.TriggerPath == "DataContext") {
-                            DataContextChangedEventManager.AddListener(element, Instance);
-                        }
-                        else {
+                        if (bindingInfo.TriggerPath != "DataContext") {
                             var source = element.DataContext as INotifyPropertyChanged;
                             if (source != null) {
                                 PropertyChangedEventManager.AddListener(source, Instance, bindingInfo.TriggerPath);
 
-                                FrameworkElement subscribedElement;
-                                if (Instance.Elements.TryGetValue(source, out subscribedElement)) {
-                                    Instance.Elements[source] = element;
-                                }
-                                else
-                                    Instance.Elements.Add(source, element);
+                                var subscribedElements = Instance.Elements.GetOrCreateValue(source);
+                                subscribedElements.RemoveAll(item => !item.IsAlive);
+                                if (!subscribedElements.Any(item => item.Target == element))
+                                    subscribedElements.Add(new WeakReference(element));
                             }
                         }
                     }
@@ -63,7 +61,7 @@ namespace Dratavo.Wpf.Controls {
         #endregion
 
         public DynamicBindingProvider() {
-            Elements = new Dictionary<INotifyPropertyChanged, FrameworkElement>();
+            Elements = new ConditionalWeakTable<INotifyPropertyChanged, List<WeakReference>>();
         }
 
         protected static void OnTargetChanged(object sender, DependencyPropertyChangedEventArgs e) {
@@ -71,7 +69,9 @@ namespace Dratavo.Wpf.Controls {
                 var element = sender as FrameworkElement;
                 if (element == null)
                     return;
-                UpdateBindings(element);
+                // The new data object gets the property-change subscriptions too (UpdateBindings runs there).
+                var bindings = GetDynamicBindings(element);
+                OnDynamicBindingsChanged(element, new DependencyPropertyChangedEventArgs(DynamicBindingsProperty, bindings, bindings));
             }
             catch (Exception ex) {
                 Dratavo.Logging.Logger.Error(ex);
@@ -125,9 +125,9 @@ namespace Dratavo.Wpf.Controls {
                     var source = sender as INotifyPropertyChanged;
                     if (source == null)
                         return false;
-                    var fe = Elements[source];
+                    var fes = Elements.GetOrCreateValue(source).Select(item => item.Target as FrameworkElement).Where(item => item != null).ToList();
                     Dratavo.Common.AppHelper.BeginInvoke(() => {
-                        UpdateBindings(fe);
+                        fes.ForEach(UpdateBindings);
                     });
                     return true;
                 }

@@ -64,8 +64,6 @@ namespace Dratavo.Wpf.Controls
                     _currentIndex = 0;
                 }
 
-                _currentIndex++;
-
                 // LoadCurrentIndex protects us against _images being null but
                 // it will also ensure that every frame (tick) is the from the
                 // same collection
@@ -73,6 +71,8 @@ namespace Dratavo.Wpf.Controls
                 {
                     LoadCurrentIndex();
                 }
+
+                _currentIndex++;
             }
             catch (Exception ex)
             {

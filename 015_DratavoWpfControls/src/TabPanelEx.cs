@@ -52,10 +52,9 @@ namespace Dratavo.Wpf.Controls
 		protected override Size ArrangeOverride (Size arrangeSize)
 		{
 
-			// For example, 300 wide with 3 children whose left and right margins are 2 each gives
-			// a share of 100 and child widths of 96, placed at 0, 96 and 192. Only negative
-			// horizontal margins make spacing nonzero: margins of -2 and -2 widen a child to 104
-			// and advance the next one by 108.
+			// For example, 300 wide with 3 children gives each a share of 100, placed at 0, 100 and
+			// 200. Arrange takes a child's margins out of its share, so left and right margins of 2
+			// each give child widths of 96 at 2, 102 and 202.
 			var width = arrangeSize.Width / Children.Count;
 			var offset = new Point ();
 
@@ -66,15 +65,9 @@ namespace Dratavo.Wpf.Controls
 
 				var desiredSizeLessMargin = GetDesiredSizeLessMargin (child);
 
-				var margin = (Thickness)child.GetValue (MarginProperty);
-
-				double actualWidth = width - margin.Left - margin.Right;
-                
-                child.Arrange (new Rect (offset, new Size (actualWidth, _rowHeight)));
-
-                var spacing = Math.Max(0, - (margin.Left + margin.Right));
+                child.Arrange (new Rect (offset, new Size (width, _rowHeight)));
 				
-				offset.X += actualWidth + spacing * 1;
+				offset.X += width;
                 
 			}
 

@@ -286,6 +286,7 @@ namespace Dratavo.Wpf.Controls
             else
             {
                 btnNext.Content = "Next";
+                btnCancel.IsEnabled = true;
             }
 
             CurrentPage = p;
@@ -312,13 +313,17 @@ namespace Dratavo.Wpf.Controls
         public void GoPreviousPage()
         {
             WizardPage prev = GetPreviousPage(CurrentPage);
+            if (prev == null)
+            {
+                return;
+            }
             OpenPage(prev);
         }
 
         #region Button Handlers
         private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
-            RaiseCancelClickedEvent(e);
+            RaiseCancelClickedEvent(new RoutedEventArgs(CancelClickedEvent));
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
@@ -337,7 +342,7 @@ namespace Dratavo.Wpf.Controls
 
         private void btnNext_Click(object sender, RoutedEventArgs e)
         {
-            RaiseNextClickedEvent(e);
+            RaiseNextClickedEvent(new RoutedEventArgs(NextClickedEvent));
             GoNextPage();
         }
 

@@ -134,12 +134,14 @@ namespace Dratavo.Wpf.Controls
             {
                 _navigationStack.Clear();
             }
-            else
+            else if (VisibleContentKey != -1)
             {
                 _navigationStack.Push(VisibleContentKey);
             }
 
-            SetCurrentVisibleContent(value, successCallback);
+            // No content for the key: the key stays, and so does the history.
+            if (!SetCurrentVisibleContent(value, successCallback) && value != HomeViewKey && VisibleContentKey != -1)
+                _navigationStack.Pop();
         }
         /// <summary>
         /// Navigates back through the navigation stack. 
@@ -157,20 +159,21 @@ namespace Dratavo.Wpf.Controls
             SetCurrentVisibleContent(popped, successCallback);
         }
 
-        private void SetCurrentVisibleContent(int key, Action<int, FrameworkElement> successCallback)
+        private bool SetCurrentVisibleContent(int key, Action<int, FrameworkElement> successCallback)
         {
             var oldKey = VisibleContentKey;
-            VisibleContentKey = key;
-            Navigate(key, oldKey, successCallback);
+            return Navigate(key, oldKey, successCallback);
         }
-        private void Navigate(int key, int oldKey, Action<int, FrameworkElement> successCallback)
+        private bool Navigate(int key, int oldKey, Action<int, FrameworkElement> successCallback)
         {
             var content = TryGetContent(key);
 
             if (content == null)
-                return;
+                return false;
 
+            VisibleContentKey = key;
             ChangeContent(content, oldKey, successCallback);
+            return true;
         }
 
         private FrameworkElement TryGetContent(int key)

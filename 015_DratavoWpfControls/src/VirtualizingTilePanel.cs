@@ -24,13 +24,21 @@ namespace Dratavo.Wpf.Controls
         {
             RenderTransform = _trans;
             Unloaded += VirtualizingTilePanel_Unloaded;
+            Loaded += VirtualizingTilePanel_Loaded;
+        }
+
+        private void VirtualizingTilePanel_Loaded(object sender, System.Windows.RoutedEventArgs e)
+        {
+            if (ParentScrollViewer != null)
+            {
+                RegisterScrollEventHandlers(ParentScrollViewer);
+            }
         }
 
         private void VirtualizingTilePanel_Unloaded(object sender, System.Windows.RoutedEventArgs e)
         {
             try
             {
-                Unloaded -= VirtualizingTilePanel_Unloaded;
                 if (ParentScrollViewer != null)
                 {
                     UnregisterScrollEventHandlers(ParentScrollViewer);
@@ -76,6 +84,7 @@ namespace Dratavo.Wpf.Controls
 
         void RegisterScrollEventHandlers(ScrollViewer scrollViewer)
         {
+            scrollViewer.ScrollChanged -= ParentScrollViewer_ScrollChanged;
             scrollViewer.ScrollChanged += ParentScrollViewer_ScrollChanged;
         }
 
@@ -249,7 +258,7 @@ namespace Dratavo.Wpf.Controls
             try
             {
                 var itemCount = GetItemCount();
-                var orderEnum = SizingBehaviors.OrderByDescending(behavior => behavior.HeightRangeStart);
+                var orderEnum = (SizingBehaviors ?? new BehaviorCollection()).OrderByDescending(behavior => behavior.HeightRangeStart);
                 foreach (TilePanelSizingBehavior behavior in orderEnum)
                 {
                     if (CountChildrenAtSize(behavior.WidthRangeStart, behavior.HeightRangeStart) >= itemCount)
@@ -286,7 +295,7 @@ namespace Dratavo.Wpf.Controls
                     }
                 }
 
-                var defaultBehavior = (SizingBehaviors.OrderBy(behavior => behavior.HeightRangeStart)).FirstOrDefault();
+                var defaultBehavior = ((SizingBehaviors ?? new BehaviorCollection()).OrderBy(behavior => behavior.HeightRangeStart)).FirstOrDefault();
                 if (defaultBehavior == null)
                 {
                     //return something so there's no divide by zero

@@ -200,6 +200,11 @@ namespace Dratavo.Wpf.Controls
             base.OnApplyTemplate();
             try
             {
+                if (Popup != null)
+                {
+                    Popup.Closed -= Popup_Closed;
+                    Popup.LayoutUpdated -= Popup_LayoutUpdated;
+                }
                 Popup = GetTemplateChild("Popup") as Popup;
                 if (Popup != null)
                 {

@@ -1,32 +1,33 @@
 using System;
 using System.IO;
-using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media.Imaging;
+using Dratavo.Logging;
 
 namespace Dratavo.Wpf.Controls.Converters {
 	[ValueConversion(typeof(Bitmap), typeof(BitmapSource))]
 	public class AddOnBitmapConverter : IValueConverter {
-		private static Dictionary<int, BitmapSource> _bitmapCache = new Dictionary<int, BitmapSource>();
+		private static ConditionalWeakTable<Bitmap, BitmapSource> _bitmapCache = new ConditionalWeakTable<Bitmap, BitmapSource>();
 
 		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
 			Bitmap sourceBitmap = (Bitmap)value;
 			if(sourceBitmap == null) return value;
 			try {
-				int hashCode = sourceBitmap.GetHashCode();
 				BitmapSource bitmap = null;
-				if(_bitmapCache.TryGetValue(hashCode, out bitmap) == false) {
+				if(_bitmapCache.TryGetValue(sourceBitmap, out bitmap) == false) {
 					MemoryStream stream = new MemoryStream();
 					sourceBitmap.Save(stream, ImageFormat.Png);
 					PngBitmapDecoder pngDecoder = new PngBitmapDecoder(stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
 					bitmap = pngDecoder.Frames[0];
-					_bitmapCache[hashCode] = bitmap;
+					_bitmapCache.Add(sourceBitmap, bitmap);
 				}
 				return bitmap;
-			}catch {
+			}catch(Exception ex) {
+				Logger.Error(ex, "Error in bitmap conversion");
 				return null;
 			}
 		}

@@ -10,7 +10,7 @@ namespace Dratavo.Wpf.Controls.Converters {
 			try {
 				MemorySizeUnit paramUnit = (parameter is MemorySizeUnit) ? (MemorySizeUnit)parameter : MemorySizeUnit.MegaBytes;
 
-				int unit = System.Convert.ToInt32(value);
+				long unit = System.Convert.ToInt64(value);
 				int paramMultiplerExponent = (int)paramUnit - 1;
 				double unitSize = (unit * Math.Pow(1024, paramMultiplerExponent));
 

@@ -143,9 +143,12 @@ namespace EvtaZa.Common
         /// </summary>
         public void Reset()
         {
-            this.m_ByteCount = 0;
-            this.m_ReadPosition = 0;
-            this.m_WritePosition = 0;
+            lock (this.m_LockObject)
+            {
+                this.m_ByteCount = 0;
+                this.m_ReadPosition = 0;
+                this.m_WritePosition = 0;
+            }
         }
 
         /// <summary>
@@ -154,17 +157,20 @@ namespace EvtaZa.Common
         /// <param name="count">Bytes to advance</param>
         public void Advance(int count)
         {
-            // Discarding everything, or more than is stored, resets both positions to 0. Otherwise
-            // only the read side moves, skipping count bytes modulo the capacity.
-            if (count >= this.m_ByteCount)
+            lock (this.m_LockObject)
             {
-                Reset();
-            }
-            else
-            {
-                this.m_ByteCount -= count;
-                this.m_ReadPosition += count;
-                this.m_ReadPosition %= MaxLength;
+                // Discarding everything, or more than is stored, resets both positions to 0. Otherwise
+                // only the read side moves, skipping count bytes modulo the capacity.
+                if (count >= this.m_ByteCount)
+                {
+                    Reset();
+                }
+                else
+                {
+                    this.m_ByteCount -= count;
+                    this.m_ReadPosition += count;
+                    this.m_ReadPosition %= MaxLength;
+                }
             }
         }
     }

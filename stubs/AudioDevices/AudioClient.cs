@@ -1,7 +1,8 @@
 /*
  * Stand-in WASAPI audio client of one endpoint, shared mode only: accepts the endpoint's mix
  * format, sizes its buffer from the requested duration, and while started hands out the
- * endpoint's queued capture packets through IAudioCaptureClient.
+ * endpoint's queued capture packets through IAudioCaptureClient (whose packet size query fails
+ * with AUDCLNT_E_DEVICE_INVALIDATED once the endpoint is no longer active).
  */
 using System;
 using System.Runtime.InteropServices;
@@ -15,6 +16,7 @@ namespace AudioDevices
 	{
 		private const int AUDCLNT_E_NOT_INITIALIZED = unchecked((int) 0x88890001);
 		private const int AUDCLNT_E_UNSUPPORTED_FORMAT = unchecked((int) 0x88890008);
+		private const int AUDCLNT_E_DEVICE_INVALIDATED = unchecked((int) 0x88890004);
 		private const int AUDCLNT_S_BUFFER_EMPTY = 0x08890001;
 
 		private readonly Endpoint _endpoint;
@@ -118,7 +120,7 @@ namespace AudioDevices
 		{
 			byte[] packet;
 			frameCount = _started && _endpoint.Packets.TryPeek(out packet) ? (uint) (packet.Length / BlockAlign) : 0;
-			return AudioSystem.S_OK;
+			return _endpoint.State == DEVICE_STATE.ACTIVE ? AudioSystem.S_OK : AUDCLNT_E_DEVICE_INVALIDATED;
 		}
 
 		public int GetBuffer(out IntPtr dataPointer, out uint frameCount, out AUDCLNT_BUFFERFLAGS bufferStatus,

@@ -7,6 +7,10 @@ using EvtaZa;
 using EvtaZa.Common;
 using EvtaZa.CoreAudio;
 using EvtaZa.CoreAudio.Capture;
+using EvtaZa.CoreAudio.Devices;
+using EvtaZa.CoreAudio.Interfaces;
+using EvtaZa.CoreAudio.Render;
+using NAudio.Wave;
 using EvtaZa.RalroRen.Interfaces;
 using Xunit;
 
@@ -155,6 +159,91 @@ namespace Dratavo.Tests.Audio
 			Assert.False(mutedWhileRecording);
 			Assert.True(mic.Muted);
 			Assert.Equal(packets.SelectMany(p => p), received);
+		}
+
+		[Fact]
+		public void CaptureInBlocksLongerThanASecondDeliversTheSamples()
+		{
+			// 1.5 s of the mic's 48 kHz 16-bit stereo: one block of the requested latency.
+			var packet = Enumerable.Range(0, 288000).Select(i => (byte) (i * 7)).ToArray();
+			var received = new List<byte>();
+			var stopped = new ManualResetEventSlim();
+
+			using (var capture = new WasapiInEx(_manager.DefaultCaptureDevice, 1500))
+			{
+				capture.DataAvailable += (s, e) =>
+				{
+					lock (received)
+						received.AddRange(e.Buffer.Take(e.BytesRecorded));
+				};
+				capture.RecordingStopped += (s, e) => stopped.Set();
+				_system.Find(MicId).Capture(packet);
+
+				capture.StartRecording();
+				SpinWait.SpinUntil(() => { lock (received) return received.Count > 0 || stopped.IsSet; }, 5000);
+				capture.StopRecording();
+
+				Assert.True(stopped.Wait(5000));
+				Assert.False(capture.DeviceHasFaulted);
+			}
+			// The output buffer holds one second; the rest waits for the next block.
+			Assert.Equal(packet.Take(192000), received);
+		}
+
+		[Fact]
+		public void CaptureStopsWithTheFaultWhenTheDeviceIsUnplugged()
+		{
+			var stopped = new ManualResetEventSlim();
+			Exception error = null;
+
+			using (var capture = new WasapiInEx(_manager.DefaultCaptureDevice, 20))
+			{
+				capture.RecordingStopped += (s, e) =>
+				{
+					error = e.Exception;
+					stopped.Set();
+				};
+				capture.StartRecording();
+				_system.SetState(MicId, DEVICE_STATE.UNPLUGGED);
+
+				Assert.True(stopped.Wait(5000));
+				Assert.True(capture.DeviceHasFaulted);
+			}
+			Assert.NotNull(error);
+		}
+
+		[Fact]
+		public void FormatCheckGivesTheDevicesClosestMatch()
+		{
+			using (var device = new CoreDevice())
+			{
+				device.Initialize(MicId);
+				WaveFormatExtensible closest;
+				Assert.False(device.AudioClient.IsFormatSupported(new WaveFormat(44100, 16, 1), out closest));
+				Assert.Equal(_system.Find(MicId).MixFormat, closest);
+			}
+		}
+
+		[Fact]
+		public void RenderBufferRequestThatFailsThrows()
+		{
+			// A request for more frames than the buffer has free fails with AUDCLNT_E_BUFFER_TOO_LARGE.
+			var render = new CoreRenderClient(new FullRenderBuffer());
+			Assert.Throws<HResultException>(() => render.GetBuffer(480));
+		}
+
+		private sealed class FullRenderBuffer : IAudioRenderClient
+		{
+			public int GetBuffer(uint frameCount, out IntPtr dataPointer)
+			{
+				dataPointer = IntPtr.Zero;
+				return unchecked((int) 0x88890006);
+			}
+
+			public int ReleaseBuffer(uint frameCount, uint bufferFlag)
+			{
+				return 0;
+			}
 		}
 	}
 }

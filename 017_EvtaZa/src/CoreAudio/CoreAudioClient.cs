@@ -128,7 +128,6 @@ namespace EvtaZa.CoreAudio
 		public bool IsFormatSupported(WaveFormat format, out WaveFormatExtensible closestMatch)
 		{
 			var result = AudioClient.IsFormatSupported(AUDCLNT_SHAREMODE.SHARED, format, out closestMatch);
-			closestMatch = format as WaveFormatExtensible;
 
 			if (result == 0)
 				return true;

@@ -123,8 +123,8 @@ namespace EvtaZa.RalroRen
 
             //once our buffer holds at least latencyMilliseconds of audio, we read from it and resample the result,
             //so that we output the appropriate amount of data and process lagging audio from the capture device.
-            var cnt = _mfWaveResampler.Read(_waveOutputBuffer, 0,
-                                                   (_waveSourceBuffer.BufferedBytes/_bytesPerMilliSourceFormat) * _bytesPerMilliOutputFormat);
+            var cnt = _mfWaveResampler.Read(_waveOutputBuffer, 0, Math.Min(_waveOutputBuffer.Length,
+                                                   (_waveSourceBuffer.BufferedBytes/_bytesPerMilliSourceFormat) * _bytesPerMilliOutputFormat));
 
             if (DataAvailable != null && cnt > 0)
             {

@@ -65,7 +65,7 @@ namespace EvtaZa.CoreAudio.Capture
         public uint GetNextPacketSize()
         {
             uint packetSize;
-            GetNextPacketSize(out packetSize);
+            Marshal.ThrowExceptionForHR(GetNextPacketSize(out packetSize));
             return packetSize;
         }
 

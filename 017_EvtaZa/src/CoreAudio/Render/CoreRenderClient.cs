@@ -18,7 +18,7 @@ namespace EvtaZa.CoreAudio.Render
         public IntPtr GetBuffer(uint frameCount)
         {
             IntPtr dataPtr;
-            GetBuffer(frameCount, out dataPtr);
+            GetBufferEx(frameCount, out dataPtr);
             return dataPtr;
         }
         public int GetBuffer(uint frameCount, out IntPtr dataPointer)

@@ -20,7 +20,7 @@ namespace EvtaZa.MacAudio
             kAudioHardwarePropertyTranslateBundleIDToTransportManager = CoreAudioCommon.FOURCC("bidt");
             kAudioHardwarePropertyBoxList = CoreAudioCommon.FOURCC("box#");
             kAudioHardwarePropertyTranslateUIDToBox = CoreAudioCommon.FOURCC("uidb");
-            kAudioHardwarePropertyProcessIsMaster = CoreAudioCommon.FOURCC("cmas");
+            kAudioHardwarePropertyProcessIsMaster = CoreAudioCommon.FOURCC("mast");
             kAudioHardwarePropertyIsInitingOrExiting = CoreAudioCommon.FOURCC("inot");
             kAudioHardwarePropertyUserIDChanged = CoreAudioCommon.FOURCC("euid");
             kAudioHardwarePropertyProcessIsAudible = CoreAudioCommon.FOURCC("pmut");
@@ -63,10 +63,10 @@ namespace EvtaZa.MacAudio
             kAudioObjectPropertyBaseClass = CoreAudioCommon.FOURCC("bcls");
             kAudioObjectPropertyClass = CoreAudioCommon.FOURCC("clas");
             kAudioObjectPropertyOwner = CoreAudioCommon.FOURCC("stdv");
-            kAudioObjectPropertyName = CoreAudioCommon.FOURCC("luid");
+            kAudioObjectPropertyName = CoreAudioCommon.FOURCC("lnam");
             kAudioObjectPropertyModelName = CoreAudioCommon.FOURCC("lmod");
             kAudioObjectPropertyManufacturer = CoreAudioCommon.FOURCC("lmak");
-            kAudioObjectPropertyElementName = CoreAudioCommon.FOURCC("lnam");
+            kAudioObjectPropertyElementName = CoreAudioCommon.FOURCC("lchn");
             kAudioObjectPropertyElementCategoryName = CoreAudioCommon.FOURCC("lct ");
             kAudioObjectPropertyElementNumberName = CoreAudioCommon.FOURCC("lcn ");
             kAudioObjectPropertyOwnedObjects = CoreAudioCommon.FOURCC("ownd");

@@ -199,8 +199,8 @@ namespace EvtaZa.MacAudio
             kAudioDevicePropertyPlayThruVolumeRangeDecibels = CoreAudioCommon.FOURCC("thd-");
             // These two literals are assigned as written. A change to either one changes only the
             // number stored in that field.
-            kAudioDevicePropertyPlayThruVolumeScalarToDecibels = CoreAudioCommon.FOURCC("td2v");
-            kAudioDevicePropertyPlayThruVolumeDecibelsToScalar = CoreAudioCommon.FOURCC("tv2d");
+            kAudioDevicePropertyPlayThruVolumeScalarToDecibels = CoreAudioCommon.FOURCC("mv2d");
+            kAudioDevicePropertyPlayThruVolumeDecibelsToScalar = CoreAudioCommon.FOURCC("mv2s");
             kAudioDevicePropertyPlayThruStereoPan = CoreAudioCommon.FOURCC("thrp");
             kAudioDevicePropertyPlayThruStereoPanChannels = CoreAudioCommon.FOURCC("tpn#");
             kAudioDevicePropertyPlayThruDestination = CoreAudioCommon.FOURCC("thr#");

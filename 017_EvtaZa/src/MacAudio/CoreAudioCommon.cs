@@ -59,12 +59,11 @@ namespace EvtaZa.MacAudio
         public static string ToFOURCC(uint value)
         {
             var s = new StringBuilder();
-            // Bytes are unpacked most significant first, and a NUL fifth character follows.
+            // Bytes are unpacked most significant first, giving the four characters FOURCC packs.
             s.Append((char)((value >> 24) & 0xFF));
             s.Append((char)((value >> 16) & 0xFF));
             s.Append((char)((value >> 8) & 0xFF));
             s.Append((char)((value >> 0) & 0xFF));
-            s.Append((char)(0x00));
             var result = s.ToString();
             return result;
         }

@@ -63,9 +63,10 @@ namespace EvtaZa
                 DefaultRenderDevice = e.Source;
             }
 
-            if (DeviceDefaultChanged != null)
+            var handler = DeviceDefaultChanged;
+            if (handler != null)
             {
-                DeviceDefaultChanged(this, e);
+                handler(this, e);
             }
         }
 

@@ -8,7 +8,7 @@ namespace EvtaZa
         {
             var s = format.Channels > 1 ? "s" : string.Empty;
             return string.Format("{0} {1} Channel{2} @ {3} Bit {4}kHz", 
-                format.Encoding, format.Channels, s, format.BitsPerSample, format.SampleRate / 1000);
+                format.Encoding, format.Channels, s, format.BitsPerSample, format.SampleRate / 1000.0);
         }
     }
 

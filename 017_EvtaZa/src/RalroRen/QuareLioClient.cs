@@ -55,9 +55,15 @@ namespace EvtaZa.RalroRen
 			if (((Timer)sender).Enabled)
 				((Timer)sender).Stop();
 
-			PollDevices();
-
-			((Timer)sender).Start();
+			try
+			{
+				PollDevices();
+			}
+			finally
+			{
+				if (_pollingTimer != null)
+					((Timer)sender).Start();
+			}
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -335,9 +341,11 @@ namespace EvtaZa.RalroRen
 			if (!disposing)
 				return;
 
-			if (_pollingTimer != null && _pollingTimer.Enabled)
+			if (_pollingTimer != null)
 			{
-				_pollingTimer.Stop();
+				_pollingTimer.Elapsed -= OnPollingTimerElapsed;
+				_pollingTimer.Dispose();
+				_pollingTimer = null;
 			}
 		}
 

@@ -76,8 +76,15 @@ namespace EvtaZa.RalroRen
         private void Tick(object o, ElapsedEventArgs p)
         {
             ((Timer)o).Stop();
-            UpdateDevices();
-            ((Timer)o).Start();
+            try
+            {
+                UpdateDevices();
+            }
+            finally
+            {
+                if (_deviceTimer != null)
+                    ((Timer)o).Start();
+            }
         }
 
         private AudioMixerSnapshot CreateSnapshot()
@@ -383,10 +390,9 @@ namespace EvtaZa.RalroRen
             {
                 if (_deviceTimer != null)
                 {
-                    if (_deviceTimer.Enabled)
-                    {
-                        _deviceTimer.Stop();
-                    }
+                    _deviceTimer.Elapsed -= Tick;
+                    _deviceTimer.Dispose();
+                    _deviceTimer = null;
                 }
             }
         }

@@ -414,11 +414,12 @@ namespace EvtaZa.CoreAudio.Capture
       if (disposing) {
         StopRecording();
 
-        if (_recordThread != null) // wait for thread to end
+        var recordThread = _recordThread;
+        if (recordThread != null) // wait for thread to end
         {
           // Joining makes sure the thread has stopped and reset the client before the device is
           // disposed.
-          _recordThread.Join();
+          recordThread.Join();
           _recordThread = null;
         }
       }

@@ -217,8 +217,9 @@ namespace EvtaZa.CoreAudio.Devices {
 		public void OnDeviceAdded(string deviceId) {
 			// Handlers run synchronously inside the system callback; with no subscribers the
 			// notification is dropped.
-			if (this.CoreDeviceAdded != null)
-				this.CoreDeviceAdded(this, new NotificationArgs(deviceId));
+			var handler = this.CoreDeviceAdded;
+			if (handler != null)
+				handler(this, new NotificationArgs(deviceId));
 		}
 
 		/// <summary>

@@ -34,7 +34,7 @@ namespace EvtaZa.CoreAudio.Structures {
                 [FieldOffset(8)]
                 private long hVal;
                 [FieldOffset(8)]
-                private long uhVal;
+                private ulong uhVal;
                 [FieldOffset(8)]
                 private float fltVal;
                 [FieldOffset(8)]
@@ -98,10 +98,11 @@ namespace EvtaZa.CoreAudio.Structures {
                                 VarEnum variantType = this.DataType;
                                 switch (variantType) {
                                         case VarEnum.VT_I1:
-                                                return this.bVal;
+                                                return this.cVal;
                                         case VarEnum.VT_I2:
-                                        case VarEnum.VT_INT:
                                                 return this.iVal;
+                                        case VarEnum.VT_INT:
+                                                return this.intVal;
                                         case VarEnum.VT_I4:
                                                 return this.lVal;
                                         case VarEnum.VT_I8:

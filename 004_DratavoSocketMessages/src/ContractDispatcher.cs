@@ -111,6 +111,14 @@ namespace Dratavo.SocketMessages
         public void Dispatch(ISocketInterface socketInterface, string jsonMessage)
         {
             JsonMessage<T> jsonObject = JsonConvert.DeserializeObject<JsonMessage<T>>(jsonMessage);
+
+            // verify instance
+            if (jsonObject.Body == null || !jsonObject.Body.Validate())
+            {
+                Logger.Debug("Got bad message  [" + typeName + "]", null);
+                return;
+            }
+
             handler(socketInterface, jsonObject.Body);
         }
 

@@ -36,7 +36,7 @@ namespace Dratavo.SocketMessages
                 Logger.Warn(ex,"Got bad message [" + typeName + "]", null);
             }
 
-            if (instance != null)
+            if (instance != null && instance.Validate())
             {
                 callback.Invoke(instance);
             }

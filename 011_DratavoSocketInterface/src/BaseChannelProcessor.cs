@@ -25,7 +25,7 @@ namespace Dratavo.SocketInterface
 		private static readonly LogCategory Logger = new LogCategory("Channel Processor") { Throttle = TimeSpan.FromSeconds(30) };
 
 		protected static long StartTime = DateTime.UtcNow.Ticks;
-		protected static int MaxQueueSize = 2;
+		protected int MaxQueueSize = 2;
 
 		/// <summary>
 		/// Shared counter behind the default ID; Interlocked.Increment makes the first processor 1
@@ -38,10 +38,11 @@ namespace Dratavo.SocketInterface
 		#region Fields
 
 		/// <summary>
-		/// Holds the message being sent or received across calls, so a partly sent or partly
-		/// received message resumes where it stopped.
+		/// Hold the message being sent and the message being received across calls, so a partly
+		/// sent or partly received message resumes where it stopped.
 		/// </summary>
 		protected Message _currentMessage;
+		protected Message _incomingMessage;
 		protected BaseSocketInterface _socketInterface;
 		protected Socket _socket;
 		protected ISocketEventArgsPool _socketEventArgsPool;
@@ -170,6 +171,7 @@ namespace Dratavo.SocketInterface
 				// Over the limit, the new message is dropped rather than queued. With a TCP limit
 				// of 20, a call that finds 20 queued enqueues the 21st, and the next call finds 21
 				// > 20 and drops its message. A limit of zero or less turns the check off.
+				message.Dispose();
 				return;
 			}
 
@@ -425,19 +427,19 @@ namespace Dratavo.SocketInterface
 
 			//proc message
 			int offset = 0;
-			var currentMessage = _currentMessage;
+			var currentMessage = _incomingMessage;
 
 			// Each pass hands the remaining bytes to the current message, which reports how many
 			// it consumed: header bytes first, then body bytes. If one receive holds the end of
 			// one message and the start of the next, the first completes, is raised and disposed,
 			// and the loop starts a new message for the leftover bytes; a message cut off at the
-			// end stays in _currentMessage for the next receive.
+			// end stays in _incomingMessage for the next receive.
 			while (offset < bytes.Length)
 			{
 				//check our message just in case (note we set this after complete processing so it's safe to do this check)
 				if (currentMessage == null)
 				{
-					currentMessage = _currentMessage = Message.FromIncoming();
+					currentMessage = _incomingMessage = Message.FromIncoming();
 				}
 
 				//Get next bit of incoming data based on our current state (not loaded, header loaded, etc.)
@@ -464,7 +466,7 @@ namespace Dratavo.SocketInterface
 
 						//go ahead and dispose of this wsmessage cause we're done with it
 						currentMessage.Dispose();
-						_currentMessage = currentMessage = null;
+						_incomingMessage = currentMessage = null;
 					}
 				}
 			}
@@ -514,6 +516,12 @@ namespace Dratavo.SocketInterface
 					_currentMessage = null;
 				}
 
+				if (_incomingMessage != null)
+				{
+					_incomingMessage.Dispose();
+					_incomingMessage = null;
+				}
+
 				if (_eventArgs != null)
 				{
 					// Release references before placing SocketAsyncEventArgs back into the pool
@@ -532,6 +540,12 @@ namespace Dratavo.SocketInterface
 					}
 
 					_eventArgs = null;
+				}
+
+				Message queuedMessage;
+				while (_messageQueue.TryDequeue(out queuedMessage))
+				{
+					queuedMessage.Dispose();
 				}
 
 				// With these cleared, SendMessage and RaiseDisconnect return early for any call

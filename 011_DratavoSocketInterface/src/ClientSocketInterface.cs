@@ -98,7 +98,7 @@ namespace Dratavo.SocketInterface
             SocketAsyncEventArgs udpEOut = null;
             if (Options == ClientSocketOptions.UdpOnly || Options == ClientSocketOptions.TcpAndUdp)
             {
-                udpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+                udpSocket = new Socket(remoteAddress.AddressFamily, SocketType.Dgram, ProtocolType.Udp);
                 udpSocket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.PacketInformation, true);
 
                 IPEndPoint remoteEp = new IPEndPoint(remoteAddress, Port);

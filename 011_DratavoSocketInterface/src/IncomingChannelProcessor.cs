@@ -54,7 +54,7 @@ namespace Dratavo.SocketInterface
         {
           if (intf != null && (_firstReceive || intf.IsAuthenticated))
             Logger.Warn(ex, "Unable to parse data header", new { intf.IsAuthenticated, _firstReceive });
-          return;
+          _incomingMessage = null;
         }
         catch (Exception ex)
         {

@@ -50,7 +50,8 @@ namespace Dratavo.SocketInterface
           var packet = Message.FromIncoming();
           var read = packet.AddHeaderData(tmp, 0);
           read += packet.AddIncomingData(tmp, read);
-          intf.RaiseMessageReceived(packet);
+          if (packet.IsReceiveComplete)
+            intf.RaiseMessageReceived(packet);
         }
 
         Trace("OUT");

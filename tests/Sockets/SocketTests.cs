@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -25,11 +27,20 @@ namespace Dratavo.Tests.Sockets
 	[ProtoContract, EncryptedContract]
 	public class SecretNote : Contract<SecretNote> { [ProtoMember(1)] public string Text { get; set; } }
 
+	[ProtoContract]
+	public class CheckedNote : Contract<CheckedNote>
+	{
+		[ProtoMember(1)] public string Text { get; set; }
+		public override bool Validate() { return Text != null; }
+	}
+
 	public class TestClient : ClientSocketInterface
 	{
 		public readonly BlockingCollection<object> Received = new BlockingCollection<object>();
 
-		public TestClient(int port) : base(IPAddress.Loopback, port, ClientSocketOptions.TcpOnly)
+		public TestClient(int port) : this(IPAddress.Loopback, port, ClientSocketOptions.TcpOnly) { }
+
+		public TestClient(IPAddress address, int port, ClientSocketOptions options) : base(address, port, options)
 		{
 			MessageReceived += (s, e) => ContractDispatcher.TryDispatch(this, e.Message);
 			Assert.True(Connect());
@@ -42,6 +53,25 @@ namespace Dratavo.Tests.Sockets
 			return Assert.IsType<T>(value);
 		}
 	}
+
+	/// <summary>A processor that receives and sends on one event args (a receive is not posted again).</summary>
+	public class TwoWayProcessor : BaseChannelProcessor
+	{
+		public readonly ManualResetEventSlim Received = new ManualResetEventSlim();
+
+		public TwoWayProcessor(BaseSocketInterface owner, SocketAsyncEventArgs e, Socket socket) : base(owner, null, e, ChannelType.Tcp, socket)
+		{
+			e.Completed += (s, a) => { if (a.LastOperation == SocketAsyncOperation.Receive) ProcessReceive(a); else ProcessSend(a); };
+		}
+
+		public override void ProcessReceive(SocketAsyncEventArgs e)
+		{
+			ProcessIncomingData(e);
+			Received.Set();
+		}
+	}
+
+	public class ChannelOwner : BaseSocketInterface { public ChannelOwner() : base(1) { } }
 
 	/// <summary>The code waits 2 s for some answers (a join): these tests run alone, not beside other areas' tests.</summary>
 	[CollectionDefinition(SocketTests.Collection, DisableParallelization = true)]
@@ -161,6 +191,83 @@ namespace Dratavo.Tests.Sockets
 				Assert.Equal(0, events);
 				Assert.True(serverSide.IsConnected);
 			}
+		}
+
+		[Fact]
+		public void ContractAfterAMalformedHeaderIsStillReceived()
+		{
+			using (var client = new TestClient(server.Port))
+			{
+				client.SendContract(new EchoContract { Payload = new byte[] { 1 } });
+				client.Next<EchoContract>();
+				client.SendMessage(Message.FromOutgoing(0, new byte[0], Contract<EchoContract>.MessageType, true));
+				Thread.Sleep(300);
+
+				client.SendContract(new EchoContract { Payload = new byte[] { 2 } });
+				Assert.Equal(new byte[] { 2 }, client.Next<EchoContract>().Payload);
+			}
+		}
+
+		[Fact]
+		public void PacketGoesOverUdpToAnIPv6Address()
+		{
+			var listener = new TcpListener(IPAddress.IPv6Loopback, 0);
+			listener.Start();
+			var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			using (var udp = new UdpClient(new IPEndPoint(IPAddress.IPv6Loopback, port)))
+			using (var client = new TestClient(IPAddress.IPv6Loopback, port, ClientSocketOptions.TcpAndUdp))
+			{
+				udp.Client.ReceiveTimeout = 5000;
+				client.SendPacket(new EchoContract { Payload = new byte[] { 1, 2, 3 } });
+				var from = new IPEndPoint(IPAddress.IPv6Any, 0);
+				Assert.Equal(Contract<EchoContract>.MessageType, udp.Receive(ref from).ToInt32LE(8));
+			}
+			listener.Stop();
+		}
+
+		[Fact]
+		public void MessageSentWhileAnotherIsHalfReceivedGoesOutWhole()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			using (var socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp))
+			{
+				socket.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+				using (var peer = listener.AcceptSocket())
+				{
+					var e = new SocketAsyncEventArgs();
+					e.SetBuffer(new byte[3000], 0, 3000);
+					var processor = new TwoWayProcessor(new ChannelOwner(), e, socket);
+
+					peer.Send(Message.FromOutgoing(0, new byte[100], 7).GetBytes(), 20, SocketFlags.None);
+					processor.Start();
+					Assert.True(processor.Received.Wait(5000));
+
+					var message = Message.FromOutgoing(0, new byte[] { 1, 2, 3 }, 9);
+					var sent = message.GetBytes().ToArray();
+					processor.SendMessage(message);
+					var buffer = new byte[200];
+					peer.ReceiveTimeout = 5000;
+					Assert.Equal(sent, buffer.Take(peer.Receive(buffer)).ToArray());
+					processor.Dispose();
+				}
+			}
+			listener.Stop();
+		}
+
+		[Fact]
+		public void JsonContractIsValidatedLikeABinaryOne()
+		{
+			var handled = new List<CheckedNote>();
+			ContractDispatcher.AddContractDispatcher<CheckedNote>((s, m) => handled.Add(m));
+			var typeID = Contract<CheckedNote>.MessageType;
+
+			ContractDispatcher.TryDispatch(null, "{\"TypeID\":" + typeID + "}");
+			ContractDispatcher.TryDispatch(null, "{\"TypeID\":" + typeID + ",\"Body\":{}}");
+			ContractDispatcher.TryDispatch(null, "{\"TypeID\":" + typeID + ",\"Body\":{\"Text\":\"hi\"}}");
+
+			Assert.Equal(1, handled.Count);
+			Assert.Equal("hi", handled[0].Text);
 		}
 	}
 }

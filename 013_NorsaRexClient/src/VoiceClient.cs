@@ -579,6 +579,10 @@ namespace NorsaRex.Client
                     SendContract(joinSessionRequest);
 
                     _joinResetEvent.WaitOne(2000);
+                    lock (_joinSync)
+                    {
+                        _joinResetEvent = null;
+                    }
                 }
 
                 var joinResponse = _joinResponse;
@@ -654,8 +658,10 @@ namespace NorsaRex.Client
                 }
             }
 
-            return _joinResponse
-                   ?? new JoinSessionResponse
+            var failedResponse = _joinResponse;
+            return failedResponse != null && failedResponse.Status != JoinSessionStatus.Success
+                   ? failedResponse
+                   : new JoinSessionResponse
                    {
                        Status = JoinSessionStatus.Timeout
                    };

@@ -211,15 +211,16 @@ namespace Dratavo.Tests.Sockets
 		[Fact]
 		public void PacketGoesOverUdpToAnIPv6Address()
 		{
-			var listener = new TcpListener(IPAddress.IPv6Loopback, 0);
+			// 127.0.0.1 written as an IPv6 address (::ffff:127.0.0.1).
+			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
 			var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			using (var udp = new UdpClient(new IPEndPoint(IPAddress.IPv6Loopback, port)))
-			using (var client = new TestClient(IPAddress.IPv6Loopback, port, ClientSocketOptions.TcpAndUdp))
+			using (var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, port)))
+			using (var client = new TestClient(IPAddress.Loopback.MapToIPv6(), port, ClientSocketOptions.TcpAndUdp))
 			{
 				udp.Client.ReceiveTimeout = 5000;
 				client.SendPacket(new EchoContract { Payload = new byte[] { 1, 2, 3 } });
-				var from = new IPEndPoint(IPAddress.IPv6Any, 0);
+				var from = new IPEndPoint(IPAddress.Any, 0);
 				Assert.Equal(Contract<EchoContract>.MessageType, udp.Receive(ref from).ToInt32LE(8));
 			}
 			listener.Stop();

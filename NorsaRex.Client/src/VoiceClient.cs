@@ -123,7 +123,7 @@ namespace NorsaRex.Client
         public event EventHandler<EventArgs<UserUpdatedNotification>> UserUpdated;
         public event EventHandler<EventArgs<TransmitStartNotification>> UserStartTransmission;
         public event EventHandler<EventArgs<TransmitEndNotification>> UserEndTransmission;
-        public event EventHandler<EventArgs<TransmitNotification>> VoiceTranmission;
+        public event EventHandler<EventArgs<TransmitNotification>> VoiceTransmission;
         public event EventHandler<EventArgs<FailoverNotification>> Failover;
         public event EventHandler<EventArgs<ChatMessageNotification>> ChatMessageReceived;
         public event EventHandler<EventArgs<ChatMessageResponse>> ChatMessageResponse;
@@ -306,11 +306,11 @@ namespace NorsaRex.Client
 
         void OnVoiceTransmission(ISocketInterface ISocketInterface, TransmitNotification voiceTransmissionResponse)
         {
-            var voiceTranmissionHandler = this.VoiceTranmission;
+            var voiceTransmissionHandler = this.VoiceTransmission;
 
-            if (null != voiceTranmissionHandler)
+            if (null != voiceTransmissionHandler)
             {
-                voiceTranmissionHandler.Invoke(this,
+                voiceTransmissionHandler.Invoke(this,
                     new EventArgs<TransmitNotification>(voiceTransmissionResponse));
             }
         }

@@ -86,7 +86,7 @@ namespace Dratavo.Tests.Voice
 			using (var second = Join("Bob"))
 			{
 				var voice = new BlockingCollection<TransmitNotification>();
-				second.VoiceTranmission += (s, e) => voice.Add(e.Value);
+				second.VoiceTransmission += (s, e) => voice.Add(e.Value);
 
 				first.Transmit(new byte[] { 9, 8, 7, 6 });
 

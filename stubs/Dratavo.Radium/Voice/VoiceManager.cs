@@ -149,7 +149,7 @@ namespace Dratavo.Radium.Voice
 			client.UserUpdated += (s, e) => OnUserUpdated(e.Value);
 			client.UserStartTransmission += (s, e) => SetTalking(e.Value.ClientID, true);
 			client.UserEndTransmission += (s, e) => SetTalking(e.Value.ClientID, false);
-			client.VoiceTranmission += (s, e) => { lastVoice[e.Value.SenderID] = DateTime.UtcNow; SetTalking(e.Value.SenderID, true); };
+			client.VoiceTransmission += (s, e) => { lastVoice[e.Value.SenderID] = DateTime.UtcNow; SetTalking(e.Value.SenderID, true); };
 			client.DisconnectedSession += (s, e) => Hangup(true);
 			lock (Users)
 			{

@@ -202,7 +202,7 @@ namespace NorsaRex.Client
             this.SendPacket(new Handshake());
         }
 
-        void OnHandshake(ISocketInterface ISocketInterface, Handshake handshake)
+        void OnHandshake(ISocketInterface socket, Handshake handshake)
         {
             if (_lastHandshakeSent != default(DateTime))
             {
@@ -230,7 +230,7 @@ namespace NorsaRex.Client
             }
         }
 
-        void OnChatMessageNotification(ISocketInterface ISocketInterface, ChatMessageNotification chatMessageNotification)
+        void OnChatMessageNotification(ISocketInterface socket, ChatMessageNotification chatMessageNotification)
         {
             var chatMessageReceived = this.ChatMessageReceived;
             if (null != chatMessageReceived)
@@ -241,7 +241,7 @@ namespace NorsaRex.Client
 
         }
 
-        void OnChatMessageResponse(ISocketInterface ISocketInterface, ChatMessageResponse chatMessageResponse)
+        void OnChatMessageResponse(ISocketInterface socket, ChatMessageResponse chatMessageResponse)
         {
             var chatMessageResponseHandler = this.ChatMessageResponse;
             if (null != chatMessageResponseHandler)
@@ -252,7 +252,7 @@ namespace NorsaRex.Client
 
         }
 
-        void OnFailover(ISocketInterface ISocketInterface, FailoverNotification failoverNotification)
+        void OnFailover(ISocketInterface socket, FailoverNotification failoverNotification)
         {
             Logger.Info("Received failover command from voice host. Failover to host '" + failoverNotification.HostName + "' with IP address '" + failoverNotification.IPAddress + "' and port '" + failoverNotification.Port + "'");
 
@@ -265,7 +265,7 @@ namespace NorsaRex.Client
 
         }
 
-        void OnTransmitStart(ISocketInterface ISocketInterface, TransmitStartNotification notification)
+        void OnTransmitStart(ISocketInterface socket, TransmitStartNotification notification)
         {
             var startHandler = this.UserStartTransmission;
             if (null != startHandler)
@@ -274,7 +274,7 @@ namespace NorsaRex.Client
             }
         }
 
-        void OnTransmitEnd(ISocketInterface ISocketInterface, TransmitEndNotification notification)
+        void OnTransmitEnd(ISocketInterface socket, TransmitEndNotification notification)
         {
             var endHandler = this.UserEndTransmission;
             if (null != endHandler)
@@ -283,7 +283,7 @@ namespace NorsaRex.Client
             }
         }
 
-        void OnUserUpdated(ISocketInterface ISocketInterface, UserUpdatedNotification userUpdatedNotification)
+        void OnUserUpdated(ISocketInterface socket, UserUpdatedNotification userUpdatedNotification)
         {
             var userUpdatedHandler = this.UserUpdated;
             if (null != userUpdatedHandler)
@@ -293,7 +293,7 @@ namespace NorsaRex.Client
             }
         }
 
-        void OnUserJoined(ISocketInterface ISocketInterface, UserJoinedNotification userJoinedNotification)
+        void OnUserJoined(ISocketInterface socket, UserJoinedNotification userJoinedNotification)
         {
             var userJoinedHandler = this.UserJoined;
             if (null != userJoinedHandler)
@@ -304,7 +304,7 @@ namespace NorsaRex.Client
 
         }
 
-        void OnVoiceTransmission(ISocketInterface ISocketInterface, TransmitNotification voiceTransmissionResponse)
+        void OnVoiceTransmission(ISocketInterface socket, TransmitNotification voiceTransmissionResponse)
         {
             var voiceTransmissionHandler = this.VoiceTransmission;
 
@@ -315,7 +315,7 @@ namespace NorsaRex.Client
             }
         }
 
-        void OnJoinSession(ISocketInterface ISocketInterface, JoinSessionResponse joinSessionResponse)
+        void OnJoinSession(ISocketInterface socket, JoinSessionResponse joinSessionResponse)
         {
             _joinResponse = joinSessionResponse;
             lock (_joinSync)
@@ -327,7 +327,7 @@ namespace NorsaRex.Client
             }
         }
 
-        void OnUserLeft(ISocketInterface ISocketInterface, UserLeftNotification userLeftNotification)
+        void OnUserLeft(ISocketInterface socket, UserLeftNotification userLeftNotification)
         {
             var userLeftHandler = this.UserLeft;
 
@@ -358,7 +358,7 @@ namespace NorsaRex.Client
             }
         }
 
-        void OnGetUsersResponse(ISocketInterface ISocketInterface, GetUsersResponse getUsersResponse)
+        void OnGetUsersResponse(ISocketInterface socket, GetUsersResponse getUsersResponse)
         {
             var userListHandler = this.UserListUpdated;
             if (null != userListHandler)
@@ -368,7 +368,7 @@ namespace NorsaRex.Client
             }
         }
 
-        void OnAddPendingUsersNotification(ISocketInterface ISocketInterface, AddPendingUsersNotification notification)
+        void OnAddPendingUsersNotification(ISocketInterface socket, AddPendingUsersNotification notification)
         {
             var addPendingUserHandler = this.AddPendingUsers;
             if (null != addPendingUserHandler)
@@ -377,7 +377,7 @@ namespace NorsaRex.Client
             }
         }
 
-        void OnRemovePendingUsersNotification(ISocketInterface ISocketInterface, RemovePendingUserNotification notification)
+        void OnRemovePendingUsersNotification(ISocketInterface socket, RemovePendingUserNotification notification)
         {
             var removePendingUserHandler = this.RemovePendingUsers;
             if (null != removePendingUserHandler)

@@ -390,7 +390,7 @@ namespace NorsaRex.Client
         /*---------------------Contract Dispatcher Support----------------------*/
         #region Contract Dispatcher Support
 
-        /// <remarks>Provide to allow AddContractDispatcher to be pulbic. Return type disallowed by contract type constraint was not provided on delegate due to constraint conflict.</remarks>
+        /// <remarks>Provide to allow AddContractDispatcher to be public. Return type disallowed by contract type constraint was not provided on delegate due to constraint conflict.</remarks>
         public void AddContractDispatcher<T>(Action<ISocketInterface, T> handler) where T : Contract<T>, new()
         {
             var contractMessageType = Contract<T>.MessageType;
@@ -512,10 +512,10 @@ namespace NorsaRex.Client
 
         bool MessageFilter(byte[] incomingData)
         {
-            if (incomingData.Length >= 13)
+            if (incomingData.Length >= MessageHeader.HeaderSize)
             {
                 int length = incomingData.ToInt32LE(4);
-                if (length >= 0 && 13 + length == incomingData.Length)
+                if (length >= 0 && MessageHeader.HeaderSize + length == incomingData.Length)
                 {
                     int messageType = incomingData.ToInt32LE(8);
                     bool isSerialized = incomingData.ToBooleanLE(12);
@@ -712,7 +712,7 @@ namespace NorsaRex.Client
             rtpPacket[0] = 0x80;
             rtpPacket[1] = 0x6f; // opus not assigned payload type
             rtpPacket.SetBytesBE(unchecked((ushort)(sequence & 0xffff)), 2);
-            rtpPacket.SetBytesBE(unchecked((uint)sequence * (uint)sampleCount), 4);
+            rtpPacket.SetBytesBE(unchecked(sequence * sampleCount), 4);
             rtpPacket.SetBytesBE(unchecked((uint)ClientID), 8);
 
             Buffer.BlockCopy(data, 0, rtpPacket, 12, data.Length);
@@ -725,7 +725,7 @@ namespace NorsaRex.Client
                     new TransmitNotification()
                     {
                         SenderID = 1,
-                        SequenceNumber = unchecked((uint)sequence),
+                        SequenceNumber = sequence,
                         Timestamp = 0,
                         VoiceData = data,
                         VoiceDataLength = data.Length

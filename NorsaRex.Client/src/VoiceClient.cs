@@ -156,7 +156,7 @@ namespace NorsaRex.Client
         #region Constructor
         readonly TimeSpan _handshakeInterval = TimeSpan.FromSeconds(10);
         private VoiceClient(VoiceConnectionInfo connectionInfo, int port, bool loopbackEnabled, bool localLoopbackEnabled, string clientVersion)
-            : base(connectionInfo.IPAddress, port, ClientSocketOptions.UDP)
+            : base(connectionInfo.IPAddress, port, ClientSocketOptions.UdpOnly)
         {
             ConnectionState = ConnectionState.Disconnected;
             this.SessionID = connectionInfo.InstanceID;

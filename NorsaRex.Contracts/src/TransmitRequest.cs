@@ -32,7 +32,7 @@ namespace NorsaRex.Contracts
             buffer.SetBytesLE(this.LoopbackEnabled, 0);
             buffer.SetBytesLE(this.SequenceNumber, 1);
             buffer.SetBytesLE(this.VoiceDataLength, 1 + 4);
-            Buffer.BlockCopy(this.VoiceData, 0, buffer, 1 + 4 + 4, this.VoiceData.Length);
+            Buffer.BlockCopy(this.VoiceData, 0, buffer, FixedSize, this.VoiceData.Length);
             return Message.FromOutgoing(sessionID, buffer, MessageType);
         }
 
@@ -53,13 +53,13 @@ namespace NorsaRex.Contracts
                 throw new ContractParserException("An invalid data length size was received: " + this.VoiceDataLength);
             }
 
-            if (body.Length != 1 + 4 + 4 + this.VoiceDataLength)
+            if (body.Length != FixedSize + this.VoiceDataLength)
             {
                 throw new ContractParserException("The data array was different than expected: " + this.VoiceDataLength);
             }
 
             this.VoiceData = new byte[this.VoiceDataLength];
-            Buffer.BlockCopy(body, 1 + 4 + 4, this.VoiceData, 0, this.VoiceDataLength);
+            Buffer.BlockCopy(body, FixedSize, this.VoiceData, 0, this.VoiceDataLength);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

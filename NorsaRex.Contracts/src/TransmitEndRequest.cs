@@ -5,7 +5,7 @@ using ProtoBuf;
 namespace NorsaRex.Contracts
 {
 	/// <summary>
-	/// Notifications the host that the sender is going to end the connection.
+	/// Notifies the host that the sender is going to end the connection.
 	/// </summary>
 	[ProtoContract]
 	public class TransmitEndRequest : Contract<TransmitEndRequest>

@@ -41,7 +41,7 @@ namespace NorsaRex.Contracts
 		public String InGameRegion { get; set; }
 
 		/// <summary>
-		/// Gets or setsthe desired video support state of the user.
+		/// Gets or sets the desired video support state of the user.
 		/// </summary>
 		[ProtoMember(6)]
 		public Boolean? SupportsVideo { get; set; }

@@ -11,7 +11,7 @@ namespace NorsaRex.Contracts
 	public class UserUpdatedNotification : Contract<UserUpdatedNotification>
 	{
 		/// <summary>
-		/// Gets or sets the valud that indicates the user ID of the target user.
+		/// Gets or sets the value that indicates the user ID of the target user.
 		/// </summary>
 		[ProtoMember(1)]
 		public int ID { get; set; }

@@ -187,7 +187,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(1), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.Register), 0, 4);
 				Serializer.Serialize(stream, register);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -197,7 +197,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(1), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.Register), 0, 4);
 				Serializer.Serialize(stream, register);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));
@@ -210,7 +210,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(2), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.DebugMessage), 0, 4);
 				Serializer.Serialize(stream, debugMessage);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -220,7 +220,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(2), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.DebugMessage), 0, 4);
 				Serializer.Serialize(stream, debugMessage);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));
@@ -233,7 +233,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(3), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.Disconnect), 0, 4);
 				Serializer.Serialize(stream, disconnect);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -243,7 +243,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(3), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.Disconnect), 0, 4);
 				Serializer.Serialize(stream, disconnect);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));
@@ -256,7 +256,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(4), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.RequestEvent), 0, 4);
 				Serializer.Serialize(stream, requestEvent);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -266,7 +266,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(4), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.RequestEvent), 0, 4);
 				Serializer.Serialize(stream, requestEvent);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));
@@ -279,7 +279,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(5), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.SendCommand), 0, 4);
 				Serializer.Serialize(stream, sendCommand);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -289,7 +289,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(5), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.SendCommand), 0, 4);
 				Serializer.Serialize(stream, sendCommand);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));
@@ -302,7 +302,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(6), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.SendFileSystemEvent), 0, 4);
 				Serializer.Serialize(stream, sendFileSystemEvent);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -312,7 +312,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(6), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.SendFileSystemEvent), 0, 4);
 				Serializer.Serialize(stream, sendFileSystemEvent);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));
@@ -325,7 +325,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(7), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.SendAutoMatchEvent), 0, 4);
 				Serializer.Serialize(stream, sendAutoMatchEvent);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -335,7 +335,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(7), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.SendAutoMatchEvent), 0, 4);
 				Serializer.Serialize(stream, sendAutoMatchEvent);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));
@@ -348,7 +348,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(8), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.AutoMatchUserResponse), 0, 4);
 				Serializer.Serialize(stream, autoMatchUserResponse);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -358,7 +358,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(8), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.AutoMatchUserResponse), 0, 4);
 				Serializer.Serialize(stream, autoMatchUserResponse);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));
@@ -371,7 +371,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(9), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.SendGameFriendsList), 0, 4);
 				Serializer.Serialize(stream, sendGameFriendsList);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -381,7 +381,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(9), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.SendGameFriendsList), 0, 4);
 				Serializer.Serialize(stream, sendGameFriendsList);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));
@@ -394,7 +394,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(10), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.SendError), 0, 4);
 				Serializer.Serialize(stream, sendError);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -404,7 +404,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(10), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.SendError), 0, 4);
 				Serializer.Serialize(stream, sendError);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));
@@ -417,7 +417,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(11), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.SendUserCommand), 0, 4);
 				Serializer.Serialize(stream, sendUserCommand);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -427,7 +427,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(11), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.SendUserCommand), 0, 4);
 				Serializer.Serialize(stream, sendUserCommand);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));
@@ -440,7 +440,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(12), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.TriggerAutoMatchEvent), 0, 4);
 				Serializer.Serialize(stream, triggerAutoMatchEvent);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -450,7 +450,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(12), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.TriggerAutoMatchEvent), 0, 4);
 				Serializer.Serialize(stream, triggerAutoMatchEvent);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));
@@ -463,7 +463,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(13), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.TriggerEvent), 0, 4);
 				Serializer.Serialize(stream, triggerEvent);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -473,7 +473,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(13), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.TriggerEvent), 0, 4);
 				Serializer.Serialize(stream, triggerEvent);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));
@@ -486,7 +486,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(14), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.TriggerEventArray), 0, 4);
 				Serializer.Serialize(stream, triggerEventArray);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -496,7 +496,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(14), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.TriggerEventArray), 0, 4);
 				Serializer.Serialize(stream, triggerEventArray);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));
@@ -509,7 +509,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(15), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.TriggerSingleEvent), 0, 4);
 				Serializer.Serialize(stream, triggerSingleEvent);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -519,7 +519,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(15), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.TriggerSingleEvent), 0, 4);
 				Serializer.Serialize(stream, triggerSingleEvent);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));
@@ -532,7 +532,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(16), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.TriggerStringEvent), 0, 4);
 				Serializer.Serialize(stream, triggerStringEvent);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -542,7 +542,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(16), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.TriggerStringEvent), 0, 4);
 				Serializer.Serialize(stream, triggerStringEvent);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));
@@ -555,7 +555,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(17), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.TriggerStringArrayEvent), 0, 4);
 				Serializer.Serialize(stream, triggerStringArrayEvent);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -565,7 +565,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(17), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.TriggerStringArrayEvent), 0, 4);
 				Serializer.Serialize(stream, triggerStringArrayEvent);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));
@@ -578,7 +578,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(18), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.TriggerRectEvent), 0, 4);
 				Serializer.Serialize(stream, triggerRectEvent);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -588,7 +588,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(18), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.TriggerRectEvent), 0, 4);
 				Serializer.Serialize(stream, triggerRectEvent);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));
@@ -601,7 +601,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(19), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.TriggerFloatEvent), 0, 4);
 				Serializer.Serialize(stream, triggerFloatEvent);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -611,7 +611,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(19), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.TriggerFloatEvent), 0, 4);
 				Serializer.Serialize(stream, triggerFloatEvent);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));
@@ -624,7 +624,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(20), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.TriggerBoolEvent), 0, 4);
 				Serializer.Serialize(stream, triggerBoolEvent);
 				byte[] data = stream.ToArray();
 				socket.SendMessage(new Message(data, message?.Address));
@@ -634,7 +634,7 @@ namespace NorsaRex.ClientAPI
 		{
 			using(MemoryStream stream = new MemoryStream())
 			{
-				stream.Write(BitConverter.GetBytes(20), 0, 4);
+				stream.Write(BitConverter.GetBytes((int)MessageType.TriggerBoolEvent), 0, 4);
 				Serializer.Serialize(stream, triggerBoolEvent);
 				byte[] data = stream.ToArray();
 				socket.QueueMessage(new Message(data, message?.Address));

@@ -142,14 +142,14 @@ namespace Dratavo.Wpf.Controls
         }
 
 
-        public static readonly RoutedEvent PageChangedEvent = EventManager.RegisterRoutedEvent("PageChanged", RoutingStrategy.Bubble, typeof(PagedChangedHandler), typeof(WizardControl));
+        public static readonly RoutedEvent PageChangedEvent = EventManager.RegisterRoutedEvent("PageChanged", RoutingStrategy.Bubble, typeof(PageChangedHandler), typeof(WizardControl));
 
-        public event PagedChangedHandler PageChanged
+        public event PageChangedHandler PageChanged
         {
             add { AddHandler(PageChangedEvent, value); }
             remove { RemoveHandler(PageChangedEvent, value); }
         }
-        void RaisePageChangedEvent(PagedChangedEventArgs newEventArgs)
+        void RaisePageChangedEvent(PageChangedEventArgs newEventArgs)
         {
             newEventArgs.RoutedEvent = WizardControl.PageChangedEvent;
             this.RaiseEvent(newEventArgs);
@@ -302,7 +302,7 @@ namespace Dratavo.Wpf.Controls
             PreviousPage = prevPage;
             NextPage = nextPage;
 
-            PagedChangedEventArgs args = new PagedChangedEventArgs();
+            PageChangedEventArgs args = new PageChangedEventArgs();
             args.CurrentPage = CurrentPage;
             args.PreviousPage = prevPage;
             args.NextPage = nextPage;
@@ -355,7 +355,7 @@ namespace Dratavo.Wpf.Controls
 
 
 
-    public class PagedChangedEventArgs : RoutedEventArgs
+    public class PageChangedEventArgs : RoutedEventArgs
     {
 
         public WizardPage CurrentPage

@@ -1,5 +1,5 @@
 namespace Dratavo.Wpf.Controls
 {
     /// <summary>Handler of WizardControl.PageChanged.</summary>
-    public delegate void PagedChangedHandler(object sender, PagedChangedEventArgs e);
+    public delegate void PageChangedHandler(object sender, PageChangedEventArgs e);
 }

@@ -3,18 +3,18 @@ using System.Windows.Controls;
 
 namespace Dratavo.Wpf.Controls.Converters {
 	public class IsFirstItemConverter : BoolValueConverter<DependencyObject> {
-		public IsFirstItemConverter() : base(IsLastItemInItemsControl) {
+		public IsFirstItemConverter() : base(IsFirstItemInItemsControl) {
 		}
 
-		public static bool IsLastItemInItemsControl(DependencyObject item) {
+		public static bool IsFirstItemInItemsControl(DependencyObject item) {
 			if(item == null) return false;
 
 			ItemsControl parent = ItemsControl.ItemsControlFromItemContainer(item);
 			if(parent == null || parent.ItemContainerGenerator == null) {
 				return false;
 			}
-			int charmIndex = parent.ItemContainerGenerator.IndexFromContainer(item);
-			return charmIndex == 0;
+			int itemIndex = parent.ItemContainerGenerator.IndexFromContainer(item);
+			return itemIndex == 0;
 		}
 	}
 }

@@ -13,8 +13,8 @@ namespace Dratavo.Wpf.Controls.Converters {
 			if(parent == null || parent.ItemContainerGenerator == null) {
 				return false;
 			}
-			int charmIndex = parent.ItemContainerGenerator.IndexFromContainer(item);
-			return charmIndex == parent.Items.Count - 1;
+			int itemIndex = parent.ItemContainerGenerator.IndexFromContainer(item);
+			return itemIndex == parent.Items.Count - 1;
 		}
 	}
 }

@@ -11,8 +11,8 @@ namespace Dratavo.Wpf.Controls.Converters {
 				MemorySizeUnit paramUnit = (parameter is MemorySizeUnit) ? (MemorySizeUnit)parameter : MemorySizeUnit.MegaBytes;
 
 				long unit = System.Convert.ToInt64(value);
-				int paramMultiplerExponent = (int)paramUnit - 1;
-				double unitSize = (unit * Math.Pow(1024, paramMultiplerExponent));
+				int paramMultiplierExponent = (int)paramUnit - 1;
+				double unitSize = (unit * Math.Pow(1024, paramMultiplierExponent));
 
 				double s = unitSize;
 				int exponent = 0;

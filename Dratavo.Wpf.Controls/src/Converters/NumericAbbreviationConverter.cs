@@ -30,8 +30,7 @@ namespace Dratavo.Wpf.Controls.Converters {
 						++exponent;
 					}
 
-					string result = string.Format("{0:0.#}{1}", s, (NumericAbbreviationConverter.ThousandsUnits)(exponent + 1));
-					return result;
+					return string.Format("{0:0.#}{1}", s, (ThousandsUnits)(exponent + 1));
 				}
 			}catch {
 				return "NaN";

@@ -23,9 +23,9 @@ namespace Dratavo.Wpf.Controls
         #region Constructors and Overrides
         public WindowEx()
         {
-            this.StateChanged += UpdateUpdateVisibleAndFocused;
-            this.Activated += UpdateUpdateVisibleAndFocused;
-            this.Deactivated += UpdateUpdateVisibleAndFocused;
+            this.StateChanged += UpdateVisibleAndFocused;
+            this.Activated += UpdateVisibleAndFocused;
+            this.Deactivated += UpdateVisibleAndFocused;
             this.SourceInitialized += InitializeWindowSource;
         }
 
@@ -270,7 +270,7 @@ namespace Dratavo.Wpf.Controls
             }
         }
         public event EventHandler<CEventArgs<bool>> FocusedChanged;
-        private void UpdateUpdateVisibleAndFocused(object sender, EventArgs e)
+        private void UpdateVisibleAndFocused(object sender, EventArgs e)
         {
             bool isVisibleAndFocused = this.IsReallyFocused();
             if (isVisibleAndFocused != _isVisibleAndFocused)
@@ -291,7 +291,7 @@ namespace Dratavo.Wpf.Controls
             System.Windows.Point point = new System.Windows.Point(System.Windows.Forms.Cursor.Position.X, System.Windows.Forms.Cursor.Position.Y);
 
             IntPtr systemMenu = GetSystemMenu(_windowHandle, 0);
-            DeleteMenu(systemMenu.ToInt32(), 0xF010, 0);
+            DeleteMenu(systemMenu.ToInt32(), (int)SystemCommands.SC_MOVE, MF_BYCOMMAND);
             
             //enable/disable restore
             if (this.WindowState == WindowState.Maximized)
@@ -304,7 +304,7 @@ namespace Dratavo.Wpf.Controls
                 EnableMenuItem(systemMenu.ToInt32(), (int)SystemCommands.SC_RESTORE, (int)SystemMenuStatus.MF_DISABLED);
                 EnableMenuItem(systemMenu.ToInt32(), (int)SystemCommands.SC_MAXIMIZE, (int)SystemMenuStatus.MF_ENABLED);
             }
-            DeleteMenu(systemMenu.ToInt32(), 0xF000, 0); //size
+            DeleteMenu(systemMenu.ToInt32(), (int)SystemCommands.SC_SIZE, MF_BYCOMMAND);
             RECT rect = new RECT();
             int menuCommand = TrackPopupMenu(systemMenu.ToInt32(), TPM_RIGHTBUTTON | TPM_RETURNCMD, (int)point.X, (int)point.Y, 0, _windowHandle.ToInt32(), ref rect);
             if (menuCommand != 0)
@@ -430,7 +430,7 @@ namespace Dratavo.Wpf.Controls
         /// </summary>
         public object ModalContent
         {
-            get { return (object)GetValue(ModalContentProperty); }
+            get { return GetValue(ModalContentProperty); }
             set { SetValue(ModalContentProperty, value); }
         }
 

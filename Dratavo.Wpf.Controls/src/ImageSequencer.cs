@@ -22,7 +22,7 @@ namespace Dratavo.Wpf.Controls
             , typeof (int)
             , typeof (ImageSequencer)
             , new FrameworkPropertyMetadata(30
-                , PropertyChangedCallback)
+                , OnFramerateChanged)
         );
 
         public int Framerate
@@ -31,13 +31,13 @@ namespace Dratavo.Wpf.Controls
             set { SetValue(FramerateProperty, value); }
         }
 
-        private static void PropertyChangedCallback(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        private static void OnFramerateChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            var that = (ImageSequencer) sender;
-            if (that == null) return;
+            var sequencer = (ImageSequencer) sender;
+            if (sequencer == null) return;
 
-            that.Stop();
-            that.Play();
+            sequencer.Stop();
+            sequencer.Play();
         }
 
         /// <summary>

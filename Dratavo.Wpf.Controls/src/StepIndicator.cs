@@ -26,7 +26,7 @@ namespace Dratavo.Wpf.Controls
                 "SelectedIndex",
                 typeof(int),
                 typeof(StepIndicator),
-                 new FrameworkPropertyMetadata(0, new PropertyChangedCallback(PropertyChangedCallback)));
+                 new FrameworkPropertyMetadata(0, new PropertyChangedCallback(SelectedIndexChangedCallback)));
 
         public int SelectedIndex
         {
@@ -39,7 +39,7 @@ namespace Dratavo.Wpf.Controls
         /// Content is empty, and otherwise casts Content to StackPanel and each child to Border,
         /// relying on Content being the panel built by CountChangedCallback.
         /// </summary>
-        static void PropertyChangedCallback(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        static void SelectedIndexChangedCallback(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             int value = (int)e.NewValue;
             StepIndicator control = (StepIndicator)sender;
@@ -152,9 +152,8 @@ namespace Dratavo.Wpf.Controls
             set { this.SetValue(StepBackgroundProperty, value); }
         }
 
-        private static void BackgroundChangedCallback(DependencyObject sener, DependencyPropertyChangedEventArgs e)
+        private static void BackgroundChangedCallback(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            var value = e.NewValue;
            
         }
 

@@ -29,7 +29,7 @@ namespace Dratavo.Wpf.Controls
             var btn = this.GetTemplateChild(@"PART_CloseButton");
             if (btn is ButtonEx)
             {
-                (btn as ButtonEx).Click += OnClick;
+                (btn as ButtonEx).Click += OnCloseClick;
             }
 
             btn = this.GetTemplateChild(@"PART_SelectButton");
@@ -89,7 +89,7 @@ namespace Dratavo.Wpf.Controls
             this.RaiseEvent(new RoutedEventArgs(ClickEvent));
         }
       
-        private void OnClick(object sender, RoutedEventArgs routedEventArgs)
+        private void OnCloseClick(object sender, RoutedEventArgs routedEventArgs)
         {
             this.RaiseEvent(new RoutedEventArgs(CloseEvent));
         }

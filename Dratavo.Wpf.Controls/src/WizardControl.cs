@@ -171,14 +171,14 @@ namespace Dratavo.Wpf.Controls
             {
                 return null;
             }
-            int currenIndexValue = Items.IndexOf(page);
-            if (currenIndexValue >= Items.Count - 1)
+            int currentIndexValue = Items.IndexOf(page);
+            if (currentIndexValue >= Items.Count - 1)
             {
                 return null;
             }
 
 
-            return (WizardPage)Items[currenIndexValue + 1];
+            return (WizardPage)Items[currentIndexValue + 1];
 
         }
 
@@ -192,15 +192,15 @@ namespace Dratavo.Wpf.Controls
             {
                 return (WizardPage)Items[0];
             }
-            int currenIndexValue = Items.IndexOf(page);
-            int prevIndexValue = currenIndexValue - 1;
+            int currentIndexValue = Items.IndexOf(page);
+            int prevIndexValue = currentIndexValue - 1;
             if (prevIndexValue < 0)
             {
                 return null;
             }
 
 
-            return (WizardPage)Items[currenIndexValue - 1];
+            return (WizardPage)Items[currentIndexValue - 1];
         }
 
 

@@ -35,10 +35,10 @@ namespace Dratavo.Wpf.Controls
             new PropertyMetadata(false));
 
         public static readonly DependencyProperty HorizontalOffsetProperty = DependencyProperty.Register("HorizontalOffset", typeof(Double), typeof(PopupEx),
-            new PropertyMetadata(Convert.ToDouble(0)));
+            new PropertyMetadata(0.0));
 
         public static readonly DependencyProperty VerticalOffsetProperty = DependencyProperty.Register("VerticalOffset", typeof(Double), typeof(PopupEx),
-            new PropertyMetadata(Convert.ToDouble(0)));
+            new PropertyMetadata(0.0));
 
         public static readonly DependencyProperty CaretPlacementTargetProperty = DependencyProperty.Register("CaretPlacementTarget", typeof(UIElement), typeof(PopupEx),
             new PropertyMetadata(default(UIElement), new PropertyChangedCallback(CaretPlacementTargetUpdated)));
@@ -106,11 +106,11 @@ namespace Dratavo.Wpf.Controls
         #region Static Methods
         private static void CaretPlacementTargetUpdated(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            PopupEx PopupSelf = d as PopupEx;
-            if (PopupSelf == null)
+            PopupEx popupEx = d as PopupEx;
+            if (popupEx == null)
                 return;
 
-            PopupSelf.UpdateCaretMargin();
+            popupEx.UpdateCaretMargin();
         }
         #endregion
         #region Private Properties
@@ -148,39 +148,39 @@ namespace Dratavo.Wpf.Controls
                     Popup.IsOpen &&
                     Popup.Child != null)
                 {
-                    var HwndSource = PresentationSource.FromVisual(Popup.Child) as HwndSource;
+                    var hwndSource = PresentationSource.FromVisual(Popup.Child) as HwndSource;
 
-                    if (HwndSource != null)
+                    if (hwndSource != null)
                     {
                         double hMargin = 0;
                         double vMargin = 0;
                         double horizontalOffset = 0;
                         double verticalOffset = 0;
-                        IntPtr hWnd = HwndSource.Handle;
+                        IntPtr hWnd = hwndSource.Handle;
 
-                        FrameworkElement PopupFE = Popup.Child as FrameworkElement;
-                        double caretWidth = PopupFE == null ? ActualWidth : PopupFE.ActualWidth;
-                        double caretHeight = PopupFE == null ? ActualHeight : PopupFE.ActualHeight;
+                        FrameworkElement popupElement = Popup.Child as FrameworkElement;
+                        double popupWidth = popupElement == null ? ActualWidth : popupElement.ActualWidth;
+                        double popupHeight = popupElement == null ? ActualHeight : popupElement.ActualHeight;
 
                         switch (Placement)
                         {
                             case PlacementMode.Left:
                             case PlacementMode.Right:
                                 NativeMethods.GetWindowRect(hWnd, ref rcClient);
-                                Point HwndSourceXY = new Point(rcClient.Left, rcClient.Top);
-                                Point PlacementTargetXY = CaretPlacementTarget.PointToScreen(new Point(0, ((CaretPlacementTarget as FrameworkElement).ActualHeight / 2.0)));
+                                Point hwndSourceXY = new Point(rcClient.Left, rcClient.Top);
+                                Point placementTargetXY = CaretPlacementTarget.PointToScreen(new Point(0, ((CaretPlacementTarget as FrameworkElement).ActualHeight / 2.0)));
 
-                                verticalOffset = (PlacementTargetXY.Y - HwndSourceXY.Y) - 7.3565;
-                                vMargin = ((verticalOffset + 7.3565 >= caretHeight) ? caretHeight - 15 : verticalOffset);
+                                verticalOffset = (placementTargetXY.Y - hwndSourceXY.Y) - 7.3565;
+                                vMargin = ((verticalOffset + 7.3565 >= popupHeight) ? popupHeight - 15 : verticalOffset);
                                 CaretMargin = new Thickness(0, vMargin, 0, 0);
                                 break;
                             case PlacementMode.Top:
                             case PlacementMode.Bottom:
                                 NativeMethods.GetWindowRect(hWnd, ref rcClient);
-                                HwndSourceXY = new Point(rcClient.Left, rcClient.Top);
-                                PlacementTargetXY = CaretPlacementTarget.PointToScreen(new Point((CaretPlacementTarget as FrameworkElement).ActualWidth / 2.0, 0));
-                                horizontalOffset = (PlacementTargetXY.X - HwndSourceXY.X) - 3.678;
-                                hMargin = ((horizontalOffset + 3.678 >= caretWidth) ? caretWidth - 8 : horizontalOffset);
+                                hwndSourceXY = new Point(rcClient.Left, rcClient.Top);
+                                placementTargetXY = CaretPlacementTarget.PointToScreen(new Point((CaretPlacementTarget as FrameworkElement).ActualWidth / 2.0, 0));
+                                horizontalOffset = (placementTargetXY.X - hwndSourceXY.X) - 3.678;
+                                hMargin = ((horizontalOffset + 3.678 >= popupWidth) ? popupWidth - 8 : horizontalOffset);
                                 CaretMargin = new Thickness(hMargin, 0, 0, 0);
                                 break;
                         }

@@ -30,10 +30,10 @@ namespace Dratavo.Wpf.Controls {
         }
         #endregion
         #region BackgroundImageAlign
-        public static readonly DependencyProperty ImageAlignProperty = DependencyProperty.Register("BackgroundImageAlign", typeof(ImageAlign), typeof(FeaturePanel), new FrameworkPropertyMetadata(ImageAlign.None, FrameworkPropertyMetadataOptions.AffectsRender, OnBackgroundImageAlignChanged));
+        public static readonly DependencyProperty BackgroundImageAlignProperty = DependencyProperty.Register("BackgroundImageAlign", typeof(ImageAlign), typeof(FeaturePanel), new FrameworkPropertyMetadata(ImageAlign.None, FrameworkPropertyMetadataOptions.AffectsRender, OnBackgroundImageAlignChanged));
         public ImageAlign BackgroundImageAlign {
-            get { return (ImageAlign)GetValue(ImageAlignProperty); }
-            set { SetValue(ImageAlignProperty, value); }
+            get { return (ImageAlign)GetValue(BackgroundImageAlignProperty); }
+            set { SetValue(BackgroundImageAlignProperty, value); }
         }
         #endregion
         #region FeatureHeight
@@ -116,9 +116,9 @@ namespace Dratavo.Wpf.Controls {
             try {
                 if (panel == null || panel.Template == null)
                     return;
-                var p = panel.Template.FindName(targetName, panel) as ContentPresenter;
-                if (p != null) {
-                    p.ContentTemplate = value;
+                var presenter = panel.Template.FindName(targetName, panel) as ContentPresenter;
+                if (presenter != null) {
+                    presenter.ContentTemplate = value;
                 }
             }
             catch (Exception ex) {
@@ -141,9 +141,9 @@ namespace Dratavo.Wpf.Controls {
             try {
                 if (panel == null || panel.Template == null)
                     return;
-                var b = panel.Template.FindName("BackgroundImageBrush", panel) as ImageBrush;
-                if (b != null) {
-                    b.ImageSource = source;
+                var brush = panel.Template.FindName("BackgroundImageBrush", panel) as ImageBrush;
+                if (brush != null) {
+                    brush.ImageSource = source;
                 }
             }
             catch (Exception ex) {
@@ -166,29 +166,29 @@ namespace Dratavo.Wpf.Controls {
             try {
                 if (panel == null || panel.Template == null)
                     return;
-                var i = panel.Template.FindName("BackgroundImageBrush", panel) as ImageBrush;
-                if (i == null)
+                var brush = panel.Template.FindName("BackgroundImageBrush", panel) as ImageBrush;
+                if (brush == null)
                     return;
                 switch (align) {
                     case ImageAlign.TopLeft:
-                    i.AlignmentX = AlignmentX.Left;
-                    i.AlignmentY = AlignmentY.Top;
+                    brush.AlignmentX = AlignmentX.Left;
+                    brush.AlignmentY = AlignmentY.Top;
                     break;
                     case ImageAlign.TopRight:
-                    i.AlignmentX = AlignmentX.Right;
-                    i.AlignmentY = AlignmentY.Top;
+                    brush.AlignmentX = AlignmentX.Right;
+                    brush.AlignmentY = AlignmentY.Top;
                     break;
                     case ImageAlign.BottomLeft:
-                    i.AlignmentX = AlignmentX.Left;
-                    i.AlignmentY = AlignmentY.Bottom;
+                    brush.AlignmentX = AlignmentX.Left;
+                    brush.AlignmentY = AlignmentY.Bottom;
                     break;
                     case ImageAlign.BottomRight:
-                    i.AlignmentX = AlignmentX.Right;
-                    i.AlignmentY = AlignmentY.Bottom;
+                    brush.AlignmentX = AlignmentX.Right;
+                    brush.AlignmentY = AlignmentY.Bottom;
                     break;
                     default:
-                    i.AlignmentX = AlignmentX.Center;
-                    i.AlignmentY = AlignmentY.Center;
+                    brush.AlignmentX = AlignmentX.Center;
+                    brush.AlignmentY = AlignmentY.Center;
                     break;
                 }
             }

@@ -40,8 +40,8 @@ namespace Dratavo.Wpf.Controls
             double height = 0;
             int startIndex = 0;
 
-            int charWidth = (int)(width / _charWidth) - 5;
-            charWidth = Math.Max(1, charWidth);
+            int charsPerLine = (int)(width / _charWidth) - 5;
+            charsPerLine = Math.Max(1, charsPerLine);
 
             while (startIndex < text.Length)
             {
@@ -50,12 +50,12 @@ namespace Dratavo.Wpf.Controls
                 {
                     endIndex = text.Length;
                 }
-                int temp = Math.Max(1, endIndex - startIndex);
+                int lineLength = Math.Max(1, endIndex - startIndex);
                 startIndex = endIndex + 1;
 
-                double temploc = _lineHeight;
-                temploc *= Math.Ceiling((double)temp / charWidth);
-                height += temploc;
+                double paragraphHeight = _lineHeight;
+                paragraphHeight *= Math.Ceiling((double)lineLength / charsPerLine);
+                height += paragraphHeight;
             }
 
             return height;

@@ -28,12 +28,12 @@ namespace Dratavo.Wpf.Controls
                     // Reads the private _textEditor field of TextBoxBase and then its _selection
                     // field; if either member is absent, the lookup throws and falls into the
                     // empty inner catch.
-                    object _textEditor = typeof(TextBoxBase).InvokeMember("_textEditor",
+                    object textEditor = typeof(TextBoxBase).InvokeMember("_textEditor",
                         BindingFlags.GetField | BindingFlags.NonPublic |
                         BindingFlags.Instance, null, this, null);
-                    object _selection = _textEditor.GetType().InvokeMember("_selection",
+                    object selection = textEditor.GetType().InvokeMember("_selection",
                         BindingFlags.GetField | BindingFlags.NonPublic |
-                        BindingFlags.Instance, null, _textEditor, null);
+                        BindingFlags.Instance, null, textEditor, null);
                     // Resolves the internal ITextSelection interface from its assembly-qualified
                     // name; if the type cannot be found, it returns without redrawing.
                     var type =
@@ -47,9 +47,9 @@ namespace Dratavo.Wpf.Controls
                     // second, both called through the interface type on the selection object.
                     type.InvokeMember("RefreshCaret", BindingFlags.InvokeMethod |
                                                       BindingFlags.Public | BindingFlags.Instance,
-                        null, _selection, null);
+                        null, selection, null);
                     type.InvokeMember("UpdateCaretAndHighlight", BindingFlags.InvokeMethod |
-                                                                 BindingFlags.Public | BindingFlags.Instance, null, _selection,
+                                                                 BindingFlags.Public | BindingFlags.Instance, null, selection,
                         null);
                 }
                 catch

@@ -67,14 +67,13 @@ namespace Dratavo.Wpf.Controls
         }
 
         /// <summary>
-        /// Checks TextTrimming when the TextBlock loads: despite its name, the variable is true
-        /// when trimming is enabled. A TextBlock with no trimming at load gets no hover handlers,
-        /// even if trimming is turned on later.
+        /// Checks TextTrimming when the TextBlock loads. A TextBlock with no trimming at load gets
+        /// no hover handlers, even if trimming is turned on later.
         /// </summary>
         static void MaybeAddHandlers(TextBlock textBlock)
         {
-            var hasNoWrapping = textBlock.TextTrimming != TextTrimming.None;
-            if (!hasNoWrapping)
+            var hasTrimming = textBlock.TextTrimming != TextTrimming.None;
+            if (!hasTrimming)
             {
                 return;
             }

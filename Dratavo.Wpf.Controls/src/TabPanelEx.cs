@@ -61,10 +61,6 @@ namespace Dratavo.Wpf.Controls
 			foreach (UIElement child in Children) {
 				
 
-				var desiredSize = child.DesiredSize;
-
-				var desiredSizeLessMargin = GetDesiredSizeLessMargin (child);
-
                 child.Arrange (new Rect (offset, new Size (width, _rowHeight)));
 				
 				offset.X += width;

@@ -199,7 +199,7 @@ namespace Dratavo.Wpf.Controls
 
         private int GetItemCount()
         {
-            ItemsPresenter presenter = GetNearestItemsControl();
+            ItemsPresenter presenter = GetNearestItemsPresenter();
             var childHost = presenter.DataContext;
             int itemCount = 0;
             var group = childHost as CollectionViewGroup;
@@ -215,7 +215,7 @@ namespace Dratavo.Wpf.Controls
             return itemCount;
         }
 
-        private ItemsPresenter GetNearestItemsControl()
+        private ItemsPresenter GetNearestItemsPresenter()
         {
             for (DependencyObject node = VisualTreeHelper.GetParent(this); node != null; node = VisualTreeHelper.GetParent(node))
             {
@@ -269,8 +269,8 @@ namespace Dratavo.Wpf.Controls
                                 break;
                             case ClampMode.None:
                                 int maxRows = (int)Math.Floor(ViewportHeight / behavior.MinHeight);
-                                int minCols = (int)Math.Ceiling(ViewportWidth / (double)behavior.MaxWidth);
-                                int maxCols = (int)Math.Floor(ViewportWidth / (double)behavior.MinWidth);
+                                int minCols = (int)Math.Ceiling(ViewportWidth / behavior.MaxWidth);
+                                int maxCols = (int)Math.Floor(ViewportWidth / behavior.MinWidth);
                                 int numCols = maxRows == 0 ? 0 : Math.Max(minCols, Math.Min(((itemCount + maxRows - 1) / maxRows), maxCols));
                                 ChildWidth = Math.Min(ViewportWidth / numCols, behavior.MaxWidth);
                                 ChildHeight = behavior.MinHeight;
@@ -304,8 +304,8 @@ namespace Dratavo.Wpf.Controls
                     return;
                 }
                 int defaultRows = (int)Math.Floor(ViewportHeight / defaultBehavior.MinHeight);
-                int defaultMinCols = (int)Math.Ceiling(ViewportWidth / (double)defaultBehavior.MaxWidth);
-                int defaultMaxCols = (int)Math.Floor(ViewportWidth / (double)defaultBehavior.MinWidth);
+                int defaultMinCols = (int)Math.Ceiling(ViewportWidth / defaultBehavior.MaxWidth);
+                int defaultMaxCols = (int)Math.Floor(ViewportWidth / defaultBehavior.MinWidth);
                 int defaultCols = defaultRows == 0 ? 0 : Math.Max(defaultMinCols, Math.Min(((itemCount + defaultRows - 1) / defaultRows), defaultMaxCols));
 
                 ChildWidth = Math.Min(ViewportWidth / defaultCols, defaultBehavior.MaxWidth);
@@ -486,7 +486,7 @@ namespace Dratavo.Wpf.Controls
                 int column = itemIndex % childrenPerRow;
 
 
-                double leftOffset = 0; ;
+                double leftOffset = 0;
                 double topOffset = 0;
 
                 if (ChildHeight > 140)

@@ -53,7 +53,7 @@ namespace Dratavo.Wpf.Themes
 			{
 				var dictName = GetName(resDict.Source);
 
-				var matchingRes = app.Resources.MergedDictionaries.FirstOrDefault(ctx => GetName(ctx.Source) == dictName);
+				var matchingRes = app.Resources.MergedDictionaries.FirstOrDefault(merged => GetName(merged.Source) == dictName);
 
 				if (matchingRes != null)
 				{
@@ -128,16 +128,16 @@ namespace Dratavo.Wpf.Themes
 			{
 				var resDicts = new List<ResourceDictionary>();
 				var assemblyName = "Dratavo.Wpf.Themes";
-				var uriStr = string.Format("/{0};component/{1}/Theme.xaml", assemblyName, theme);
-				var uriStr2 = string.Format("/{0};component/BaseStyles.xaml", assemblyName);
+				var themeUri = string.Format("/{0};component/{1}/Theme.xaml", assemblyName, theme);
+				var baseStylesUri = string.Format("/{0};component/BaseStyles.xaml", assemblyName);
 
-				var rd = (ResourceDictionary)Application.LoadComponent(new Uri(uriStr, UriKind.Relative));
-				rd.Source = new Uri(uriStr, UriKind.Relative);
-				resDicts.Add(rd);
+				var themeDictionary = (ResourceDictionary)Application.LoadComponent(new Uri(themeUri, UriKind.Relative));
+				themeDictionary.Source = new Uri(themeUri, UriKind.Relative);
+				resDicts.Add(themeDictionary);
 
-				var rd2 = (ResourceDictionary)Application.LoadComponent(new Uri(uriStr2, UriKind.Relative));
-				rd2.Source = new Uri(uriStr2, UriKind.Relative);
-				resDicts.Add(rd2);
+				var baseStylesDictionary = (ResourceDictionary)Application.LoadComponent(new Uri(baseStylesUri, UriKind.Relative));
+				baseStylesDictionary.Source = new Uri(baseStylesUri, UriKind.Relative);
+				resDicts.Add(baseStylesDictionary);
 
 				return resDicts;
 			}

@@ -30,7 +30,7 @@ namespace EvtaZa.RalroRen
         public event EventHandler<CaptureStartedEventArgs> CaptureStarted;
         public event EventHandler<WaveInEventArgs> DataAvailable;
         public event EventHandler<SoundStoppedEventArgs> RecordingStopped;
-        public event EventHandler<SkewCalcuatedEventArgs> SkewCalcuated;
+        public event EventHandler<SkewCalculatedEventArgs> SkewCalculated;
 
         #endregion
         
@@ -79,7 +79,7 @@ namespace EvtaZa.RalroRen
             LatencyMilliseconds = latencyMilliseconds;
 
             this._coreCaptureManager.CaptureStarted += OnCaptureStarted;
-            this._coreCaptureManager.SkewCalcuated +=OnSkewCalculated;
+            this._coreCaptureManager.SkewCalculated +=OnSkewCalculated;
             this._coreCaptureManager.RecordingStopped += OnCaptureStopped;
             this._coreCaptureManager.DataAvailable += OnDataAvailable;
 
@@ -150,9 +150,9 @@ namespace EvtaZa.RalroRen
             }
         }
 
-        void OnSkewCalculated(object sender, SkewCalcuatedEventArgs e)
+        void OnSkewCalculated(object sender, SkewCalculatedEventArgs e)
         {
-            var handler = SkewCalcuated;
+            var handler = SkewCalculated;
             if (handler != null)
             {
                 handler(this, e);
@@ -195,7 +195,7 @@ namespace EvtaZa.RalroRen
         {
             if (!disposing) return;
             this._coreCaptureManager.CaptureStarted -= OnCaptureStarted;
-            this._coreCaptureManager.SkewCalcuated -= OnSkewCalculated;
+            this._coreCaptureManager.SkewCalculated -= OnSkewCalculated;
             this._coreCaptureManager.RecordingStopped -= OnCaptureStopped;
             this._coreCaptureManager.DataAvailable -= OnDataAvailable;
 

@@ -10,7 +10,7 @@ namespace EvtaZa.Common.Interfaces
     {
         event EventHandler<WaveInEventArgs> DataAvailable;
         event EventHandler<SoundStoppedEventArgs> RecordingStopped;
-        event EventHandler<SkewCalcuatedEventArgs> SkewCalcuated;
+        event EventHandler<SkewCalculatedEventArgs> SkewCalculated;
         event EventHandler<CaptureStartedEventArgs> CaptureStarted;
 
         WaveFormat WaveFormat { get; set; }

@@ -34,7 +34,7 @@ namespace EvtaZa.CoreAudio.Capture
     /// </summary>
     public event EventHandler<SoundStoppedEventArgs> RecordingStopped;
 
-    public event EventHandler<SkewCalcuatedEventArgs> SkewCalcuated;
+    public event EventHandler<SkewCalculatedEventArgs> SkewCalculated;
 
     public event EventHandler<CaptureStartedEventArgs> CaptureStarted;
 
@@ -63,7 +63,7 @@ namespace EvtaZa.CoreAudio.Capture
     private readonly Stopwatch _startElapsedTimer = new Stopwatch();
 
     /// <summary>
-    /// Never set back to true, so SkewCalcuated fires only for the first chunk this instance ever
+    /// Never set back to true, so SkewCalculated fires only for the first chunk this instance ever
     /// sends, even across later recordings.
     /// </summary>
     private bool _firstEvent = true;
@@ -358,9 +358,9 @@ namespace EvtaZa.CoreAudio.Capture
         if (_startElapsedTimer.ElapsedMilliseconds > _desiredLatencyRequestMilliseconds) {
           skewMs = (int)(_startElapsedTimer.ElapsedMilliseconds - _desiredLatencyRequestMilliseconds);
         }
-        var h2 = SkewCalcuated;
+        var h2 = SkewCalculated;
         if (h2 != null)
-          h2(this, new SkewCalcuatedEventArgs(skewMs));
+          h2(this, new SkewCalculatedEventArgs(skewMs));
       }
 
       // Handlers run on the record thread and receive the shared buffer, which the next drain

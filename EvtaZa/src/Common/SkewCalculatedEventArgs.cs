@@ -6,14 +6,14 @@ using System;
 
 namespace EvtaZa.Common
 {
-    public class SkewCalcuatedEventArgs
+    public class SkewCalculatedEventArgs
         : EventArgs
     {
         // =======================================================================
         public int SkewMilliseconds { get; private set; }
 
         // =======================================================================
-        public SkewCalcuatedEventArgs( int skewMilliseconds )
+        public SkewCalculatedEventArgs( int skewMilliseconds )
             : base()
         {
             this.SkewMilliseconds = skewMilliseconds;

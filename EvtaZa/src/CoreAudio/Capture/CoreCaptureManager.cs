@@ -53,7 +53,7 @@ namespace EvtaZa.CoreAudio.Capture
     private readonly int _desiredLatencyRequestMilliseconds;
     private readonly string _deviceId;
     private CoreDevice _captureDevice;
-    private readonly VolumeMuteSuspender _dataSwallower;
+    private readonly VolumeMuteSuspender _muteSuspender;
     private bool _deviceHasFaulted;
 
     /// <summary>
@@ -97,7 +97,7 @@ namespace EvtaZa.CoreAudio.Capture
       _audioClient = _captureDevice.AudioClient;
       SetupWaveFormat();
       // The lambda defers reading DeviceVolume until the suspender asks for it.
-      _dataSwallower = new VolumeMuteSuspender(() => DeviceVolume);
+      _muteSuspender = new VolumeMuteSuspender(() => DeviceVolume);
     }
 
     private void SetupWaveFormat()
@@ -151,7 +151,7 @@ namespace EvtaZa.CoreAudio.Capture
 
       var actualDuration = _audioClient.GetStreamLatencyEx();
       // Converts back to milliseconds, so a latency of 300000 units gives 30 ms.
-      DeviceLatencyMilliseconds = (int) (actualDuration/(ulong) 10000);
+      DeviceLatencyMilliseconds = (int) (actualDuration/10000);
 
       if (DeviceLatencyMilliseconds > _desiredLatencyRequestMilliseconds) {
         Logger.Warn(
@@ -163,7 +163,7 @@ namespace EvtaZa.CoreAudio.Capture
       }
       else {
         Logger.Debug("The device will record at the desired latency of {0}ms",
-          (object) new {
+          new {
             R = _desiredLatencyRequestMilliseconds,
             A = DeviceLatencyMilliseconds
           });
@@ -226,7 +226,7 @@ namespace EvtaZa.CoreAudio.Capture
       _recordingState = RecordingState.Recording;
       _recordThread.Start();
 
-      _dataSwallower.Suspend();
+      _muteSuspender.Suspend();
     }
 
     public void StopRecording()
@@ -234,7 +234,7 @@ namespace EvtaZa.CoreAudio.Capture
       // Only signals the record thread, and returns before capture has actually ended.
       _recordingState = RecordingState.Stopping;
 
-      _dataSwallower.Resume();
+      _muteSuspender.Resume();
     }
 
     private void RecordThread(CoreAudioClient audioClient)
@@ -282,7 +282,7 @@ namespace EvtaZa.CoreAudio.Capture
 
       while (_recordingState == RecordingState.Recording) {
         Thread.Sleep(sleepMilliseconds);
-        CaptureSoundAsync(capture);
+        CaptureSound(capture);
       }
     }
 
@@ -296,7 +296,7 @@ namespace EvtaZa.CoreAudio.Capture
       }
     }
 
-    private void CaptureSoundAsync(CoreCaptureClient client)
+    private void CaptureSound(CoreCaptureClient client)
     {
       // Count of bytes already placed in _recordBuffer during this drain.
       int offset = 0;
@@ -345,7 +345,7 @@ namespace EvtaZa.CoreAudio.Capture
       OnTransmit(_recordBuffer, offset);
     }
 
-    private void OnTransmit(byte[] o, int p)
+    private void OnTransmit(byte[] buffer, int bytesRecorded)
     {
       _numberOfPackets++;
       // Skew is the elapsed time beyond the requested latency: 130 ms elapsed against 100 ms
@@ -358,21 +358,21 @@ namespace EvtaZa.CoreAudio.Capture
         if (_startElapsedTimer.ElapsedMilliseconds > _desiredLatencyRequestMilliseconds) {
           skewMs = (int)(_startElapsedTimer.ElapsedMilliseconds - _desiredLatencyRequestMilliseconds);
         }
-        var h2 = SkewCalculated;
-        if (h2 != null)
-          h2(this, new SkewCalculatedEventArgs(skewMs));
+        var skewHandler = SkewCalculated;
+        if (skewHandler != null)
+          skewHandler(this, new SkewCalculatedEventArgs(skewMs));
       }
 
       // Handlers run on the record thread and receive the shared buffer, which the next drain
       // overwrites.
-      var h = DataAvailable;
-      if (h != null)
-        h(this, new WaveInEventArgs(o, p));
+      var dataHandler = DataAvailable;
+      if (dataHandler != null)
+        dataHandler(this, new WaveInEventArgs(buffer, bytesRecorded));
 
       // Raised after every chunk, not just the first.
-      var h3 = CaptureStarted;
-      if (h3 != null)
-        h3(this, new CaptureStartedEventArgs());
+      var startedHandler = CaptureStarted;
+      if (startedHandler != null)
+        startedHandler(this, new CaptureStartedEventArgs());
     }
 
     public IVolumeController DeviceVolume {

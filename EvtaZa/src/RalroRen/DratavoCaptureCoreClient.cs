@@ -19,8 +19,8 @@ namespace EvtaZa.RalroRen
         private WaveFormat _waveOutputFormat;
         private BufferedWaveProvider _waveSourceBuffer;
         private MediaFoundation.MFResampler _mfWaveResampler;
-        private int _bytesPerMilliSourceFormat;
-        private int _bytesPerMilliOutputFormat;
+        private int _bytesPerLatencySourceFormat;
+        private int _bytesPerLatencyOutputFormat;
         private byte[] _waveOutputBuffer;
 
         #endregion
@@ -91,15 +91,15 @@ namespace EvtaZa.RalroRen
                 DiscardOnBufferOverflow = true
             };
 
-            _bytesPerMilliSourceFormat = _waveSourceFormat.Channels*
-                                         _waveSourceFormat.SampleRate*
-                                         (_waveSourceFormat.BitsPerSample/8)/
-                                         1000*latencyMilliseconds;
+            _bytesPerLatencySourceFormat = _waveSourceFormat.Channels*
+                                           _waveSourceFormat.SampleRate*
+                                           (_waveSourceFormat.BitsPerSample/8)/
+                                           1000*latencyMilliseconds;
 
-            _bytesPerMilliOutputFormat = _waveOutputFormat.Channels*
-                                         _waveOutputFormat.SampleRate*
-                                         (_waveOutputFormat.BitsPerSample/8)/
-                                         1000*latencyMilliseconds;
+            _bytesPerLatencyOutputFormat = _waveOutputFormat.Channels*
+                                           _waveOutputFormat.SampleRate*
+                                           (_waveOutputFormat.BitsPerSample/8)/
+                                           1000*latencyMilliseconds;
 
             Logger.Debug("Device Source Format: " + _waveSourceFormat.ToLabel(), null);
             Logger.Debug("Device Output Format: " + _waveOutputFormat.ToLabel(), null);
@@ -123,12 +123,12 @@ namespace EvtaZa.RalroRen
 
             //once our buffer holds at least latencyMilliseconds of audio, we read from it and resample the result,
             //so that we output the appropriate amount of data and process lagging audio from the capture device.
-            var cnt = _mfWaveResampler.Read(_waveOutputBuffer, 0, Math.Min(_waveOutputBuffer.Length,
-                                                   (_waveSourceBuffer.BufferedBytes/_bytesPerMilliSourceFormat) * _bytesPerMilliOutputFormat));
+            var bytesRead = _mfWaveResampler.Read(_waveOutputBuffer, 0, Math.Min(_waveOutputBuffer.Length,
+                                                   (_waveSourceBuffer.BufferedBytes/_bytesPerLatencySourceFormat) * _bytesPerLatencyOutputFormat));
 
-            if (DataAvailable != null && cnt > 0)
+            if (DataAvailable != null && bytesRead > 0)
             {
-                DataAvailable(this, new WaveInEventArgs(_waveOutputBuffer, cnt));
+                DataAvailable(this, new WaveInEventArgs(_waveOutputBuffer, bytesRead));
             }
         }
 

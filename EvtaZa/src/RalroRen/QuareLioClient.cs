@@ -248,13 +248,13 @@ namespace EvtaZa.RalroRen
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public float GetMasterVolume(AudioDeviceInfo deviceId)
+		public float GetMasterVolume(AudioDeviceInfo deviceInfo)
 		{
 			throw new System.NotImplementedException();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void SetMasterVolume(AudioDeviceInfo deviceId, float volume)
+		public void SetMasterVolume(AudioDeviceInfo deviceInfo, float volume)
 		{
 			throw new System.NotImplementedException();
 		}

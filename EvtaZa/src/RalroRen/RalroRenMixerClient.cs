@@ -73,9 +73,9 @@ namespace EvtaZa.RalroRen
             }
         }
 
-        private void Tick(object o, ElapsedEventArgs p)
+        private void Tick(object sender, ElapsedEventArgs e)
         {
-            ((Timer)o).Stop();
+            ((Timer)sender).Stop();
             try
             {
                 UpdateDevices();
@@ -83,7 +83,7 @@ namespace EvtaZa.RalroRen
             finally
             {
                 if (_deviceTimer != null)
-                    ((Timer)o).Start();
+                    ((Timer)sender).Start();
             }
         }
 
@@ -247,8 +247,8 @@ namespace EvtaZa.RalroRen
         /// </returns>
         public AudioDeviceInfo GetDefaultCaptureDevice()
         {
-            var device = AudioMixerDevice.GetWaveInId(0);
-            return device == -1 ? null : CreateDeviceInfo(new AudioMixerDevice(DeviceFlow.Capture, device));
+            var deviceId = AudioMixerDevice.GetWaveInId(0);
+            return deviceId == -1 ? null : CreateDeviceInfo(new AudioMixerDevice(DeviceFlow.Capture, deviceId));
         }
 
         /// <summary>
@@ -259,8 +259,8 @@ namespace EvtaZa.RalroRen
         /// </returns>
         public AudioDeviceInfo GetDefaultRenderDevice()
         {
-            var device = AudioMixerDevice.GetWaveOutId(0);
-            return device == -1 ? null : CreateDeviceInfo(new AudioMixerDevice(DeviceFlow.Render, device));
+            var deviceId = AudioMixerDevice.GetWaveOutId(0);
+            return deviceId == -1 ? null : CreateDeviceInfo(new AudioMixerDevice(DeviceFlow.Render, deviceId));
         }
 
         /// <summary>
@@ -278,11 +278,11 @@ namespace EvtaZa.RalroRen
         /// <summary>
         /// Gets the master volume of the endpoint.
         /// </summary>
-        /// <param name="deviceId">The device to get the volume from.</param>
+        /// <param name="deviceInfo">The device to get the volume from.</param>
         /// <returns>
         /// The master volume for the selected device.
         /// </returns>
-        public float GetMasterVolume(AudioDeviceInfo deviceId)
+        public float GetMasterVolume(AudioDeviceInfo deviceInfo)
         {
             throw new NotImplementedException();
         }
@@ -290,9 +290,9 @@ namespace EvtaZa.RalroRen
         /// <summary>
         /// Sets the master volume.
         /// </summary>
-        /// <param name="deviceId">The device to set the volume on.</param>
+        /// <param name="deviceInfo">The device to set the volume on.</param>
         /// <param name="volume">The volume to set the device to.</param>
-        public void SetMasterVolume(AudioDeviceInfo deviceId, float volume)
+        public void SetMasterVolume(AudioDeviceInfo deviceInfo, float volume)
         {
             throw new NotImplementedException();
         }

@@ -340,11 +340,11 @@ namespace EvtaZa.RalroRen
             {
                 DeviceID = device.DeviceId.ToString(CultureInfo.InvariantCulture),
                 Flow = device.Flow,
-                State = (DeviceState)(device.LineInfo.MixerLine.cConnections > 0 ? 1 : 0),
+                State = device.LineInfo.MixerLine.cConnections > 0 ? DeviceState.Active : DeviceState.Unknown,
                 Title = device.DeviceName,
                 EpDeviceTitle = device.DeviceName,
                 Role = DeviceRole.Communications,
-                Kind = (DeviceKind)(device.LineInfo.MixerLine.dwComponentType == AudioMixerLineComponentType.DestinationSpeakers ? 1 : (device.LineInfo.MixerLine.dwComponentType == AudioMixerLineComponentType.DestinationWaveIn ? 2 : 0))
+                Kind = device.LineInfo.MixerLine.dwComponentType == AudioMixerLineComponentType.DestinationSpeakers ? DeviceKind.Speakers : (device.LineInfo.MixerLine.dwComponentType == AudioMixerLineComponentType.DestinationWaveIn ? DeviceKind.Microphone : DeviceKind.Unknown)
             };
         }
 

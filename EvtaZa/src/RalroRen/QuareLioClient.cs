@@ -116,8 +116,8 @@ namespace EvtaZa.RalroRen
 
 			device.State = newState;
 
-			var tmp = DeviceStateChanged;
-			if (tmp != null) tmp(this, new ClientNotificationArgs(device));
+			var handler = DeviceStateChanged;
+			if (handler != null) handler(this, new ClientNotificationArgs(device));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -135,8 +135,8 @@ namespace EvtaZa.RalroRen
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void OnDefaultDeviceChanged(DeviceFlow flow, DeviceRole deviceRole, string defaultDeviceId)
 		{
-			var tmp = DeviceDefaultChanged;
-			if (tmp != null) tmp(this, new ClientNotificationArgs(flow == DeviceFlow.Render ? _snapshot.DefaultRenderDevice : _snapshot.DefaultCaptureDevice));
+			var handler = DeviceDefaultChanged;
+			if (handler != null) handler(this, new ClientNotificationArgs(flow == DeviceFlow.Render ? _snapshot.DefaultRenderDevice : _snapshot.DefaultCaptureDevice));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -313,8 +313,8 @@ namespace EvtaZa.RalroRen
 		{
 			DeviceKind kind;
 
-			string[] strArray = string.IsNullOrEmpty(title) ? new string[0] : title.Split(new char[] { ' ' });
-			title = ((strArray.Length != 0) ? strArray[0] : string.Empty);
+			string[] words = string.IsNullOrEmpty(title) ? new string[0] : title.Split(new char[] { ' ' });
+			title = ((words.Length != 0) ? words[0] : string.Empty);
 			if (!Enum.TryParse<DeviceKind>(title, out kind))
 				return DeviceKind.Unknown;
 

@@ -273,12 +273,12 @@ namespace EvtaZa.RalroRen
 
         private void client_DeviceDefaultChanged(object sender, NotificationDefaultArgs args)
         {
-            OnDefaultDeviceChanged((DeviceFlow)(int)args.DataFlow, (DeviceRole)(int)args.DeviceRole, args.DeviceID);
+            OnDefaultDeviceChanged((DeviceFlow)args.DataFlow, (DeviceRole)args.DeviceRole, args.DeviceID);
         }
 
         private void client_DeviceStateChanged(object sender, NotificationStateArgs args)
         {
-            OnDeviceStateChanged(args.DeviceID, (DeviceState)(int)args.DeviceState);
+            OnDeviceStateChanged(args.DeviceID, (DeviceState)args.DeviceState);
         }
 
         private void client_DeviceRemoved(object sender, NotificationArgs args)
@@ -309,12 +309,12 @@ namespace EvtaZa.RalroRen
             }
             
             result.DeviceID = id;
-            result.Flow = flow == null ? (DeviceFlow)CoreDeviceClient.GetDeviceFlow(device) : (DeviceFlow)flow.Value;
-            result.State = state == null ? (DeviceState)CoreDeviceClient.GetDeviceState(device) : (DeviceState)(int)state.Value;
+            result.Flow = flow == null ? (DeviceFlow)CoreDeviceClient.GetDeviceFlow(device) : flow.Value;
+            result.State = state == null ? (DeviceState)CoreDeviceClient.GetDeviceState(device) : state.Value;
             result.Title = store.FriendlyName;
             result.EpDeviceTitle = store.InterfaceFriendlyName;
             result.Kind = CreateDeviceKind(store.FriendlyName);
-            result.Role = role == null ? DeviceRole.Unknown : (DeviceRole)(int)role.Value;
+            result.Role = role == null ? DeviceRole.Unknown : role.Value;
             result.Fingerprint = store.PortPath;
             result.Format = String.Empty;
 
@@ -359,8 +359,8 @@ namespace EvtaZa.RalroRen
         {
             DeviceKind result;
 
-            var kind = String.IsNullOrEmpty(name) ? new string[0] : name.Split(' ');
-            name = kind.Length > 0 ? kind[0] : string.Empty;
+            var words = String.IsNullOrEmpty(name) ? new string[0] : name.Split(' ');
+            name = words.Length > 0 ? words[0] : string.Empty;
             if (!Enum.TryParse(name, out result))
             {
                 return DeviceKind.Unknown;

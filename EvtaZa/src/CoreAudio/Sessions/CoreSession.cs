@@ -106,20 +106,20 @@ namespace EvtaZa.CoreAudio.Sessions
     public class CoreSessionNotification : IAudioSessionNotification
     {
         internal event EventHandler<NewSessionArgs> OnSessionCreate;
-        public void OnSessionCreated(IAudioSessionControl NewSession)
+        public void OnSessionCreated(IAudioSessionControl newSession)
         {
             EventHandler<NewSessionArgs> handler = OnSessionCreate;
             if (handler != null)
-                handler(this, new NewSessionArgs(NewSession));
+                handler(this, new NewSessionArgs(newSession));
         }
     }
     public class NewSessionArgs : EventArgs
     {
-        public IAudioSessionControl session { get; private set; }
+        public IAudioSessionControl Session { get; private set; }
 
-        public NewSessionArgs(IAudioSessionControl s)
+        public NewSessionArgs(IAudioSessionControl session)
         {
-            this.session = s;
+            this.Session = session;
         }
     }
 }

@@ -26,9 +26,9 @@ namespace EvtaZa.CoreAudio.Sessions {
                 public string DisplayName {
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         get {
-                                string text1;
-                                Marshal.ThrowExceptionForHR(this.audioSessionControl.GetDisplayName(out text1));
-                                return text1;
+                                string displayName;
+                                Marshal.ThrowExceptionForHR(this.audioSessionControl.GetDisplayName(out displayName));
+                                return displayName;
                         }
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         set {
@@ -39,9 +39,9 @@ namespace EvtaZa.CoreAudio.Sessions {
                 public string IconPath {
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         get {
-                                string text1;
-                                Marshal.ThrowExceptionForHR(this.audioSessionControl.GetIconPath(out text1));
-                                return text1;
+                                string iconPath;
+                                Marshal.ThrowExceptionForHR(this.audioSessionControl.GetIconPath(out iconPath));
+                                return iconPath;
                         }
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         set {
@@ -52,9 +52,9 @@ namespace EvtaZa.CoreAudio.Sessions {
                 public Guid GroupingParam {
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         get {
-                                Guid guid1;
-                                Marshal.ThrowExceptionForHR(this.audioSessionControl.GetGroupingParam(out guid1));
-                                return guid1;
+                                Guid groupingId;
+                                Marshal.ThrowExceptionForHR(this.audioSessionControl.GetGroupingParam(out groupingId));
+                                return groupingId;
                         }
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         set {

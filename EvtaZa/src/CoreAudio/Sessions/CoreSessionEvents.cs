@@ -19,24 +19,24 @@ namespace EvtaZa.CoreAudio.Sessions {
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         add {
                                 EventHandler<OnDisplayNameChangedArgs> handler = this.displayNameChanged;
-                                EventHandler<OnDisplayNameChangedArgs> handler2;
+                                EventHandler<OnDisplayNameChangedArgs> previous;
                                 do {
-                                        handler2 = handler;
-                                        EventHandler<OnDisplayNameChangedArgs> handler3 = (EventHandler<OnDisplayNameChangedArgs>)Delegate.Combine(handler2, value);
-                                        handler = Interlocked.CompareExchange<EventHandler<OnDisplayNameChangedArgs>>(ref this.displayNameChanged, handler3, handler2);
+                                        previous = handler;
+                                        EventHandler<OnDisplayNameChangedArgs> updated = (EventHandler<OnDisplayNameChangedArgs>)Delegate.Combine(previous, value);
+                                        handler = Interlocked.CompareExchange<EventHandler<OnDisplayNameChangedArgs>>(ref this.displayNameChanged, updated, previous);
                                 }
-                                while ((object)handler != (object)handler2);
+                                while ((object)handler != (object)previous);
                         }
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         remove {
                                 EventHandler<OnDisplayNameChangedArgs> handler = this.displayNameChanged;
-                                EventHandler<OnDisplayNameChangedArgs> handler2;
+                                EventHandler<OnDisplayNameChangedArgs> previous;
                                 do {
-                                        handler2 = handler;
-                                        EventHandler<OnDisplayNameChangedArgs> handler3 = (EventHandler<OnDisplayNameChangedArgs>)Delegate.Remove(handler2, value);
-                                        handler = Interlocked.CompareExchange<EventHandler<OnDisplayNameChangedArgs>>(ref this.displayNameChanged, handler3, handler2);
+                                        previous = handler;
+                                        EventHandler<OnDisplayNameChangedArgs> updated = (EventHandler<OnDisplayNameChangedArgs>)Delegate.Remove(previous, value);
+                                        handler = Interlocked.CompareExchange<EventHandler<OnDisplayNameChangedArgs>>(ref this.displayNameChanged, updated, previous);
                                 }
-                                while ((object)handler != (object)handler2);
+                                while ((object)handler != (object)previous);
                         }
                 }
 
@@ -44,24 +44,24 @@ namespace EvtaZa.CoreAudio.Sessions {
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         add {
                                 EventHandler<OnIconPathChangedArgs> handler = this.iconPathChanged;
-                                EventHandler<OnIconPathChangedArgs> handler2;
+                                EventHandler<OnIconPathChangedArgs> previous;
                                 do {
-                                        handler2 = handler;
-                                        EventHandler<OnIconPathChangedArgs> handler3 = (EventHandler<OnIconPathChangedArgs>)Delegate.Combine(handler2, value);
-                                        handler = Interlocked.CompareExchange<EventHandler<OnIconPathChangedArgs>>(ref this.iconPathChanged, handler3, handler2);
+                                        previous = handler;
+                                        EventHandler<OnIconPathChangedArgs> updated = (EventHandler<OnIconPathChangedArgs>)Delegate.Combine(previous, value);
+                                        handler = Interlocked.CompareExchange<EventHandler<OnIconPathChangedArgs>>(ref this.iconPathChanged, updated, previous);
                                 }
-                                while ((object)handler != (object)handler2);
+                                while ((object)handler != (object)previous);
                         }
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         remove {
                                 EventHandler<OnIconPathChangedArgs> handler = this.iconPathChanged;
-                                EventHandler<OnIconPathChangedArgs> handler2;
+                                EventHandler<OnIconPathChangedArgs> previous;
                                 do {
-                                        handler2 = handler;
-                                        EventHandler<OnIconPathChangedArgs> handler3 = (EventHandler<OnIconPathChangedArgs>)Delegate.Remove(handler2, value);
-                                        handler = Interlocked.CompareExchange<EventHandler<OnIconPathChangedArgs>>(ref this.iconPathChanged, handler3, handler2);
+                                        previous = handler;
+                                        EventHandler<OnIconPathChangedArgs> updated = (EventHandler<OnIconPathChangedArgs>)Delegate.Remove(previous, value);
+                                        handler = Interlocked.CompareExchange<EventHandler<OnIconPathChangedArgs>>(ref this.iconPathChanged, updated, previous);
                                 }
-                                while ((object)handler != (object)handler2);
+                                while ((object)handler != (object)previous);
                         }
                 }
 
@@ -69,24 +69,24 @@ namespace EvtaZa.CoreAudio.Sessions {
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         add {
                                 EventHandler<OnSimpleVolumeChangedArgs> handler = this.simpleVolumeChanged;
-                                EventHandler<OnSimpleVolumeChangedArgs> handler2;
+                                EventHandler<OnSimpleVolumeChangedArgs> previous;
                                 do {
-                                        handler2 = handler;
-                                        EventHandler<OnSimpleVolumeChangedArgs> handler3 = (EventHandler<OnSimpleVolumeChangedArgs>)Delegate.Combine(handler2, value);
-                                        handler = Interlocked.CompareExchange<EventHandler<OnSimpleVolumeChangedArgs>>(ref this.simpleVolumeChanged, handler3, handler2);
+                                        previous = handler;
+                                        EventHandler<OnSimpleVolumeChangedArgs> updated = (EventHandler<OnSimpleVolumeChangedArgs>)Delegate.Combine(previous, value);
+                                        handler = Interlocked.CompareExchange<EventHandler<OnSimpleVolumeChangedArgs>>(ref this.simpleVolumeChanged, updated, previous);
                                 }
-                                while ((object)handler != (object)handler2);
+                                while ((object)handler != (object)previous);
                         }
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         remove {
                                 EventHandler<OnSimpleVolumeChangedArgs> handler = this.simpleVolumeChanged;
-                                EventHandler<OnSimpleVolumeChangedArgs> handler2;
+                                EventHandler<OnSimpleVolumeChangedArgs> previous;
                                 do {
-                                        handler2 = handler;
-                                        EventHandler<OnSimpleVolumeChangedArgs> handler3 = (EventHandler<OnSimpleVolumeChangedArgs>)Delegate.Remove(handler2, value);
-                                        handler = Interlocked.CompareExchange<EventHandler<OnSimpleVolumeChangedArgs>>(ref this.simpleVolumeChanged, handler3, handler2);
+                                        previous = handler;
+                                        EventHandler<OnSimpleVolumeChangedArgs> updated = (EventHandler<OnSimpleVolumeChangedArgs>)Delegate.Remove(previous, value);
+                                        handler = Interlocked.CompareExchange<EventHandler<OnSimpleVolumeChangedArgs>>(ref this.simpleVolumeChanged, updated, previous);
                                 }
-                                while ((object)handler != (object)handler2);
+                                while ((object)handler != (object)previous);
                         }
                 }
 
@@ -94,24 +94,24 @@ namespace EvtaZa.CoreAudio.Sessions {
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         add {
                                 EventHandler<OnChannelVolumeChangedArgs> handler = this.channelVolumeChanged;
-                                EventHandler<OnChannelVolumeChangedArgs> handler2;
+                                EventHandler<OnChannelVolumeChangedArgs> previous;
                                 do {
-                                        handler2 = handler;
-                                        EventHandler<OnChannelVolumeChangedArgs> handler3 = (EventHandler<OnChannelVolumeChangedArgs>)Delegate.Combine(handler2, value);
-                                        handler = Interlocked.CompareExchange<EventHandler<OnChannelVolumeChangedArgs>>(ref this.channelVolumeChanged, handler3, handler2);
+                                        previous = handler;
+                                        EventHandler<OnChannelVolumeChangedArgs> updated = (EventHandler<OnChannelVolumeChangedArgs>)Delegate.Combine(previous, value);
+                                        handler = Interlocked.CompareExchange<EventHandler<OnChannelVolumeChangedArgs>>(ref this.channelVolumeChanged, updated, previous);
                                 }
-                                while ((object)handler != (object)handler2);
+                                while ((object)handler != (object)previous);
                         }
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         remove {
                                 EventHandler<OnChannelVolumeChangedArgs> handler = this.channelVolumeChanged;
-                                EventHandler<OnChannelVolumeChangedArgs> handler2;
+                                EventHandler<OnChannelVolumeChangedArgs> previous;
                                 do {
-                                        handler2 = handler;
-                                        EventHandler<OnChannelVolumeChangedArgs> handler3 = (EventHandler<OnChannelVolumeChangedArgs>)Delegate.Remove(handler2, value);
-                                        handler = Interlocked.CompareExchange<EventHandler<OnChannelVolumeChangedArgs>>(ref this.channelVolumeChanged, handler3, handler2);
+                                        previous = handler;
+                                        EventHandler<OnChannelVolumeChangedArgs> updated = (EventHandler<OnChannelVolumeChangedArgs>)Delegate.Remove(previous, value);
+                                        handler = Interlocked.CompareExchange<EventHandler<OnChannelVolumeChangedArgs>>(ref this.channelVolumeChanged, updated, previous);
                                 }
-                                while ((object)handler != (object)handler2);
+                                while ((object)handler != (object)previous);
                         }
                 }
 
@@ -119,24 +119,24 @@ namespace EvtaZa.CoreAudio.Sessions {
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         add {
                                 EventHandler<OnGroupingParamChangedArgs> handler = this.groupingParamChanged;
-                                EventHandler<OnGroupingParamChangedArgs> handler2;
+                                EventHandler<OnGroupingParamChangedArgs> previous;
                                 do {
-                                        handler2 = handler;
-                                        EventHandler<OnGroupingParamChangedArgs> handler3 = (EventHandler<OnGroupingParamChangedArgs>)Delegate.Combine(handler2, value);
-                                        handler = Interlocked.CompareExchange<EventHandler<OnGroupingParamChangedArgs>>(ref this.groupingParamChanged, handler3, handler2);
+                                        previous = handler;
+                                        EventHandler<OnGroupingParamChangedArgs> updated = (EventHandler<OnGroupingParamChangedArgs>)Delegate.Combine(previous, value);
+                                        handler = Interlocked.CompareExchange<EventHandler<OnGroupingParamChangedArgs>>(ref this.groupingParamChanged, updated, previous);
                                 }
-                                while ((object)handler != (object)handler2);
+                                while ((object)handler != (object)previous);
                         }
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         remove {
                                 EventHandler<OnGroupingParamChangedArgs> handler = this.groupingParamChanged;
-                                EventHandler<OnGroupingParamChangedArgs> handler2;
+                                EventHandler<OnGroupingParamChangedArgs> previous;
                                 do {
-                                        handler2 = handler;
-                                        EventHandler<OnGroupingParamChangedArgs> handler3 = (EventHandler<OnGroupingParamChangedArgs>)Delegate.Remove(handler2, value);
-                                        handler = Interlocked.CompareExchange<EventHandler<OnGroupingParamChangedArgs>>(ref this.groupingParamChanged, handler3, handler2);
+                                        previous = handler;
+                                        EventHandler<OnGroupingParamChangedArgs> updated = (EventHandler<OnGroupingParamChangedArgs>)Delegate.Remove(previous, value);
+                                        handler = Interlocked.CompareExchange<EventHandler<OnGroupingParamChangedArgs>>(ref this.groupingParamChanged, updated, previous);
                                 }
-                                while ((object)handler != (object)handler2);
+                                while ((object)handler != (object)previous);
                         }
                 }
 
@@ -144,24 +144,24 @@ namespace EvtaZa.CoreAudio.Sessions {
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         add {
                                 EventHandler<OnStateChangedArgs> handler = this.stateChanged;
-                                EventHandler<OnStateChangedArgs> handler2;
+                                EventHandler<OnStateChangedArgs> previous;
                                 do {
-                                        handler2 = handler;
-                                        EventHandler<OnStateChangedArgs> handler3 = (EventHandler<OnStateChangedArgs>)Delegate.Combine(handler2, value);
-                                        handler = Interlocked.CompareExchange<EventHandler<OnStateChangedArgs>>(ref this.stateChanged, handler3, handler2);
+                                        previous = handler;
+                                        EventHandler<OnStateChangedArgs> updated = (EventHandler<OnStateChangedArgs>)Delegate.Combine(previous, value);
+                                        handler = Interlocked.CompareExchange<EventHandler<OnStateChangedArgs>>(ref this.stateChanged, updated, previous);
                                 }
-                                while ((object)handler != (object)handler2);
+                                while ((object)handler != (object)previous);
                         }
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         remove {
                                 EventHandler<OnStateChangedArgs> handler = this.stateChanged;
-                                EventHandler<OnStateChangedArgs> handler2;
+                                EventHandler<OnStateChangedArgs> previous;
                                 do {
-                                        handler2 = handler;
-                                        EventHandler<OnStateChangedArgs> handler3 = (EventHandler<OnStateChangedArgs>)Delegate.Remove(handler2, value);
-                                        handler = Interlocked.CompareExchange<EventHandler<OnStateChangedArgs>>(ref this.stateChanged, handler3, handler2);
+                                        previous = handler;
+                                        EventHandler<OnStateChangedArgs> updated = (EventHandler<OnStateChangedArgs>)Delegate.Remove(previous, value);
+                                        handler = Interlocked.CompareExchange<EventHandler<OnStateChangedArgs>>(ref this.stateChanged, updated, previous);
                                 }
-                                while ((object)handler != (object)handler2);
+                                while ((object)handler != (object)previous);
                         }
                 }
 
@@ -169,24 +169,24 @@ namespace EvtaZa.CoreAudio.Sessions {
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         add {
                                 EventHandler<OnSessionDisconnectedArgs> handler = this.sessionDisconnected;
-                                EventHandler<OnSessionDisconnectedArgs> handler2;
+                                EventHandler<OnSessionDisconnectedArgs> previous;
                                 do {
-                                        handler2 = handler;
-                                        EventHandler<OnSessionDisconnectedArgs> handler3 = (EventHandler<OnSessionDisconnectedArgs>)Delegate.Combine(handler2, value);
-                                        handler = Interlocked.CompareExchange<EventHandler<OnSessionDisconnectedArgs>>(ref this.sessionDisconnected, handler3, handler2);
+                                        previous = handler;
+                                        EventHandler<OnSessionDisconnectedArgs> updated = (EventHandler<OnSessionDisconnectedArgs>)Delegate.Combine(previous, value);
+                                        handler = Interlocked.CompareExchange<EventHandler<OnSessionDisconnectedArgs>>(ref this.sessionDisconnected, updated, previous);
                                 }
-                                while ((object)handler != (object)handler2);
+                                while ((object)handler != (object)previous);
                         }
                         [MethodImpl(MethodImplOptions.NoInlining)]
                         remove {
                                 EventHandler<OnSessionDisconnectedArgs> handler = this.sessionDisconnected;
-                                EventHandler<OnSessionDisconnectedArgs> handler2;
+                                EventHandler<OnSessionDisconnectedArgs> previous;
                                 do {
-                                        handler2 = handler;
-                                        EventHandler<OnSessionDisconnectedArgs> handler3 = (EventHandler<OnSessionDisconnectedArgs>)Delegate.Remove(handler2, value);
-                                        handler = Interlocked.CompareExchange<EventHandler<OnSessionDisconnectedArgs>>(ref this.sessionDisconnected, handler3, handler2);
+                                        previous = handler;
+                                        EventHandler<OnSessionDisconnectedArgs> updated = (EventHandler<OnSessionDisconnectedArgs>)Delegate.Remove(previous, value);
+                                        handler = Interlocked.CompareExchange<EventHandler<OnSessionDisconnectedArgs>>(ref this.sessionDisconnected, updated, previous);
                                 }
-                                while ((object)handler != (object)handler2);
+                                while ((object)handler != (object)previous);
                         }
                 }
 
@@ -194,63 +194,63 @@ namespace EvtaZa.CoreAudio.Sessions {
                 // Methods
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 public int OnDisplayNameChanged(string displayName, ref Guid eventContext) {
-                        EventHandler<OnDisplayNameChangedArgs> handler1 = this.displayNameChanged;
-                        if (handler1 != null) {
-                                handler1(this, new OnDisplayNameChangedArgs(displayName, eventContext));
+                        EventHandler<OnDisplayNameChangedArgs> handler = this.displayNameChanged;
+                        if (handler != null) {
+                                handler(this, new OnDisplayNameChangedArgs(displayName, eventContext));
                         }
                         return 0;
                 }
 
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 public int OnIconPathChanged(string iconPath, ref Guid eventContext) {
-                        EventHandler<OnIconPathChangedArgs> handler1 = this.iconPathChanged;
-                        if (handler1 != null) {
-                                handler1(this, new OnIconPathChangedArgs(iconPath, eventContext));
+                        EventHandler<OnIconPathChangedArgs> handler = this.iconPathChanged;
+                        if (handler != null) {
+                                handler(this, new OnIconPathChangedArgs(iconPath, eventContext));
                         }
                         return 0;
                 }
 
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 public int OnSimpleVolumeChanged(float volume, bool isMuted, ref Guid eventContext) {
-                        EventHandler<OnSimpleVolumeChangedArgs> handler1 = this.simpleVolumeChanged;
-                        if (handler1 != null) {
-                                handler1(this, new OnSimpleVolumeChangedArgs(volume, isMuted, eventContext));
+                        EventHandler<OnSimpleVolumeChangedArgs> handler = this.simpleVolumeChanged;
+                        if (handler != null) {
+                                handler(this, new OnSimpleVolumeChangedArgs(volume, isMuted, eventContext));
                         }
                         return 0;
                 }
 
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 public int OnChannelVolumeChanged(uint channelCount, IntPtr newVolumes, uint channelIndex, ref Guid eventContext) {
-                        EventHandler<OnChannelVolumeChangedArgs> handler1 = this.channelVolumeChanged;
-                        if (handler1 != null) {
-                                handler1(this, new OnChannelVolumeChangedArgs(channelCount, newVolumes, channelIndex, eventContext));
+                        EventHandler<OnChannelVolumeChangedArgs> handler = this.channelVolumeChanged;
+                        if (handler != null) {
+                                handler(this, new OnChannelVolumeChangedArgs(channelCount, newVolumes, channelIndex, eventContext));
                         }
                         return 0;
                 }
 
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 public int OnGroupingParamChanged(ref Guid groupingId, ref Guid eventContext) {
-                        EventHandler<OnGroupingParamChangedArgs> handler1 = this.groupingParamChanged;
-                        if (handler1 != null) {
-                                handler1(this, new OnGroupingParamChangedArgs(groupingId, eventContext));
+                        EventHandler<OnGroupingParamChangedArgs> handler = this.groupingParamChanged;
+                        if (handler != null) {
+                                handler(this, new OnGroupingParamChangedArgs(groupingId, eventContext));
                         }
                         return 0;
                 }
 
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 public int OnStateChanged(AudioSessionState state) {
-                        EventHandler<OnStateChangedArgs> handler1 = this.stateChanged;
-                        if (handler1 != null) {
-                                handler1(this, new OnStateChangedArgs(state));
+                        EventHandler<OnStateChangedArgs> handler = this.stateChanged;
+                        if (handler != null) {
+                                handler(this, new OnStateChangedArgs(state));
                         }
                         return 0;
                 }
 
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 public int OnSessionDisconnected(AudioSessionDisconnectReason disconnectReason) {
-                        EventHandler<OnSessionDisconnectedArgs> handler1 = this.sessionDisconnected;
-                        if (handler1 != null) {
-                                handler1(this, new OnSessionDisconnectedArgs(disconnectReason));
+                        EventHandler<OnSessionDisconnectedArgs> handler = this.sessionDisconnected;
+                        if (handler != null) {
+                                handler(this, new OnSessionDisconnectedArgs(disconnectReason));
                         }
                         return 0;
                 }

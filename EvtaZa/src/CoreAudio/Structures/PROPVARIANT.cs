@@ -63,24 +63,24 @@ namespace EvtaZa.CoreAudio.Structures {
 
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 private byte[] GetBlob() {
-                        byte[] buffer1 = new byte[this.blobVal.Length];
-                        Marshal.Copy(this.blobVal.Data, buffer1, 0, buffer1.Length);
-                        return buffer1;
+                        byte[] blob = new byte[this.blobVal.Length];
+                        Marshal.Copy(this.blobVal.Data, blob, 0, blob.Length);
+                        return blob;
                 }
 
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 public T[] GetBlobAsArrayOf<T>() {
-                        int num1 = this.blobVal.Length;
-                        int num2 = Marshal.SizeOf((object)Activator.CreateInstance(typeof(T)));
-                        if ((num1 % num2) != 0) {
-                                throw new InvalidDataException(string.Format(Bom6wduFMbvfxqeqs9.P3rujkiV8mRMEcZPw3.kltJBcCeLv(11350), num1, num2));
+                        int blobLength = this.blobVal.Length;
+                        int elementSize = Marshal.SizeOf(Activator.CreateInstance(typeof(T)));
+                        if ((blobLength % elementSize) != 0) {
+                                throw new InvalidDataException(string.Format(Bom6wduFMbvfxqeqs9.P3rujkiV8mRMEcZPw3.kltJBcCeLv(11350), blobLength, elementSize));
                         }
-                        int length = num1 / num2;
-                        T[] localArray = new T[length];
-                        for (int num4 = 0; num4 < length; num4++) {
-                                localArray[num4] = (T)Marshal.PtrToStructure(new IntPtr(((long)this.blobVal.Data) + (num4 * num2)), typeof(T));
+                        int length = blobLength / elementSize;
+                        T[] elements = new T[length];
+                        for (int index = 0; index < length; index++) {
+                                elements[index] = (T)Marshal.PtrToStructure(new IntPtr(((long)this.blobVal.Data) + (index * elementSize)), typeof(T));
                         }
-                        return localArray;
+                        return elements;
                 }
 
 

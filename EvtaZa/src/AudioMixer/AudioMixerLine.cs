@@ -42,14 +42,14 @@ namespace EvtaZa.AudioMixer
         {
             mAudioDeviceHandle = handle;
             mAudioDeviceHandleType = handleType;
-            MIXERLINE zMixerLine = new MIXERLINE();
-            zMixerLine.cbStruct = Marshal.SizeOf(zMixerLine);
-            zMixerLine.dwDestination = destinationIndex;
+            MIXERLINE mixerLine = new MIXERLINE();
+            mixerLine.cbStruct = Marshal.SizeOf(mixerLine);
+            mixerLine.dwDestination = destinationIndex;
             String nativeAudioMixerCall = "mixerGetLineInfo(IntPtr,MIXERLINE,AudioMixerFlags)";
             
             AudioMixerClient.ThrowExceptionForMM(NativeMethods.GetLineInfo(
-                handle, ref zMixerLine, (handleType | AudioMixerFlags.Mixer)),nativeAudioMixerCall);
-            MixerLine = zMixerLine;
+                handle, ref mixerLine, (handleType | AudioMixerFlags.Mixer)),nativeAudioMixerCall);
+            MixerLine = mixerLine;
         }
     }
 }

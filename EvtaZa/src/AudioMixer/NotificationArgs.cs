@@ -6,20 +6,20 @@ namespace EvtaZa.CoreAudio
 {
     public class NotificationArgs : EventArgs
     {
-        private Guid mDeviceGUid;
+        private Guid mDeviceGuid;
         private String mDeviceId;
 
-        public Guid DeviceGUid
+        public Guid DeviceGuid
         {
             [MethodImplAttribute(MethodImplOptions.NoInlining)]
             get
             {
-                return mDeviceGUid;
+                return mDeviceGuid;
             }
             [MethodImplAttribute(MethodImplOptions.NoInlining)]
             internal set
             {
-                mDeviceGUid = value;
+                mDeviceGuid = value;
             }
         }
 
@@ -40,14 +40,14 @@ namespace EvtaZa.CoreAudio
         public NotificationArgs()
         {
             DeviceID = String.Empty;
-            DeviceGUid = Guid.Empty;
+            DeviceGuid = Guid.Empty;
         }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
         public NotificationArgs(String id)
         {
             DeviceID = id;
-            DeviceGUid = Guid.Empty;
+            DeviceGuid = Guid.Empty;
         }
     }
 }

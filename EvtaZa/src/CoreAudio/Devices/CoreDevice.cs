@@ -112,7 +112,7 @@ namespace EvtaZa.CoreAudio.Devices {
 		}
 		#endregion
 		
-		#region -- initialize mehtods --
+		#region -- initialize methods --
 		private CoreAudioClient InitializeAudioClient () {
 			
 			object obj;

@@ -10,7 +10,7 @@ namespace EvtaZa.CoreAudio
 {
 	public class CoreAudioClient : IDisposable, IAudioClient
 	{
-		private IAudioClient AudioClient;
+		private IAudioClient _audioClient;
 
 		private CoreRenderClient _renderClient;
 		public CoreRenderClient AudioRenderClient => _renderClient ?? (_renderClient = GetRenderClient());
@@ -20,7 +20,7 @@ namespace EvtaZa.CoreAudio
 
 		public CoreAudioClient(IAudioClient audioClient)
 		{
-			AudioClient = audioClient;
+			_audioClient = audioClient;
 		}
 
 		public CoreRenderClient GetRenderClient()
@@ -28,7 +28,7 @@ namespace EvtaZa.CoreAudio
 			object instancePtr;
 			try
 			{
-				Marshal.ThrowExceptionForHR(AudioClient.GetService(typeof(IAudioRenderClient).GUID, out instancePtr));
+				Marshal.ThrowExceptionForHR(_audioClient.GetService(typeof(IAudioRenderClient).GUID, out instancePtr));
 			}
 			catch (COMException e)
 			{
@@ -43,7 +43,7 @@ namespace EvtaZa.CoreAudio
 			object instancePtr;
 			try
 			{
-				Marshal.ThrowExceptionForHR(AudioClient.GetService(typeof(IAudioCaptureClient).GUID, out instancePtr));
+				Marshal.ThrowExceptionForHR(_audioClient.GetService(typeof(IAudioCaptureClient).GUID, out instancePtr));
 			}
 			catch (COMException e)
 			{
@@ -56,7 +56,7 @@ namespace EvtaZa.CoreAudio
 		public int Initialize(AUDCLNT_SHAREMODE shareMode, uint streamFlags, ulong bufferDuration, ulong devicePeriod,
 		                      WaveFormat format, Guid audioSessionId = new Guid())
 		{
-			return AudioClient.Initialize(shareMode, streamFlags, bufferDuration, devicePeriod, format, audioSessionId);
+			return _audioClient.Initialize(shareMode, streamFlags, bufferDuration, devicePeriod, format, audioSessionId);
 		}
 
 		public uint GetBufferSizeEx()
@@ -76,7 +76,7 @@ namespace EvtaZa.CoreAudio
 
 		public int GetBufferSize(out uint size)
 		{
-			return AudioClient.GetBufferSize(out size);
+			return _audioClient.GetBufferSize(out size);
 		}
 
 		public ulong GetStreamLatencyEx()
@@ -96,7 +96,7 @@ namespace EvtaZa.CoreAudio
 
 		public int GetStreamLatency(out ulong latency)
 		{
-			return AudioClient.GetStreamLatency(out latency);
+			return _audioClient.GetStreamLatency(out latency);
 		}
 
 		public uint GetCurrentPaddingEx()
@@ -116,7 +116,7 @@ namespace EvtaZa.CoreAudio
 
 		public int GetCurrentPadding(out uint frameCount)
 		{
-			return AudioClient.GetCurrentPadding(out frameCount);
+			return _audioClient.GetCurrentPadding(out frameCount);
 		}
 
 		public bool IsFormatSupported(WaveFormat format)
@@ -127,7 +127,7 @@ namespace EvtaZa.CoreAudio
 
 		public bool IsFormatSupported(WaveFormat format, out WaveFormatExtensible closestMatch)
 		{
-			var result = AudioClient.IsFormatSupported(AUDCLNT_SHAREMODE.SHARED, format, out closestMatch);
+			var result = _audioClient.IsFormatSupported(AUDCLNT_SHAREMODE.SHARED, format, out closestMatch);
 
 			if (result == 0)
 				return true;
@@ -140,7 +140,7 @@ namespace EvtaZa.CoreAudio
 
 		public int IsFormatSupported(AUDCLNT_SHAREMODE shareMode, WaveFormat format, out WaveFormatExtensible closestMatch)
 		{
-			return AudioClient.IsFormatSupported(shareMode, format, out closestMatch);
+			return _audioClient.IsFormatSupported(shareMode, format, out closestMatch);
 		}
 
 		public WaveFormatExtensible GetMixFormatEx()
@@ -179,7 +179,7 @@ namespace EvtaZa.CoreAudio
 
 		public int GetMixFormat(out IntPtr format)
 		{
-			return AudioClient.GetMixFormat(out format);
+			return _audioClient.GetMixFormat(out format);
 		}
 
 		public int GetDefaultPeriod(out ulong defaultPeriod)
@@ -210,7 +210,7 @@ namespace EvtaZa.CoreAudio
 
 		public int GetDevicePeriod([Optional] out ulong processInterval, [Optional] out ulong minimumInterval)
 		{
-			return AudioClient.GetDevicePeriod(out processInterval, out minimumInterval);
+			return _audioClient.GetDevicePeriod(out processInterval, out minimumInterval);
 		}
 
 		public void StartEx()
@@ -227,7 +227,7 @@ namespace EvtaZa.CoreAudio
 
 		public int Start()
 		{
-			return AudioClient.Start();
+			return _audioClient.Start();
 		}
 
 		public void StopEx()
@@ -244,7 +244,7 @@ namespace EvtaZa.CoreAudio
 
 		public int Stop()
 		{
-			return AudioClient.Stop();
+			return _audioClient.Stop();
 		}
 
 		public void ResetEx()
@@ -261,7 +261,7 @@ namespace EvtaZa.CoreAudio
 
 		public int Reset()
 		{
-			return AudioClient.Reset();
+			return _audioClient.Reset();
 		}
 
 		public void SetEventHandleEx(IntPtr handle)
@@ -278,7 +278,7 @@ namespace EvtaZa.CoreAudio
 
 		public int SetEventHandle(IntPtr handle)
 		{
-			return AudioClient.SetEventHandle(handle);
+			return _audioClient.SetEventHandle(handle);
 		}
 
 		public object GetService(Guid interfaceId)
@@ -298,7 +298,7 @@ namespace EvtaZa.CoreAudio
 
 		public int GetService(Guid interfaceId, out object instancePtr)
 		{
-			return AudioClient.GetService(interfaceId, out instancePtr);
+			return _audioClient.GetService(interfaceId, out instancePtr);
 		}
 
 		public void Dispose()
@@ -309,10 +309,10 @@ namespace EvtaZa.CoreAudio
 
 		protected virtual void Dispose(bool disposing)
 		{
-			if (AudioClient != null)
+			if (_audioClient != null)
 			{
-				ComObject.Release(AudioClient);
-				AudioClient = null;
+				ComObject.Release(_audioClient);
+				_audioClient = null;
 			}
 		}
 

@@ -3,7 +3,6 @@
  * DeviceID.
  */
 using EvtaZa.Common;
-using EvtaZa.CoreAudio.Capture;
 using EvtaZa.CoreAudio.Interfaces;
 using EvtaZa.RalroRen;
 

@@ -13,8 +13,6 @@ namespace EvtaZa.CoreAudio.Devices {
 	using EvtaZa.CoreAudio.Sessions;
 	using EvtaZa.CoreAudio.Interfaces;
 	
-	using IAudioSessionControl = EvtaZa.CoreAudio.Interfaces.IAudioSessionControl;
-	
 	/// <summary>
 	/// Implements IMMDevice by forwarding to the stored interface, so an instance can be passed
 	/// wherever a raw device interface is expected.

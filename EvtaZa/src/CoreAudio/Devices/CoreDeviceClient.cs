@@ -18,8 +18,6 @@ namespace EvtaZa.CoreAudio.Devices {
 	
 	using EvtaZa.Common;
 	
-	using IAudioSessionControl = EvtaZa.CoreAudio.Interfaces.IAudioSessionControl;
-	
 	public class CoreDeviceClient: AudioDeviceClient<IMMDevice>, IMMNotificationClient, IDisposable {
 		
 		#region -- events --

@@ -28,8 +28,8 @@ namespace EvtaZa.CoreAudio.Capture
         public IntPtr GetBuffer(out uint numFramesToRead, out AUDCLNT_BUFFERFLAGS bufferFlags)
         {
             IntPtr pData;
-            ulong p, s;
-            GetBuffer(out pData, out numFramesToRead, out bufferFlags, out p, out s);
+            ulong devicePosition, qpcPosition;
+            GetBuffer(out pData, out numFramesToRead, out bufferFlags, out devicePosition, out qpcPosition);
             return pData;
         }
 

@@ -52,7 +52,7 @@ namespace EvtaZa
             DefaultRenderDevice = PreferredRenderDevice = _coreclient.GetDefaultRenderDevice();
         }
 
-        private void HandleDefaultDeviceChange(object s, ClientNotificationArgs e)
+        private void HandleDefaultDeviceChange(object sender, ClientNotificationArgs e)
         {
             if (e.Source.Flow == DeviceFlow.Capture)
             {
@@ -70,7 +70,7 @@ namespace EvtaZa
             }
         }
 
-        private void HandleDevicePropertyChanged(object s, ClientNotificationPropertyArgs e)
+        private void HandleDevicePropertyChanged(object sender, ClientNotificationPropertyArgs e)
         {
             if (DevicePropertyChanged != null)
             {
@@ -78,7 +78,7 @@ namespace EvtaZa
             }
         }
 
-        private void HandleDeviceStateChanged(object s, ClientNotificationArgs e)
+        private void HandleDeviceStateChanged(object sender, ClientNotificationArgs e)
         {
             if (DeviceStateChanged != null)
             {
@@ -86,7 +86,7 @@ namespace EvtaZa
             }
         }
 
-        private void HandleDeviceRemoved(object s, ClientNotificationArgs e)
+        private void HandleDeviceRemoved(object sender, ClientNotificationArgs e)
         {
             if (DeviceRemoved != null)
             {
@@ -94,7 +94,7 @@ namespace EvtaZa
             }
         }
 
-        private void HandleDeviceAdded(object s, ClientNotificationArgs e)
+        private void HandleDeviceAdded(object sender, ClientNotificationArgs e)
         {
             if (DeviceAdded != null)
             {

@@ -20,7 +20,7 @@ namespace Dratavo.Companion.Games
 		private readonly Dictionary<string, LogFileWatcher> watchers;
 		private DiabloClient diabloClient;
 
-		private string battleTag;
+		private string characterName;
 
 		public override int GameID
 		{
@@ -133,9 +133,9 @@ namespace Dratavo.Companion.Games
 					if (end == -1)
 						continue;
 					string newCharacter = line.Substring(start, end - start).Trim();
-					if (newCharacter != "Barbarian" && newCharacter != battleTag)
+					if (newCharacter != "Barbarian" && newCharacter != characterName)
 					{
-						battleTag = newCharacter;
+						characterName = newCharacter;
 						changed = true;
 					}
 				}
@@ -148,11 +148,11 @@ namespace Dratavo.Companion.Games
 		public override string GetAvatarUrl(string preferredAvatarUrl)
 		{
 			string baseResult = base.GetAvatarUrl(preferredAvatarUrl);
-			if (diabloClient == null || InGameName == null || battleTag == null)
+			if (diabloClient == null || InGameName == null || characterName == null)
 				return baseResult;
 			try
 			{
-				string result = diabloClient.GetAvatar(InGameName, battleTag);
+				string result = diabloClient.GetAvatar(InGameName, characterName);
 				if (result == null)
 					return baseResult;
 				return result;

@@ -131,7 +131,7 @@ namespace Dratavo.Companion.Games
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void UpdateUserIdentities(string leagueClientPath, string loggedRegionFilePath = null, bool clearIdentities = false)
+		private void UpdateUserIdentities(string leagueClientPath, string changedLogFilePath = null, bool clearIdentities = false)
 		{
 			if (leagueClientPath == null)
 				return;
@@ -160,7 +160,7 @@ namespace Dratavo.Companion.Games
 				AddIdentity(new GameIdentity(username, username, GameID, FriendPlatform.Native, region, null, null, BuildProfileUrl(region, username), null, null, recentLogFile.LastWriteTimeUtc));
 			}
 
-			string loggedInAs = ParseLogFileName(loggedRegionFilePath);
+			string loggedInAs = ParseLogFileName(changedLogFilePath);
 			if (loggedInAs == null)
 			{
 				if (recentLogFiles.Length != 0)

@@ -12,7 +12,6 @@ using Dratavo.Radium.GameAPI;
 using Dratavo.Radium.Overlay;
 using Dratavo.Radium.Overlay.Hooking;
 using Microsoft.Win32;
-using WoWClient = Dratavo.Radium.GameAPI.WoWClient;
 
 namespace Dratavo.Companion.Games
 {
@@ -23,7 +22,7 @@ namespace Dratavo.Companion.Games
 		private static readonly LogCategory _log = new LogCategory("GameBehavior");
 
 		// Time of the last update while the game was running; older character files are skipped.
-		private DateTime _lastExitTime;
+		private DateTime _lastUpdateTime;
 
 		// Cache the last install folder so we can enumerate characters after the game exits.
 		private string _lastInstallFolder;
@@ -41,7 +40,7 @@ namespace Dratavo.Companion.Games
 		}
 
 		// The age limit for cached API results
-		private static readonly TimeSpan _newUriCutOff = TimeSpan.FromDays(1);
+		private static readonly TimeSpan _cacheMaxAge = TimeSpan.FromDays(1);
 
 		public WoWBehavior()
 		{
@@ -68,7 +67,7 @@ namespace Dratavo.Companion.Games
 			}
 
 			// Save the last install folder so we can handle things after the game exits
-			_lastExitTime = DateTime.UtcNow;
+			_lastUpdateTime = DateTime.UtcNow;
 			_lastInstallFolder = installPath;
 		}
 
@@ -103,7 +102,7 @@ namespace Dratavo.Companion.Games
 			if (_lastInstallFolder != null)
 			{
 				EnumerateCharacters(_lastInstallFolder);
-				_lastExitTime = new DateTime();
+				_lastUpdateTime = new DateTime();
 				_lastInstallFolder = null;
 			}
 
@@ -241,7 +240,7 @@ namespace Dratavo.Companion.Games
 						var dateTime = running ? DateTime.UtcNow :
 							lastWrite;
 
-						if (dateTime >= _lastExitTime)
+						if (dateTime >= _lastUpdateTime)
 						{
 							// Character is fresh, see if we can make an API call to the game client
 							JObject apiData;
@@ -275,14 +274,14 @@ namespace Dratavo.Companion.Games
 			CacheEntry cachedResult;
 			if (_charactersByApiPath.TryGetValue(characterUri, out cachedResult) &&
 				// Use the cached profile if the file is not newer than it, or it is less than a day old
-				(cacheTime <= cachedResult.FetchedUtc || DateTime.UtcNow - cachedResult.FetchedUtc <= _newUriCutOff))
+				(cacheTime <= cachedResult.FetchedUtc || DateTime.UtcNow - cachedResult.FetchedUtc <= _cacheMaxAge))
 			{
 				_log.Debug("Returning cached result for " + characterUri);
 				return cachedResult.Profile;
 			}
 
 			// The character file is older than the last update
-			if (cacheTime < _lastExitTime)
+			if (cacheTime < _lastUpdateTime)
 			{
 				_log.Debug("Not requesting outdated character " + characterUri);
 				return null;

@@ -74,17 +74,16 @@ namespace Dratavo.Overlay
         {
             foreach (string component in components)
             {
-                string component1 = component;
                 try
                 {
-                    IOverlayComponent existing = componentSet.FirstOrDefault((c) => c.GetType().FullName.EndsWith(component1));
+                    IOverlayComponent existing = componentSet.FirstOrDefault((c) => c.GetType().FullName.EndsWith(component));
                     if (existing != null)
                     {
                         Logging.Logger.Warn(component + " is already loaded. ( " + existing);
                         continue;
                     }
 
-                    Type type = componentTypeSet.FirstOrDefault((t) => t.FullName.EndsWith(component1));
+                    Type type = componentTypeSet.FirstOrDefault((t) => t.FullName.EndsWith(component));
                     if (type == null)
                     {
                         Logging.Logger.Warn(component + " is unavailable.");
@@ -95,7 +94,7 @@ namespace Dratavo.Overlay
                 }
                 catch (Exception e)
                 {
-                    Logging.Logger.Error(e, "OverlayComponent cannot be loaded: " + component1);
+                    Logging.Logger.Error(e, "OverlayComponent cannot be loaded: " + component);
                 }
             }
         }

@@ -158,11 +158,11 @@ namespace FenlaLia.Plugins.NorsaRex
                 {
                     OverlayManager.Instance.TriggerEvent("GameDisplayOrderChanged", e.Command.DisplayOrder, e.GameID, 0);
                 }
-                List<ProcessEventArgs> list = 
+                List<ProcessEventArgs> gameProcesses = 
                     (from p in ProcessManager.Instance.Watching
                     where p.Config.GameID == e.GameID
                     select p).ToList<ProcessEventArgs>();
-                if (!list.Any<ProcessEventArgs>())
+                if (!gameProcesses.Any<ProcessEventArgs>())
                 {
                     Logger.Warn("Game command not set because game process was not running.", e);
                 }
@@ -170,30 +170,30 @@ namespace FenlaLia.Plugins.NorsaRex
                 {
                     if (e.Command.GameState != GameStates.Menu)
                     {
-                        foreach (ProcessEventArgs current in list)
+                        foreach (ProcessEventArgs process in gameProcesses)
                         {
-                            current.GameState = e.Command.GameState;
+                            process.GameState = e.Command.GameState;
                         }
                         OverlayManager.Instance.TriggerEvent("GameStateChanged", e.Command.GameState.ToString(), e.GameID, 0);
                     }
                     long hash = 0L;
                     if (e.Command.Automatch != null)
                     {
-                        AutomatchData automatch = e.Command.Automatch;
+                        AutomatchData automatchData = e.Command.Automatch;
                         Logger.Info("Automatch requested", new
                         {
                             e.GameID,
                             e.Path
                         });
-                        hash = MurmurHash2.ComputeHash(automatch.SessionID, false);
-                        Automatch automatch2 = Automatch.Lookup(hash, e.GameID);
-                        automatch2.PlayerCount = automatch.PlayerCount;
+                        hash = MurmurHash2.ComputeHash(automatchData.SessionID, false);
+                        Automatch automatch = Automatch.Lookup(hash, e.GameID);
+                        automatch.PlayerCount = automatchData.PlayerCount;
                         if (this.currentPlayer != null)
                         {
-                            automatch2.Name = this.currentPlayer.DisplayName;
-                            automatch2.Avatar = this.currentPlayer.AvatarURL;
+                            automatch.Name = this.currentPlayer.DisplayName;
+                            automatch.Avatar = this.currentPlayer.AvatarURL;
                         }
-                        automatch2.Process(e.Command.GameState, 0);
+                        automatch.Process(e.Command.GameState, 0);
                     }
                     if (e.Command.ShouldDisconnect)
                     {
@@ -339,14 +339,14 @@ namespace FenlaLia.Plugins.NorsaRex
             {
                 OverlayManager.Instance.TriggerEvent("ToggleMuteSound", 0, 0);
             }
-            VoiceUserEventData[] value = VoiceManager.Instance.Users.Select(VoicePlugin.ToVoiceUserEventData).ToArray<VoiceUserEventData>();
-            OverlayManager.Instance.TriggerEvent("VoiceUsersChanged", value, 0, senderSessionID);
+            VoiceUserEventData[] users = VoiceManager.Instance.Users.Select(VoicePlugin.ToVoiceUserEventData).ToArray<VoiceUserEventData>();
+            OverlayManager.Instance.TriggerEvent("VoiceUsersChanged", users, 0, senderSessionID);
         }
         void OnJoinSessionStatusUpdate(object sender, VoiceStatusEventArgs e)
         {
-            VoicePlugin.SendVoiceStatustEvents(e.Status);
+            VoicePlugin.SendVoiceStatusEvents(e.Status);
         }
-        static void SendVoiceStatustEvents(VoiceManagerStatus status)
+        static void SendVoiceStatusEvents(VoiceManagerStatus status)
         {
             OverlayManager.Instance.TriggerEvent("VoiceStatus", status.ToString(), 0, 0);
         }
@@ -367,10 +367,10 @@ namespace FenlaLia.Plugins.NorsaRex
                 }
                 if (e.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Reset || (e.OldItems == null && e.NewItems == null))
                 {
-                    VoiceUserEventData[] array = VoiceManager.Instance.Users.Select(VoicePlugin.ToVoiceUserEventData).ToArray<VoiceUserEventData>();
-                    if (array.Length != 0)
+                    VoiceUserEventData[] users = VoiceManager.Instance.Users.Select(VoicePlugin.ToVoiceUserEventData).ToArray<VoiceUserEventData>();
+                    if (users.Length != 0)
                     {
-                        OverlayManager.Instance.TriggerEvent("VoiceUsersChanged", array, 0, 0);
+                        OverlayManager.Instance.TriggerEvent("VoiceUsersChanged", users, 0, 0);
                         return;
                     }
                     return;
@@ -379,18 +379,18 @@ namespace FenlaLia.Plugins.NorsaRex
                 {
                     if (e.OldItems != null && e.OldItems.Count > 0)
                     {
-                        foreach (VoiceUser current in e.OldItems.Cast<VoiceUser>())
+                        foreach (VoiceUser leftUser in e.OldItems.Cast<VoiceUser>())
                         {
-                            VoiceUserEventData arg2 = VoicePlugin.ToVoiceUserEventData(current);
-                            OverlayManager.Instance.TriggerEvent("VoiceUserLeft", arg2, 0, 0);
+                            VoiceUserEventData arg = VoicePlugin.ToVoiceUserEventData(leftUser);
+                            OverlayManager.Instance.TriggerEvent("VoiceUserLeft", arg, 0, 0);
                         }
                     }
                     if (e.NewItems != null && e.NewItems.Count > 0)
                     {
-                        foreach (VoiceUser current2 in e.NewItems.Cast<VoiceUser>())
+                        foreach (VoiceUser joinedUser in e.NewItems.Cast<VoiceUser>())
                         {
-                            VoiceUserEventData arg3 = VoicePlugin.ToVoiceUserEventData(current2);
-                            OverlayManager.Instance.TriggerEvent("VoiceUserJoined", arg3, 0, 0);
+                            VoiceUserEventData arg = VoicePlugin.ToVoiceUserEventData(joinedUser);
+                            OverlayManager.Instance.TriggerEvent("VoiceUserJoined", arg, 0, 0);
                         }
                     }
                     return;
@@ -462,8 +462,8 @@ namespace FenlaLia.Plugins.NorsaRex
                     case "CopyInviteUrl":
                         if (VoiceManager.Instance.InviteUrl != null)
                         {
-                            bool flag = VoicePlugin.CopyInviteUrl();
-                            OverlayManager.Instance.TriggerEvent("CopyInviteUrlComplete", flag, 0, 0);
+                            bool copied = VoicePlugin.CopyInviteUrl();
+                            OverlayManager.Instance.TriggerEvent("CopyInviteUrlComplete", copied, 0, 0);
                         }
                         break;
                     case "GetInputDeviceVolume":

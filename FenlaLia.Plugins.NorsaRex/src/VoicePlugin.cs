@@ -478,8 +478,8 @@ namespace FenlaLia.Plugins.NorsaRex
                         }
                         else
                         {
-                            AudioManager.Instance.RecordingVolumeLevel = (double)recordingVolumeLevel;
-                            LagunaVoice.RaiseInputDeviceVolumeUpdated((double)recordingVolumeLevel);
+                            AudioManager.Instance.RecordingVolumeLevel = recordingVolumeLevel;
+                            LagunaVoice.RaiseInputDeviceVolumeUpdated(recordingVolumeLevel);
                         }
                         break;
                     case "GetOutputDeviceVolume":
@@ -494,8 +494,8 @@ namespace FenlaLia.Plugins.NorsaRex
                         }
                         else
                         {
-                            AudioManager.Instance.PlaybackVolumeLevel = (double)playbackVolumeLevel;
-                            LagunaVoice.RaiseOutputDeviceVolumeUpdated((double)playbackVolumeLevel);
+                            AudioManager.Instance.PlaybackVolumeLevel = playbackVolumeLevel;
+                            LagunaVoice.RaiseOutputDeviceVolumeUpdated(playbackVolumeLevel);
                         }
                         break;
                     default:
@@ -557,10 +557,9 @@ namespace FenlaLia.Plugins.NorsaRex
                     else
                     {
                         bool handled = true;
-                        string text = command;
-                        if (!(text == "ToggleMute"))
+                        if (!(command == "ToggleMute"))
                         {
-                            if (text == "SetVolume")
+                            if (command == "SetVolume")
                             {
                                 float volume;
                                 if (!float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out volume))
@@ -570,7 +569,7 @@ namespace FenlaLia.Plugins.NorsaRex
                                 }
                                 else
                                 {
-                                    voiceUser.Volume = (double)volume;
+                                    voiceUser.Volume = volume;
                                     LagunaVoice.RaiseUserVoiceStateChanged(voiceUser);
                                 }
                             }

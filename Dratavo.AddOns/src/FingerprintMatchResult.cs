@@ -38,9 +38,9 @@ namespace Dratavo.AddOns
         /// </summary>
         public List<long> InstalledFingerprints { get; set; }
 
-        private bool IsUnmatched(long s)
+        private bool IsUnmatched(long fingerprint)
         {
-            return !ExactFingerprints.Contains(s);
+            return !ExactFingerprints.Contains(fingerprint);
         }
 
         /// <summary>

@@ -41,9 +41,9 @@ namespace Dratavo.AddOns
 
         #region Operations
 
-        private bool IsFuzzyMatch(long s)
+        private bool IsFuzzyMatch(long fingerprint)
         {
-            return this.mFingerprints.BinarySearch(s) >= 0;
+            return this.mFingerprints.BinarySearch(fingerprint) >= 0;
         }
 
         public Int32 FuzzyMatchCount(List<long> pFingerprints)

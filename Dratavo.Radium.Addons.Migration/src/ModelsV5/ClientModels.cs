@@ -1,8 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
 
-// Written from their callers in ModelsV5 (no members are read there): the old saved shapes
-// they name without a using, so they live in this namespace.
+// Old saved shapes the ModelsV5 classes name without a using (no members are read there),
+// so they live in this namespace.
 namespace Dratavo.Radium.Addons.Migration.ModelsV5
 {
     [Serializable]

@@ -9,7 +9,7 @@ namespace Dratavo.Radium.Addons.Migration.ModelsV5
         public int mAddOnId;
         public string ManifestName { get; set; }
         public CAddOnFile mInstalledFile;
-        public Dratavo.Radium.Addons.Migration.ModelsV5.EFileType mPreferredReleaseType;
+        public EFileType mPreferredReleaseType;
         public bool mPreferenceAlternateFile;
         public bool mPreferenceIsIgnored;
         public bool? mPreferenceAutoInstallUpdates;

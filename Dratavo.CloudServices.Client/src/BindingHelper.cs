@@ -61,8 +61,6 @@ namespace Dratavo.CloudServices.Client
 
         public static WSHttpBinding GetSecureWsHttpBinding()
         {
-            var readerQuotas = GetDefaultReaderQuotas();
-           
             return new WSHttpBinding(SecurityMode.None, reliableSessionEnabled: false)
             {
                 // Prevent the framework from throwing 400 Bad Request errors.
@@ -80,7 +78,7 @@ namespace Dratavo.CloudServices.Client
                 MaxReceivedMessageSize = 2 * 1024 * 1024,
                 MessageEncoding = WSMessageEncoding.Text,
                 TextEncoding = Encoding.UTF8,
-                ReaderQuotas = readerQuotas,
+                ReaderQuotas = GetDefaultReaderQuotas(),
                 Security =
                 {
                     Mode = SecurityMode.Transport,

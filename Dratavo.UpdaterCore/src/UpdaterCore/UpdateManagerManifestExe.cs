@@ -765,7 +765,7 @@ namespace Dratavo.UpdaterCore
       return fullPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase);
     }
 
-    protected bool ProcessIsRuning(string exeName)
+    protected bool ProcessIsRunning(string exeName)
     {
       var processName = System.IO.Path.GetFileNameWithoutExtension(exeName).ToLowerInvariant();
       try
@@ -854,7 +854,7 @@ namespace Dratavo.UpdaterCore
         // Kill process
         if (!KillProcess(mainExe))
         {
-          if (ProcessIsRuning(mainExe))
+          if (ProcessIsRunning(mainExe))
           {
             throw new Exception("Unable to kill main exe: " + mainExe);
           }
@@ -923,7 +923,7 @@ namespace Dratavo.UpdaterCore
               if (localFile.Extension.ToLower() == ".exe")
               {
                 Log("Unable to update an exe file. We will attempt to kill the running process...");
-                if (!KillProcess(localFile.Name) && ProcessIsRuning(localFile.Name))
+                if (!KillProcess(localFile.Name) && ProcessIsRunning(localFile.Name))
                 {
                   Log("Failed to stop process '" + localFile.Name + "'");
                 }
@@ -933,7 +933,7 @@ namespace Dratavo.UpdaterCore
                 }
               }
 
-              if (ProcessIsRuning(mainExe))
+              if (ProcessIsRunning(mainExe))
               {
                 Log("Main exe is still running. We will attempt to kill it again!");
                 if (!KillProcess(mainExe))
@@ -946,7 +946,7 @@ namespace Dratavo.UpdaterCore
                 Log("Main exe is not running. File must be held by another process.");
               }
 
-              if (ProcessIsRuning("DratavoUI.exe"))
+              if (ProcessIsRunning("DratavoUI.exe"))
               {
                 Log("DratavoUI is still running. We will attempt to kill it again!");
                 if (!KillProcess("DratavoUI.exe"))
@@ -1116,7 +1116,7 @@ namespace Dratavo.UpdaterCore
 
 
         // See if an exe is holding a lock on our files, attempt to kill it.
-        if (ProcessIsRuning(mainExe))
+        if (ProcessIsRunning(mainExe))
         {
           Log("[Install Files] Main exe is still running. We will attempt to kill it again!");
           if (!KillProcess(mainExe))

@@ -734,7 +734,7 @@ namespace Dratavo.UpdaterCore
             }
         }
 
-        protected bool ProcessIsRuning(string exeName)
+        protected bool ProcessIsRunning(string exeName)
         {
             string processName = Path.GetFileNameWithoutExtension(exeName).ToLowerInvariant();
             try
@@ -832,7 +832,7 @@ namespace Dratavo.UpdaterCore
                     execName = "Twitch.exe";
                 }
                 this.Log("Closing " + execName);
-                if (!KillProcess(execName) && ProcessIsRuning(execName))
+                if (!KillProcess(execName) && ProcessIsRunning(execName))
                 {
                     throw new Exception("Unable to kill main exe: " + execName);
                 }
@@ -894,7 +894,7 @@ namespace Dratavo.UpdaterCore
                     }
 
                     string exeName = Path.GetFileName(file.Name);
-                    if (this.ProcessIsRuning(exeName))
+                    if (this.ProcessIsRunning(exeName))
                     {
                         this.Log("Killing process: " + exeName);
                         this.KillProcess(exeName);
@@ -947,7 +947,7 @@ namespace Dratavo.UpdaterCore
                             if (fileInfo.Extension.ToLower() == ".exe")
                             {
                                 this.Log("Unable to update an exe file. We will attempt to kill the running process...");
-                                if (!this.KillProcess(fileInfo.Name) && this.ProcessIsRuning(fileInfo.Name))
+                                if (!this.KillProcess(fileInfo.Name) && this.ProcessIsRunning(fileInfo.Name))
                                 {
                                     this.Log("Failed to stop process '" + fileInfo.Name + "'");                                    
                                 }
@@ -957,7 +957,7 @@ namespace Dratavo.UpdaterCore
                                 }
                             }
 
-                            if (this.ProcessIsRuning("Dratavo.exe"))
+                            if (this.ProcessIsRunning("Dratavo.exe"))
                             {
                                 this.Log("Main exe is still running. We will attempt to kill it again!");
                                 if (!this.KillProcess("Dratavo.exe"))
@@ -970,7 +970,7 @@ namespace Dratavo.UpdaterCore
                                 this.Log("Main exe is not running. File must be held by another process.");
                             }
 
-                            if (this.ProcessIsRuning("Twitch.exe"))
+                            if (this.ProcessIsRunning("Twitch.exe"))
                             {
                                 this.Log("Twitch.exe is still running. We will attempt to kill it again!");
                                 if (!this.KillProcess("Twitch.exe"))
@@ -983,7 +983,7 @@ namespace Dratavo.UpdaterCore
                                 this.Log("Main exe is not running. File must be held by another process.");
                             }
 
-                            if (this.ProcessIsRuning("TwitchUI.exe"))
+                            if (this.ProcessIsRunning("TwitchUI.exe"))
                             {
                                 this.Log("TwitchUI is still running. We will attempt to kill it again!");
                                 if (!this.KillProcess("TwitchUI.exe"))
@@ -996,7 +996,7 @@ namespace Dratavo.UpdaterCore
                                 this.Log("TwitchUI is not running. File must be held by another process.");
                             }
 
-                            if (this.ProcessIsRuning("DratavoUI.exe"))
+                            if (this.ProcessIsRunning("DratavoUI.exe"))
                             {
                                 this.Log("TwitchUI is still running. We will attempt to kill it again!");
                                 if (!this.KillProcess("DratavoUI.exe"))
@@ -1164,7 +1164,7 @@ namespace Dratavo.UpdaterCore
 
                 this.UpdateMessage = "Installing update...";
 
-                if (this.ProcessIsRuning(execName))
+                if (this.ProcessIsRunning(execName))
                 {
                     this.Log("[Install Files] Main exe is still running. We will attempt to kill it again!");
                     if (!this.KillProcess(execName))

@@ -19,7 +19,7 @@ namespace ValreZa
         public static Uri UpdaterUrl = new Uri("https://updates.clientservice.example/windows/");
         public static ReleaseTypes ReleaseType = ReleaseTypes.Beta;
         public static Uri AlternateUpdaterUrl = new Uri("https://updates-backup.clientservice.example/windows/");
-        public static ReleaseTypes ActuaReleaseType = ReleaseTypes.Beta;
+        public static ReleaseTypes ActualReleaseType = ReleaseTypes.Beta;
         public static bool IsTrayed = false;
         public static bool ShowActivated = true;
 
@@ -95,7 +95,7 @@ namespace ValreZa
                     ReleaseTypes actualReleaseType;
                     if (Enum.TryParse(actualReleaseTypeString, true, out actualReleaseType))
                     {
-                        ActuaReleaseType = actualReleaseType;
+                        ActualReleaseType = actualReleaseType;
                     }
                 }
                 else if (arg.ToLowerInvariant().StartsWith("/url="))

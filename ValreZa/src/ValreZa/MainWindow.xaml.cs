@@ -68,7 +68,7 @@ namespace ValreZa
             UpdateManager.Instance.UpdateAvailable += new EventHandler<UpdateEventArgs>(Instance_UpdateAvailable);
 
             // Fire off the update manager
-            UpdateManager.Instance.CheckForUpdatesAsync(new Uri[] { App.UpdaterUrl, App.AlternateUpdaterUrl }, App.ReleaseType, App.ActuaReleaseType, false, true);
+            UpdateManager.Instance.CheckForUpdatesAsync(new Uri[] { App.UpdaterUrl, App.AlternateUpdaterUrl }, App.ReleaseType, App.ActualReleaseType, false, true);
         }
 
         void Instance_UpdateAvailable(object sender, UpdateEventArgs e)

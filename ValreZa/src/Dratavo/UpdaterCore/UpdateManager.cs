@@ -194,7 +194,7 @@ namespace Dratavo.UpdaterCore
 		public void IncrementProgress(int step, string message)
 		{
 			UpdateProgress += 1;
-			UpdateStep = "Step " + step + " of " + _totalActions;
+			UpdateStep = "Step " + step + " of " + TotalSteps;
 			UpdateMessage = message;
 		}
 		
@@ -750,7 +750,7 @@ namespace Dratavo.UpdaterCore
 		// Installation
 		//********************************************************************************
 
-		private const int _totalActions = 3;
+		private const int TotalSteps = 3;
 
 		//********************************************************************************
 		// PatchUpdater [Method]
@@ -834,14 +834,14 @@ namespace Dratavo.UpdaterCore
 			{
 				// Build the paths.
 				var appDirPath = AppDirectory;
-				var tempFile = FileHelper.TempPath;
-				tempFile = Path.Combine(tempFile, update.Version.ToString());
+				var tempFolder = FileHelper.TempPath;
+				tempFolder = Path.Combine(tempFolder, update.Version.ToString());
 				
 				using (WebClient webClient = new WebClient())
 				{
-					var filePath = Path.Combine(tempFile, file.Name + ".zip");
-					if (!IsInsideDirectory(tempFile, filePath) ||
-						!IsInsideDirectory(tempFile, Path.Combine(tempFile, file.Name)) ||
+					var filePath = Path.Combine(tempFolder, file.Name + ".zip");
+					if (!IsInsideDirectory(tempFolder, filePath) ||
+						!IsInsideDirectory(tempFolder, Path.Combine(tempFolder, file.Name)) ||
 						!IsInsideDirectory(appDirPath, Path.Combine(appDirPath, file.Name)))
 					{
 						Log("[PatchUpdater] Invalid file name in update: {0}", file.Name);
@@ -867,7 +867,7 @@ namespace Dratavo.UpdaterCore
 					FileHelper.ExtractFile(filePath);
 					File.Delete(filePath);
 
-					string extractedFileHash = FileHelper.GetFileHash(Path.Combine(tempFile, file.Name));
+					string extractedFileHash = FileHelper.GetFileHash(Path.Combine(tempFolder, file.Name));
 					if (file.Hash != extractedFileHash)
 					{
 						Log("[PatchUpdater] Extracted file different from update: {0} - Expected: {1} | Local: {2}", file.Name, file.Hash, extractedFileHash);
@@ -879,7 +879,7 @@ namespace Dratavo.UpdaterCore
 						File.Delete(Path.Combine(appDirPath, file.Name));
 					}
 
-					File.Copy(Path.Combine(tempFile, file.Name), Path.Combine(appDirPath, file.Name));
+					File.Copy(Path.Combine(tempFolder, file.Name), Path.Combine(appDirPath, file.Name));
 					Log("[PatchUpdater] The updater has been patched!");
 
 					return true;
@@ -940,7 +940,7 @@ namespace Dratavo.UpdaterCore
 		
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 
-		protected bool ProcessIsRuning(string exeName)
+		protected bool ProcessIsRunning(string exeName)
 		{
 			string processName = Path.GetFileNameWithoutExtension(exeName).ToLowerInvariant();
 			
@@ -1042,7 +1042,7 @@ namespace Dratavo.UpdaterCore
 				
 				Log("Closing " + processNameToKill);
 				
-				if (!KillProcess(processNameToKill) && ProcessIsRuning(processNameToKill))
+				if (!KillProcess(processNameToKill) && ProcessIsRunning(processNameToKill))
 				{
 					throw new Exception("Unable to kill main exe: " + processNameToKill);
 				}
@@ -1120,7 +1120,7 @@ namespace Dratavo.UpdaterCore
 						if (curFile.Extension.ToLower() == ".exe")
 						{
 							Log("Unable to update an exe file. We will attempt to kill the running process...");
-							if (!KillProcess(curFile.Name) && ProcessIsRuning(curFile.Name))
+							if (!KillProcess(curFile.Name) && ProcessIsRunning(curFile.Name))
 							{
 								Log("Failed to stop process '" + curFile.Name + "'");
 							}
@@ -1130,7 +1130,7 @@ namespace Dratavo.UpdaterCore
 							}
 						}
 						
-						if (ProcessIsRuning(processNameToKill))
+						if (ProcessIsRunning(processNameToKill))
 						{
 							Log("Main exe is still running. We will attempt to kill it again!");
 							if (!KillProcess(processNameToKill))
@@ -1143,7 +1143,7 @@ namespace Dratavo.UpdaterCore
 							Log("Main exe is not running. File must be held by another process.");
 						}
 						
-						if (ProcessIsRuning("DratavoUI.exe"))
+						if (ProcessIsRunning("DratavoUI.exe"))
 						{
 							Log("DratavoUI is still running. We will attempt to kill it again!");
 							if (!KillProcess("DratavoUI.exe"))
@@ -1216,8 +1216,8 @@ namespace Dratavo.UpdaterCore
 			UpdateProgress = 0;
 			UpdateProgressMaximum = filesToDownload.Length;
 			UpdateMessage = "Downloading update...";
-			string tempFile = FileHelper.TempPath;
-			tempFile = Path.Combine(tempFile, update.Version.ToString());
+			string tempFolder = FileHelper.TempPath;
+			tempFolder = Path.Combine(tempFolder, update.Version.ToString());
 			
 			int currFile = 1;
 			int totalFile = filesToDownload.Count();
@@ -1228,8 +1228,8 @@ namespace Dratavo.UpdaterCore
 				{
 					try
 					{
-						var filePath = Path.Combine(tempFile, file.Name + ".zip");
-						if (!IsInsideDirectory(tempFile, filePath) || !IsInsideDirectory(tempFile, Path.Combine(tempFile, file.Name)))
+						var filePath = Path.Combine(tempFolder, file.Name + ".zip");
+						if (!IsInsideDirectory(tempFolder, filePath) || !IsInsideDirectory(tempFolder, Path.Combine(tempFolder, file.Name)))
 						{
 							throw new Exception("Invalid file name in update: " + file.Name);
 						}
@@ -1278,7 +1278,7 @@ namespace Dratavo.UpdaterCore
 						
 						FileHelper.ExtractFile(filePath);
 						
-						var extractedFile = Path.Combine(tempFile, file.Name);
+						var extractedFile = Path.Combine(tempFolder, file.Name);
 						string extractedFileHash = FileHelper.GetFileHash(extractedFile);
 						if (file.Hash != extractedFileHash)
 						{
@@ -1309,7 +1309,7 @@ namespace Dratavo.UpdaterCore
 				// Install in-use files and clean up the temp directory
 				try
 				{
-					tempDir = new DirectoryInfo(tempFile);
+					tempDir = new DirectoryInfo(tempFolder);
 					if (!tempDir.Exists)
 					{
 						throw new Exception("Temp folder does not exist after downloading files");
@@ -1318,7 +1318,7 @@ namespace Dratavo.UpdaterCore
 					UpdateMessage = "Installing update...";
 					
 					// Check for main exe process
-					if (ProcessIsRuning(processNameToKill))
+					if (ProcessIsRunning(processNameToKill))
 					{
 						Log("[Install Files] Main exe is still running. We will attempt to kill it again!");
 						if (!KillProcess(processNameToKill))
@@ -1328,7 +1328,7 @@ namespace Dratavo.UpdaterCore
 						}
 					}
 					
-					FileHelper.CopyDirectoryContents(tempFile, appDir);
+					FileHelper.CopyDirectoryContents(tempFolder, appDir);
 				}
 				catch (Exception x)
 				{

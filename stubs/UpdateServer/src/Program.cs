@@ -3,7 +3,7 @@
 // laid out as <root>/<ReleaseType>/<Version>/<files>, with the updater's own AppManifest, AppUpdate and FileHelper:
 //   Manifest.xml                          every <ReleaseType>/<Version> folder found
 //   <ReleaseType>/<Version>/Update.xml    each file's name and SHA-1 (a published Update.xml in the folder is served as it is)
-//   <ReleaseType>/<Version>/<name>.zip    the file zipped by FileHelper.CopyFile
+//   <ReleaseType>/<Version>/<name>.zip    the file zipped by FileHelper.CompressFile
 // Usage: UpdateServer.exe <releases folder> [port]   (port 0 picks a free one; the first line printed names the URL)
 using System;
 using System.Collections.Generic;
@@ -135,7 +135,7 @@ namespace Dratavo.Stubs.UpdateServer
 				return null;
 			}
 
-			return InTempFile("file.zip", zip => FileHelper.CopyFile(new FileInfo(file), Path.GetDirectoryName(zip), "file"));
+			return InTempFile("file.zip", zip => FileHelper.CompressFile(new FileInfo(file), Path.GetDirectoryName(zip), "file"));
 		}
 
 		private static byte[] InTempFile(string name, Action<string> write)

@@ -87,7 +87,7 @@ namespace Dratavo.UpdaterCore
         /// <param name="file"></param>
         /// <param name="destination"></param>
         /// <param name="filename"></param>
-        public static void CopyFile(FileInfo file, string destination, string filename)
+        public static void CompressFile(FileInfo file, string destination, string filename)
         {
             string zipfilename = Path.Combine(destination, filename + ".zip");
             string zipfolder = Path.GetDirectoryName(zipfilename);

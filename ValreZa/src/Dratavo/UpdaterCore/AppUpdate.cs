@@ -5,7 +5,7 @@ using System.IO;
 
 /* Example XML File
  * 
- * <App>
+ * <AppUpdate>
   <Version>1.0.0.0</Version>
   <Files>
     <File Name="First File" Hash="B5586C45FBAC57C5A78451059A059BFFC9BDE8D4"/>

@@ -3,7 +3,7 @@ using System.Xml.Serialization;
 
 /* Example XML File
  * 
- * <App>
+ * <AppUpdate>
   <Version>1.0.0.0</Version>
   <Files>
     <File Name="First File" Hash="B5586C45FBAC57C5A78451059A059BFFC9BDE8D4"/>
@@ -12,7 +12,7 @@ using System.Xml.Serialization;
     <File Name="File III" Hash="B5586C45FBAC57C5A78451059A059BFFC9BDE8D4"/>
     <File Name="File IV" Hash="B5586C45FBAC57C5A78451059A059BFFC9BDE8D4"/>
   </Files>
-</App>
+</AppUpdate>
  * 
  */
 

@@ -14,7 +14,7 @@ using System.IO;
     <File Name="File III" Hash="B5586C45FBAC57C5A78451059A059BFFC9BDE8D4"/>
     <File Name="File IV" Hash="B5586C45FBAC57C5A78451059A059BFFC9BDE8D4"/>
   </Files>
-</App>
+</AppUpdate>
  * 
  */
 
@@ -82,10 +82,7 @@ namespace Dratavo.UpdaterCore
                 if (this.CurrentVersion == null)
                     return null;
 
-                Version version = null;
-
-                version = new Version(this.CurrentVersion);
-                return version;
+                return new Version(this.CurrentVersion);
             }
         }
 

@@ -166,8 +166,7 @@ namespace Dratavo.UpdaterCore
 
 			get
 			{
-				string appFolder = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
-				return appFolder;
+				return Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
 			}
 		}
 		
@@ -1058,7 +1057,7 @@ namespace Dratavo.UpdaterCore
 			}
 			catch (Exception x)
 			{
-				Log("Error while closing " + "FenlaLia.exe");
+				Log("Error while closing FenlaLia.exe");
 				return new InstallResult(x);
 			}
 			

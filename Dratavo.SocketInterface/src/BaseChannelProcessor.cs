@@ -346,7 +346,7 @@ namespace Dratavo.SocketInterface
 					}
 
 					//set our buffer size
-					e.SetBuffer(_writeOffset, 1500);
+					e.SetBuffer(_writeOffset, SocketConstants.BufferSize);
 
 					//Start Receiving
 					try
@@ -412,9 +412,9 @@ namespace Dratavo.SocketInterface
 		protected void ProcessIncomingData(SocketAsyncEventArgs e)
 		{
 			// Receives over 1024000 bytes throw, leaving the caller to handle the exception.
-			if (e.BytesTransferred > 1024000)
+			if (e.BytesTransferred > Message.MaxMessageSize)
 			{
-				throw new Exception("ProcessIncomingData: " + e.BytesTransferred + " bytes received, exceeding max message size " + 1024000 + " bytes");
+				throw new Exception("ProcessIncomingData: " + e.BytesTransferred + " bytes received, exceeding max message size " + Message.MaxMessageSize + " bytes");
 			}
 
 			//move the bytes into our local buffer

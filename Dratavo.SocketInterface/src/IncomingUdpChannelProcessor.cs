@@ -44,7 +44,7 @@ namespace Dratavo.SocketInterface
 
         if (HandlePacket == null || !HandlePacket(intf, tmp))
         {
-          if (tmp.Length < 13)
+          if (tmp.Length < MessageHeader.HeaderSize)
             return; // drop packages that are too small
 
           var packet = Message.FromIncoming();

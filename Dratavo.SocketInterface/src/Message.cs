@@ -112,7 +112,7 @@ namespace Dratavo.SocketInterface
 
 
             byte[] body = new byte[Header.BodySize];
-            Buffer.BlockCopy(bytes, 13, body, 0, Header.BodySize);
+            Buffer.BlockCopy(bytes, MessageHeader.HeaderSize, body, 0, Header.BodySize);
             return body;
         }
 
@@ -148,9 +148,9 @@ namespace Dratavo.SocketInterface
             {
                 bytes = new byte[Header.TotalSize];
 
-                Buffer.BlockCopy(Header.GetBytes(), 0, bytes, 0, 13);
+                Buffer.BlockCopy(Header.GetBytes(), 0, bytes, 0, MessageHeader.HeaderSize);
 
-                Buffer.BlockCopy(data, 0, bytes, 13, data.Length);
+                Buffer.BlockCopy(data, 0, bytes, MessageHeader.HeaderSize, data.Length);
                 
             }
 
@@ -187,8 +187,8 @@ namespace Dratavo.SocketInterface
             sentPointer += bytesTransferred;
             int remainingBytes = bytes.Length - sentPointer;
             int dataToRead = remainingBytes;
-            if (dataToRead > 1500)
-                dataToRead = 1500;
+            if (dataToRead > SocketConstants.BufferSize)
+                dataToRead = SocketConstants.BufferSize;
 
             Buffer.BlockCopy(bytes, sentPointer, e.Buffer, initialOffset, dataToRead);
             e.SetBuffer(initialOffset, dataToRead);

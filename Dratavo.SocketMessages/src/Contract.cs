@@ -111,7 +111,7 @@ namespace Dratavo.SocketMessages
                 throw new System.InvalidOperationException("Cannot send empty binary message, not supported by java client - " + typeof(T).Name + ", add a field (boolean ext_empty_message = true;) with default value to make it have a length.");
             }
 
-            if(bytes.Length > 1024000)
+            if(bytes.Length > Message.MaxMessageSize)
             {
                 Logger.Warn("Contract [" + bytes.Length + "b] contains more bytes than the packet size allows, which creates subpackets - " + typeof(T).Name);
             }

@@ -86,13 +86,13 @@ namespace Dratavo.SocketInterface
 
         private void SetupSockets(Socket baseSocket)
         {
-            SocketAsyncEventArgs e = new SocketAsyncEventArgs() { AcceptSocket = baseSocket };
-            e.Completed += SendTcpChunkCompleted;
-            bufferManager.SetBuffer(e);
+            SocketAsyncEventArgs tcpOut = new SocketAsyncEventArgs() { AcceptSocket = baseSocket };
+            tcpOut.Completed += SendTcpChunkCompleted;
+            bufferManager.SetBuffer(tcpOut);
 
-            SocketAsyncEventArgs e2 = new SocketAsyncEventArgs() { AcceptSocket = baseSocket };
-            e2.Completed += ReceiveTcpCompleted;
-            bufferManager.SetBuffer(e2);
+            SocketAsyncEventArgs tcpIn = new SocketAsyncEventArgs() { AcceptSocket = baseSocket };
+            tcpIn.Completed += ReceiveTcpCompleted;
+            bufferManager.SetBuffer(tcpIn);
 
             SocketAsyncEventArgs udpEIn = null;
             SocketAsyncEventArgs udpEOut = null;
@@ -115,7 +115,7 @@ namespace Dratavo.SocketInterface
             }
 
             //always create a tcp message
-            Initialize(baseSocket, null, e, e2, udpSocket, null, udpEOut, false, udpEIn);
+            Initialize(baseSocket, null, tcpOut, tcpIn, udpSocket, null, udpEOut, false, udpEIn);
         }
 
         
@@ -128,14 +128,14 @@ namespace Dratavo.SocketInterface
 
         private void ReceiveTcpCompleted(object sender, SocketAsyncEventArgs e)
         {
-            var ip = (IncomingChannelProcessor)e.UserToken;
-            if (ip == null)
+            var processor = (IncomingChannelProcessor)e.UserToken;
+            if (processor == null)
                 return;
 
-            var op = e.LastOperation;
-            if (op == SocketAsyncOperation.Receive)
+            var operation = e.LastOperation;
+            if (operation == SocketAsyncOperation.Receive)
             {            
-                ip.ProcessReceive(e);
+                processor.ProcessReceive(e);
             }
             else
             {
@@ -145,14 +145,14 @@ namespace Dratavo.SocketInterface
 
         private void SendTcpChunkCompleted(object sender, SocketAsyncEventArgs e)
         {
-            var op = (OutgoingChannelProcessor)e.UserToken;
-            if (op == null)
+            var processor = (OutgoingChannelProcessor)e.UserToken;
+            if (processor == null)
                 return;
 
-            var o = e.LastOperation;
-            if (o == SocketAsyncOperation.Send)
+            var operation = e.LastOperation;
+            if (operation == SocketAsyncOperation.Send)
             {
-                op.ProcessSend(e);
+                processor.ProcessSend(e);
             }
             else
             {
@@ -162,14 +162,14 @@ namespace Dratavo.SocketInterface
 
         private void SendUdpChunkCompleted(object sender, SocketAsyncEventArgs e)
         {
-            var op = (OutgoingChannelProcessor)e.UserToken;
-            if (op == null)
+            var processor = (OutgoingChannelProcessor)e.UserToken;
+            if (processor == null)
                 return;
 
-            var o = e.LastOperation;
-            if(o == SocketAsyncOperation.SendTo)
+            var operation = e.LastOperation;
+            if(operation == SocketAsyncOperation.SendTo)
             {
-                op.ProcessSend(e);
+                processor.ProcessSend(e);
             }
             else
             {
@@ -179,14 +179,14 @@ namespace Dratavo.SocketInterface
 
         private void ReceiveUdpCompleted(object sender, SocketAsyncEventArgs e)
         {
-            var ip = (IncomingUdpChannelProcessor)e.UserToken;
-            if (ip == null)
+            var processor = (IncomingUdpChannelProcessor)e.UserToken;
+            if (processor == null)
                 return;
 
-            var o = e.LastOperation;
-            if ( o == SocketAsyncOperation.ReceiveFrom || o == SocketAsyncOperation.ReceiveMessageFrom)
+            var operation = e.LastOperation;
+            if ( operation == SocketAsyncOperation.ReceiveFrom || operation == SocketAsyncOperation.ReceiveMessageFrom)
             {
-                ip.ProcessReceive(e);
+                processor.ProcessReceive(e);
             }
             else
             {

@@ -23,13 +23,13 @@ namespace Dratavo.SocketInterface
       {
         // ignore incoming traffic if we're not alive
         // as this will trigger an endless loop if it happens during Disconnect()
-        var intf = _socketInterface;
-        if (!_isAlive || intf == null)
+        var socketInterface = _socketInterface;
+        if (!_isAlive || socketInterface == null)
           return;
 
         try
         {
-          if (!_firstReceive && !intf.IsAuthenticated)
+          if (!_firstReceive && !socketInterface.IsAuthenticated)
           {
             RaiseDisconnect(SocketDisconnectReason.NotAuthenticated);
             return;
@@ -52,8 +52,8 @@ namespace Dratavo.SocketInterface
         }
         catch (HeaderParseException ex)
         {
-          if (intf != null && (_firstReceive || intf.IsAuthenticated))
-            Logger.Warn(ex, "Unable to parse data header", new { intf.IsAuthenticated, _firstReceive });
+          if (socketInterface != null && (_firstReceive || socketInterface.IsAuthenticated))
+            Logger.Warn(ex, "Unable to parse data header", new { socketInterface.IsAuthenticated, _firstReceive });
           _incomingMessage = null;
         }
         catch (Exception ex)

@@ -19,39 +19,39 @@ namespace Dratavo.SocketInterface
 
     public override void ProcessReceive(SocketAsyncEventArgs e)
     {
-      var intf = _socketInterface;
-      if (intf == null || intf.IsDisconnecting)
+      var socketInterface = _socketInterface;
+      if (socketInterface == null || socketInterface.IsDisconnecting)
         return;
 
       if (e.SocketError != SocketError.Success)
       {
-        intf.RaiseDisconnect(e.SocketError);
+        socketInterface.RaiseDisconnect(e.SocketError);
         return;
       }
       
-      bool delayed = false;
+      bool receiveStarted = false;
       try
       {
         // based on the documentation of ProcessReceive, this cannot hapen, just to be sure
         if (e.BytesTransferred == 0)
           return;
 
-        var tmp = new byte[e.BytesTransferred];
-        Buffer.BlockCopy(e.Buffer, e.Offset, tmp, 0, e.BytesTransferred);
+        var data = new byte[e.BytesTransferred];
+        Buffer.BlockCopy(e.Buffer, e.Offset, data, 0, e.BytesTransferred);
 
         StartReceive(e);
-        delayed = true;
+        receiveStarted = true;
 
-        if (HandlePacket == null || !HandlePacket(intf, tmp))
+        if (HandlePacket == null || !HandlePacket(socketInterface, data))
         {
-          if (tmp.Length < MessageHeader.HeaderSize)
+          if (data.Length < MessageHeader.HeaderSize)
             return; // drop packages that are too small
 
           var packet = Message.FromIncoming();
-          var read = packet.AddHeaderData(tmp, 0);
-          read += packet.AddIncomingData(tmp, read);
+          var read = packet.AddHeaderData(data, 0);
+          read += packet.AddIncomingData(data, read);
           if (packet.IsReceiveComplete)
-            intf.RaiseMessageReceived(packet);
+            socketInterface.RaiseMessageReceived(packet);
         }
 
         Trace("OUT");
@@ -62,7 +62,7 @@ namespace Dratavo.SocketInterface
       }
       finally
       {
-        if (!delayed)
+        if (!receiveStarted)
           StartReceive(e);
       }
     }

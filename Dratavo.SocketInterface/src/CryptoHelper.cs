@@ -7,23 +7,23 @@ namespace Dratavo.SocketInterface
 {
   public static class CryptoHelper
   {
-    private static string blob;
+    private static string keyXml;
 
     public static RSACryptoServiceProvider NewRsaProvider(string privateKeyPath = null)
     {
       var provider = new RSACryptoServiceProvider();
       
-      if(blob != null)
+      if(keyXml != null)
       {
         try
         {
-          provider.FromXmlString(blob);
+          provider.FromXmlString(keyXml);
           return provider;
         }
         catch (Exception ex)
         {
           Logger.Error(ex);
-          blob = null;
+          keyXml = null;
         }
       }
 
@@ -34,7 +34,7 @@ namespace Dratavo.SocketInterface
           var xml = File.ReadAllText(privateKeyPath);
 
           provider.FromXmlString(xml);
-          blob = xml;
+          keyXml = xml;
 
           return provider;
         }
@@ -44,13 +44,13 @@ namespace Dratavo.SocketInterface
         }
       }
 
-      blob = provider.ToXmlString(true);
+      keyXml = provider.ToXmlString(true);
 
       if (privateKeyPath != null)
       {
         try
         {
-          File.WriteAllText(privateKeyPath, blob);
+          File.WriteAllText(privateKeyPath, keyXml);
         }
         catch (Exception ex)
         {
@@ -136,9 +136,9 @@ namespace Dratavo.SocketInterface
     {
       var array = new byte[expectedSize];
 
-      int pos = 0, rdbytes = 0;
-      while ((rdbytes = s.Read(array, pos, array.Length - pos)) != 0)
-        if ((pos += rdbytes) >= array.Length)
+      int pos = 0, bytesRead = 0;
+      while ((bytesRead = s.Read(array, pos, array.Length - pos)) != 0)
+        if ((pos += bytesRead) >= array.Length)
           Array.Resize(ref array, array.Length * 2);
 
       if (pos < array.Length)
@@ -154,14 +154,14 @@ namespace Dratavo.SocketInterface
 
     public static byte[] ExportPublicKey(this RSACryptoServiceProvider rsa)
     {
-      var parms = rsa.ExportParameters(false);
+      var parameters = rsa.ExportParameters(false);
 
-      var publicKey = new byte[PreludeBytes.Length + 4 + parms.Exponent.Length + 4 + parms.Modulus.Length];
+      var publicKey = new byte[PreludeBytes.Length + 4 + parameters.Exponent.Length + 4 + parameters.Modulus.Length];
       Array.Copy(PreludeBytes, publicKey, PreludeBytes.Length);
       int index = PreludeBytes.Length;
 
-      WriteByteArray(parms.Exponent, publicKey, ref index);
-      WriteByteArray(parms.Modulus, publicKey, ref index);
+      WriteByteArray(parameters.Exponent, publicKey, ref index);
+      WriteByteArray(parameters.Modulus, publicKey, ref index);
 
       return publicKey;
     }

@@ -66,12 +66,10 @@ namespace Dratavo.SocketInterface
       algo.GenerateKey();
       algo.GenerateIV();
 
-      var key = algo.Key;
-
       using (var rsa = new RSACryptoServiceProvider())
       {
         rsa.ImportPublicKey(publicKey);
-        return rsa.Encrypt(key, false);
+        return rsa.Encrypt(algo.Key, false);
       }
     }
 

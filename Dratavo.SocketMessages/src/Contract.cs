@@ -116,9 +116,7 @@ namespace Dratavo.SocketMessages
                 Logger.Warn("Contract [" + bytes.Length + "b] contains more bytes than the packet size allows, which creates subpackets - " + typeof(T).Name);
             }
 
-            var m = Message.FromOutgoing(sessionID, bytes, Contract<T>.MessageType, Contract<T>.IsSerialized);
-
-            return m;
+            return Message.FromOutgoing(sessionID, bytes, Contract<T>.MessageType, Contract<T>.IsSerialized);
         }
 
         /// <summary>

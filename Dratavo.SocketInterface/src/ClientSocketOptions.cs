@@ -18,6 +18,5 @@ namespace Dratavo.SocketInterface
         /// Client with TcpSocket and UdpSocket
         /// </summary>
         TcpAndUdp = 2,
-        UDP = UdpOnly,
     }
 }

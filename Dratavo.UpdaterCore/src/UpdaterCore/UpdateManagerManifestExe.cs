@@ -1019,8 +1019,8 @@ namespace Dratavo.UpdaterCore
       var tempFolder = FileHelper.TempPath;
       tempFolder = Path.Combine(tempFolder, update.Version.ToString());
 
-      int i1 = 1;
-      int i2 = filesToDownload.Count();
+      int fileIdx = 1;
+      int totalFiles = filesToDownload.Count();
 
       using (var webClient = new WebClientWithTimeout(600))
       {
@@ -1040,7 +1040,7 @@ namespace Dratavo.UpdaterCore
             Uri downloadLocation = new Uri(host, update.ReleaseType + "/" + update.CurrentVersion + "/" + file.Name.Replace("\\", "/") + ".zip");
             Log("Downloading File: {0}", downloadLocation.ToString());
 
-            IncrementProgress(2, "Downloading file " + i1 + " of " + i2 + "...");
+            IncrementProgress(2, "Downloading file " + fileIdx + " of " + totalFiles + "...");
 
             int retryCount = 1;
             const int retryLimit = 3;
@@ -1091,7 +1091,7 @@ namespace Dratavo.UpdaterCore
             }
 
             File.Delete(destinationPath);
-            i1++;
+            fileIdx++;
           }
           catch (Exception x)
           {
